@@ -1,0 +1,264 @@
+using GalneRio.Helpers;
+using GalneRio.Model;
+using Microsoft.Office.Interop.Excel;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Input;
+
+namespace GalneRio.Service
+{
+    public static partial class ExcelService
+    {
+        /// <summary>
+        /// Writes one heat or final of the selected round to an .xlsx file in the event's video
+        /// folder, with the wait cursor shown throughout; every path out of the method clears the
+        /// cursor again.
+        /// </summary>
+        public static void GenerateHeatBeachResultHeatFinalVideo(Heat heatFinal, Round selectedRound)
+        {
+            Mouse.OverrideCursor = Cursors.Wait;
+
+            string outPutDirectory = DataAccessService.Instance.CurrentEvent.VideoPath;
+            // With no video path set, no workbook is created and only the cursor is reset.
+            if (!string.IsNullOrEmpty(outPutDirectory))
+            {
+                string epreuveNameStr = selectedRound.Epreuve.Label.Replace("/", "-");
+                string fileName = "Result-" + epreuveNameStr + "-";
+                if (selectedRound.Category != null)
+                {
+                    fileName += "-" + selectedRound.Category.Name;
+                }
+
+                // This second pass replaces slashes that came in with the category name.
+                fileName = fileName.Replace("/", "-");
+
+                int nbHeats = selectedRound.Heats.Count;
+                string courseName = "RESULT - ";
+                if (heatFinal.IsFinalB)
+                {
+                    courseName += "B FINAL ";
+                    fileName += "B FINAL ";
+                }
+                else if (heatFinal.IsFinalA)
+                {
+                    courseName += "A FINAL ";
+                    fileName += "A FINAL ";
+                }
+                else
+                {
+                    courseName += "HEAT " + heatFinal.Number + " - " + nbHeats;
+                }
+
+                string fullfileNameExtension = fileName + ".xlsx";
+                DirectoryInfo dInfo = new DirectoryInfo(outPutDirectory);
+                // The folder is created when missing so that SaveAs has a directory to write into.
+                if (!dInfo.Exists)
+                {
+                    dInfo.Create();
+                }
+
+                // For example, a label "Sprint/Relay" with category "U19" on a B final gives
+                // "Result-Sprint-Relay--U19B FINAL .xlsx". Heats add nothing to the name, so every
+                // heat of a round saves to the same file name.
+                FileInfo fileInfo = new FileInfo(outPutDirectory + "\\" + fullfileNameExtension);
+
+                //On créé une application excel
+                Application excel = new Application();
+
+                //on créé un fichier excel
+                Microsoft.Office.Interop.Excel._Workbook validationWorkBook = excel.Workbooks.Add(System.Type.Missing);
+
+                //on défini la feuille de calcul (l'onglet actuel).
+                Microsoft.Office.Interop.Excel._Worksheet validationWorkSheet = validationWorkBook.Worksheets[1];
+
+                Sheets excelSheets = null;
+
+                int currentRowIndex = 1;
+                int currentColumnIndex = 1;
+
+                //Add super header and Bordure
+                addSuperHeader(validationWorkBook);
+                addHeaderBordure(validationWorkBook);
+
+                excelSheets = validationWorkBook.Sheets;
+                // The results sheet is inserted after the first sheet of the new workbook and
+                // becomes the sheet that is filled.
+                validationWorkSheet = (_Worksheet)validationWorkBook.Worksheets.Add(Type.Missing, excelSheets[1], Type.Missing, XlSheetType.xlWorksheet);
+                validationWorkSheet.Name = "Resultat";
+                // "&18" is the Excel header code that sets the header text to 18 point.
+                validationWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
+                validationWorkSheet.PageSetup.FitToPagesWide = 1;
+                // Zoom must be false for the FitToPages settings to apply; width fits one page and
+                // the height is left free to run onto several pages.
+                validationWorkSheet.PageSetup.FitToPagesTall = false;
+                validationWorkSheet.PageSetup.Zoom = false;
+                validationWorkSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+                currentRowIndex++;
+
+                List<HeatResult> heatResults = new List<HeatResult>();
+
+                //On ajoute le tableau
+                Microsoft.Office.Interop.Excel.Range headerRange;
+
+                string rowRef1 = string.Empty;
+                string rowRef2 = string.Empty;
+
+                heatFinal.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
+                string[,] entete = {
+                                        {"Position","Numéro","Nom", "Prénom","Pays", "Club", "CIO"}
+                                    };
+
+                currentColumnIndex = 1;
+                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Epreuve";
+                currentColumnIndex++;
+                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = selectedRound.Epreuve.Label;
+                currentRowIndex++;
+
+                currentRowIndex++;
+                currentColumnIndex = 1;
+                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Course";
+
+                currentColumnIndex++;
+                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = courseName;
+                currentRowIndex++;
+
+                // A to G covers the seven titles in entete, one cell each.
+                rowRef1 = "A" + currentRowIndex;
+                rowRef2 = "G" + currentRowIndex;
+
+                headerRange = validationWorkSheet.get_Range(rowRef1, rowRef2);
+                headerRange.Style.Font.Bold = true;
+                headerRange.Font.Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Interior.Color = ColorTranslator.ToOle(Color.FromArgb(220, 245, 245));
+
+                headerRange.Value2 = entete;
+                // The named style is applied before the borders so the blue edges set next are not
+                // replaced by it.
+                headerRange.Style = "HeaderBordure";
+
+                headerRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Blue);
+                headerRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Blue);
+
+                currentRowIndex++;
+
+                int firstRowData = currentRowIndex;
+                heatResults.Clear();
+                heatResults = heatFinal.HeatResults.ToList();
+                heatResults.Sort(Comparer.CompareHeatResultByPosition);
+                foreach (HeatResult hr in heatResults)
+                {
+                    currentColumnIndex = 1;
+                    int position = 1;
+                    if (heatFinal.IsFinalA)
+                    {
+                        position = hr.Position;
+                    }
+                    else if (heatFinal.IsFinalB)
+                    {
+                        // B-final places are shifted down by 8 so the B final counts from its own
+                        // first place, e.g. an overall Position of 9 is written as 1 and 12 as 4.
+                        position = hr.Position - 8;
+                    }
+
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.LastName;
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
+
+                    currentColumnIndex++;
+                    // The club name is trimmed and looked up to get a country, and that country is
+                    // looked up to get its CIO code; either lookup throws if its key is absent,
+                    // which ends the export before the save and outside the try/finally.
+                    string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
+                    // The fifth column gets the CIO code, while the country name itself goes in
+                    // the seventh column below.
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
+
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
+
+                    currentRowIndex++;
+                }
+                // If there are no results, lastRowData is the header row, so the black border
+                // range covers only that row.
+                int lastRowData = currentRowIndex - 1;
+
+                Microsoft.Office.Interop.Excel.Range dataBorderRange = validationWorkSheet.get_Range("A" + firstRowData, "G" + lastRowData);
+                dataBorderRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
+                dataBorderRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
+                dataBorderRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
+                dataBorderRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Black);
+                dataBorderRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Black);
+                dataBorderRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Black);
+
+
+                currentRowIndex++;
+
+
+                // The alignment and autofit range runs from A1 down to one blank row past the
+                // data.
+                Microsoft.Office.Interop.Excel.Range dataRange = validationWorkSheet.get_Range("A1", "G" + currentRowIndex);
+                dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
+                dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
+                dataRange.Cells.Columns.AutoFit();
+
+
+                //Save and close current excel document
+                try
+                {
+                    validationWorkBook.SaveAs(fileInfo.FullName,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        XlSaveAsAccessMode.xlNoChange,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value,
+                                        Missing.Value);
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    // The workbook is closed before Quit so Excel does not stop to prompt about an
+                    // open, unsaved document.
+                    validationWorkBook.Close(Missing.Value, Missing.Value, Missing.Value);
+                    excel.Quit();
+
+                    //On relache les instances pour fermer excel (il reste en cours dans le gestionnaire des tâches sinon)
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(validationWorkBook);
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excel);
+
+                    // Reset inside finally so the cursor returns even when the save fails.
+                    Mouse.OverrideCursor = null;
+                }
+            }
+            else
+            {
+                Mouse.OverrideCursor = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using GalneRio.Service;
+using System.ComponentModel;
+using GalneRio.Model;
+using Xceed.Wpf.DataGrid;
+using System.Windows.Data;
+using GalneRio.Helpers;
+using System.Collections.ObjectModel;
+
+namespace GalneRio.View
+{
+    /// <summary>
+    /// Interaction logic for EpreuveResultDetailUC.xaml
+    /// </summary>
+    public partial class EpreuveResultDetailUC : UserControl, INotifyPropertyChanged
+    {
+        
+        public const string ResultsPropertyName = "Results";
+        private ObservableCollection<Result> _results = null;
+        
+        public const string EpreuvePropertyName = "Epreuve";
+        private Epreuve _epreuve = null;
+
+        /// <summary>
+        /// Epreuve and Results are set before the DataContext so the grid binds to a ready
+        /// collection, and grouping is added last on that same collection.
+        /// </summary>
+        public EpreuveResultDetailUC(Epreuve epreuve)
+        {
+            InitializeComponent();
+            Epreuve = epreuve;
+            Results = new ObservableCollection<Result>();
+            DataContext = this;
+            ComputeResults();
+        }
+
+        public ObservableCollection<Result> Results
+        {
+            get { return _results; }
+
+            set
+            {
+                if (_results == value)
+                    return;
+                _results = value;
+                OnPropertyChanged(ResultsPropertyName);
+            }
+        }
+
+
+        public Epreuve Epreuve
+        {
+            get { return _epreuve; }
+
+            set
+            {
+                if (_epreuve == value)
+                    return;
+                _epreuve = value;
+                OnPropertyChanged(EpreuvePropertyName);
+            }
+        }
+
+        /// <summary>
+        /// Results starts empty and nothing here adds to it; the grouping only shows once items are
+        /// put into Results.
+        /// </summary>
+        private void ComputeResults()
+        {
+            Event evt = DataAccessService.Instance.CurrentEvent;
+            if (evt.IsRoundByTime)
+            {
+                Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Series);
+
+            }
+            if (evt.IsRoundByFinal)
+            {
+                Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Finales);
+
+            }
+            if (evt.IsRankedByCategories)
+            {
+                // Grouping uses the default view of Results, the same view the DataGrid binds to,
+                // so the grid shows one group per category name.
+                GetListCollectionView().GroupDescriptions.Add(new PropertyGroupDescription() { PropertyName = "Category.Name" });
+            }
+        }
+        
+        /// <summary>
+        /// This returns null if the default view is not a ListCollectionView; ObservableCollection
+        /// gets a ListCollectionView from WPF.
+        /// </summary>
+        private ListCollectionView GetListCollectionView()
+        {
+            return CollectionViewSource.GetDefaultView(Results) as ListCollectionView;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(String name)
+        {
+            //Ensures subscribers are handled properly
+            var handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(name));
+        }
+        
+    }
+}
