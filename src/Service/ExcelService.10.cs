@@ -8,7 +8,6 @@ using System.IO;
 using System.Windows;
 using GalneRio.Model;
 using Ext = System.Reflection.Missing;
-using GalneRio.Helpers.Exceptions;
 using GalneRio.Helpers;
 
 namespace GalneRio.Service

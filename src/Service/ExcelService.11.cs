@@ -9,7 +9,7 @@ using Microsoft.Office.Interop.Excel;
 
 namespace GalneRio.Service
 {
-    public static class ExcelService
+    public static partial class ExcelService
     {
         public static void GenerateFinalChronoSheet(Heat heatFinal)
         {           

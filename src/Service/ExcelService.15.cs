@@ -7,7 +7,6 @@ using System.IO;
 using Microsoft.Office.Interop.Excel;
 using System.Runtime.InteropServices;
 using System.Drawing;
-using GalneRio.View.WPF;
 using System.Windows.Input;
 
 namespace GalneRio.Service {
@@ -77,10 +76,6 @@ namespace GalneRio.Service {
                 // Used in titles such as "HEAT 2 - 4", meaning heat 2 of 4 in this round.
                 heatNumberParRound = selectedRound.Heats.Count;
                 foreach (var heat in selectedRound.Heats.OrderBy(h => h.Number)) {
-                    // This reorders and replaces the heat's own results list, not only a local
-                    // copy.
-                    heat.HeatResults = heat.HeatResults.OrderBy(h => h.Position).ToList();
-
                     string[,] headerValues = {
                             {"Position","Nom", "Prénom", "Pays", "Club","Temps", "CIO"}
                         };

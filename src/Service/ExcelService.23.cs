@@ -9,11 +9,10 @@ using System.IO;
 using System.Drawing;
 using System.Reflection;
 using GalneRio.Helpers;
-using GalneRio.Service.XMI;
 
 namespace GalneRio.Service
 {
-    public static class ExcelService
+    public static partial class ExcelService
     {
 
         public static void GenerateGeneralResults()

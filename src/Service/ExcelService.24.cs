@@ -10,11 +10,7 @@ using System.Linq;
 using System.Xml.Serialization;
 
 using GalneRio.Model;
-using GalneRio.Exception;
 using GalneRio.Helpers;
-using GalneRio.Configuration;
-using GalneRio.Validation;
-using GalneRio.Enums;
 
 using ClosedXML.Excel;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ClosedXML.Excel;
-using GalneRio.Data;
 using GalneRio.Model;
 using GalneRio.Helpers;
 using GalneRio.Properties;

@@ -122,7 +122,6 @@ namespace GalneRio.Service
                                         //format lane only for flat water events
                                         if (epreuve.Type == SpecialityType.EauPlate)
                                         {
-                                            Excel.Range formatRange3;
                                             formatRange3 = excelWorksheet.get_Range("A" + row, "A" + endRowFormated);
                                             formatRange3.Merge(Type.Missing);
                                             formatRange3.Value2 = hr.Lane;
@@ -259,7 +258,6 @@ namespace GalneRio.Service
                                         //format lane only for flat water events
                                         if (epreuve.Type == SpecialityType.EauPlate)
                                         {
-                                            Excel.Range formatRange3;
                                             formatRange3 = excelWorksheet.get_Range("A" + row, "A" + endRowFormated);
                                             formatRange3.Merge(Type.Missing);
                                             formatRange3.Value2 = hr.Lane;
@@ -387,7 +385,6 @@ namespace GalneRio.Service
                                         //format lane only for flat water events
                                         if (roundType== SpecialityType.EauPlate)
                                         {
-                                            Excel.Range formatRange3;
                                             formatRange3 = excelWorksheet.get_Range("A" + row, "A" + endRowFormated);
                                             formatRange3.Merge(Type.Missing);
                                             formatRange3.Value2 = hr.Lane;

@@ -96,7 +96,7 @@ namespace GalneRio.Service
                 meetingElements.Sort(Comparer.CompareMeetingElementByOrder);
                 foreach (MeetingElement meEl in meetingElements)
                 {
-                    Event ev = meEl.Epreuve;
+                    Epreuve ev = meEl.Epreuve;
 
                     // Only the first round is listed. First() throws if an element has no rounds.
                     Round round = meEl.Rounds.First();

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.IO;
 using System.Windows.Threading;
-using GalneRio.PublicData;
 using GalneRio.Model;
 using Microsoft.Win32;
 

@@ -364,9 +364,9 @@ namespace GalneRio.View.NewGui
                             {
                                 DataService.AddCategory(c);
                             }
-                            // Both casts require the epreuve and the event to carry an id. Teams
+                            // Both Value reads require the epreuve and the event to carry an id. Teams
                             // are fetched once per epreuve.
-                            teams = WSIService.GetTeam((Guid)e.Id, (Guid)DataService.CurrentEvent.Id);
+                            teams = WSIService.GetTeam(e.Id.Value, DataService.CurrentEvent.Id.Value);
                             e.Teams = teams;
                             foreach (Team t in teams)
                             {
@@ -909,14 +909,10 @@ namespace GalneRio.View.NewGui
             bool success = false;
             switch (meetingElement.Epreuve.Type)
             {
-                case EpreuveType.NR:
+                case SpecialityType.EauPlate:
                     break;
 
-                case EpreuveType.EQ:
-                    break;
-
-
-                case EpreuveType.NL:
+                case SpecialityType.Cotier:
                     break;
             }
             return success;
