@@ -131,6 +131,33 @@ namespace GalneRio.Model
 			this.Rounds = new ObservableCollection<Round>();
 		}
 
+		/// <summary>
+		/// "Dames" or "Messieurs" after the Gender, then the name parts after the first '-'.
+		/// </summary>
+		public void ComputeLabel()
+		{
+			if (this.Gender == Gender.Femme)
+			{
+				this.Label = "Dames";
+			}
+			else if (this.Gender == Gender.Homme)
+			{
+				this.Label = "Messieurs";
+			}
+
+			// The label is built from the name parts after the first '-'. For "50m
+			// - Nage libre" the parts after the dash give the label "Dames  Nage
+			// libre" with extra spaces, because the Trim result is not assigned.
+			string[] test = this.Name.Split('-');
+			string nom = "";
+			for (int i = 1; i < test.Count(); i++)
+			{
+				nom += " " + test[i];
+			}
+			nom.Trim();
+			this.Label += " " + nom;
+		}
+
 		public void AddCategory(Category cat)
 		{
 			// Duplicates are detected by Id, not by reference, so a second Category object with

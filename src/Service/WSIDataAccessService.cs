@@ -376,26 +376,7 @@ namespace GalneRio.Service
                             {
                                 epreuve.Type = SpecialityType.Cotier;
                             }
-                            if (epreuve.Gender == Gender.Femme)
-                            {
-                                epreuve.Label = "Dames";
-                            }
-                            else if (epreuve.Gender == Gender.Homme)
-                            {
-                                epreuve.Label = "Messieurs";
-                            }
-
-                            // The label is built from the name parts after the first '-'. For "50m
-                            // - Nage libre" the parts after the dash give the label "Dames  Nage
-                            // libre" with extra spaces, because the Trim result is not assigned.
-                            string[] test = epreuve.Name.Split('-');
-                            string nom = "";
-                            for (int i = 1; i < test.Count(); i++)
-                            {
-                                nom += " " + test[i];
-                            }
-                            nom.Trim();
-                            epreuve.Label += " " + nom;
+                            epreuve.ComputeLabel();
                             
 
                             foreach (SoapCategorie soapcategory in soapepreuve.categories)

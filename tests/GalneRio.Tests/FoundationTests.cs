@@ -9,6 +9,7 @@ using Xunit;
 
 namespace GalneRio.Tests
 {
+    [Collection("DataAccessService")]
     public class FoundationTests
     {
         static DateTime Time(int minutes, int seconds, int hundredths)
