@@ -321,8 +321,8 @@ namespace GalneRio.Service
                 // in the background after the method returns.
                 excelApp.Quit();
 
-                Marshal.FinalReleaseComObject(WB);
-                Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(WB);
+                ReleaseComObject(excelApp);
                 Mouse.OverrideCursor = null;
             }
 

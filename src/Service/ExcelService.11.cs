@@ -169,8 +169,8 @@ namespace GalneRio.Service
                 // Excel process stays running after generation.
                 wbk.Close(Type.Missing, Type.Missing, Type.Missing);
                 xlApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(wbk); 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp); 
+                ReleaseComObject(wbk); 
+                ReleaseComObject(xlApp); 
 
                 // The cursor is reset in finally so it clears even when saving fails.
                 Mouse.OverrideCursor = null;

@@ -235,8 +235,8 @@ namespace GalneRio.Service
                 // released before the application that owns it.
                 oWB.Close(Type.Missing, Type.Missing, Type.Missing);
                 oXL.Quit();
-                Marshal.FinalReleaseComObject(oWB);
-                Marshal.FinalReleaseComObject(oXL);
+                ReleaseComObject(oWB);
+                ReleaseComObject(oXL);
 
                 Mouse.OverrideCursor = null;
             }
@@ -444,8 +444,8 @@ namespace GalneRio.Service
                 {
                     oWB.Close(Type.Missing, Type.Missing, Type.Missing);
                     oXL.Quit();
-                    Marshal.FinalReleaseComObject(oWB);
-                    Marshal.FinalReleaseComObject(oXL);
+                    ReleaseComObject(oWB);
+                    ReleaseComObject(oXL);
 
                     Mouse.OverrideCursor = null;
                 }

@@ -312,8 +312,8 @@ namespace GalneRio.Service
                 // are never released explicitly.
                 xlWorkBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 xlApp.Quit();
-                Marshal.FinalReleaseComObject(xlWorkBook);
-                Marshal.FinalReleaseComObject(xlApp);
+                ReleaseComObject(xlWorkBook);
+                ReleaseComObject(xlApp);
 
                 Mouse.OverrideCursor = null;
             }

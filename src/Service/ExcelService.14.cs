@@ -247,8 +247,8 @@ namespace GalneRio.Service
 
                 xlApp.Quit();
                 // Release com objects to fully kill excel process from running in the background
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWB);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
+                ReleaseComObject(xlWB);
+                ReleaseComObject(xlApp);
 
                 Mouse.OverrideCursor = null;
             }

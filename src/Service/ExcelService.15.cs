@@ -188,8 +188,8 @@ namespace GalneRio.Service {
                     //destroy excel
                     objExcel.Quit();
                     // Releasing the COM references allows the Excel process to exit after Quit.
-                    Marshal.FinalReleaseComObject(objBook);
-                    Marshal.FinalReleaseComObject(objExcel);
+                    ReleaseComObject(objBook);
+                    ReleaseComObject(objExcel);
                     System.Windows.Input.Mouse.OverrideCursor = null;
                 }
             }

@@ -220,8 +220,8 @@ namespace GalneRio.Service
                     excelApp.Quit();
 
                     // Releasing the COM references lets the Excel process actually exit.
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(oWB);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                    ReleaseComObject(oWB);
+                    ReleaseComObject(excelApp);
                     Mouse.OverrideCursor = null;
                 }
             }

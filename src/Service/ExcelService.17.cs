@@ -265,8 +265,8 @@ namespace GalneRio.Service
 
                     // Releasing the COM references lets the Excel process exit once Quit has been
                     // called.
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workbookExcel);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(applicationExcel);
+                    ReleaseComObject(workbookExcel);
+                    ReleaseComObject(applicationExcel);
 
                     // The wait cursor set at the start is cleared here, after the export has
                     // finished, whether or not the save succeeded.

@@ -248,8 +248,8 @@ namespace GalneRio.Service
                     excel.Quit();
 
                     //On relache les instances pour fermer excel (il reste en cours dans le gestionnaire des tâches sinon)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(validationWorkBook);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excel);
+                    ReleaseComObject(validationWorkBook);
+                    ReleaseComObject(excel);
 
                     // Reset inside finally so the cursor returns even when the save fails.
                     Mouse.OverrideCursor = null;

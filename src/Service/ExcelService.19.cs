@@ -231,9 +231,9 @@ namespace GalneRio.Service
                 app.Quit();
 
                 // The workbook is released before the application that owns it.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(wb);
+                ReleaseComObject(wb);
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(app);
+                ReleaseComObject(app);
 
                 Mouse.OverrideCursor = null;
             }

@@ -186,8 +186,8 @@ namespace GalneRio.Service
                 // the Excel process can exit.
                 excelworkBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 excel.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelworkBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excel);
+                ReleaseComObject(excelworkBook);
+                ReleaseComObject(excel);
             }
         }
 
@@ -341,8 +341,8 @@ namespace GalneRio.Service
                 // end.
                 excelworkBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 excel.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelworkBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excel);
+                ReleaseComObject(excelworkBook);
+                ReleaseComObject(excel);
             }
         }
 

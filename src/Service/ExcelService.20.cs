@@ -208,8 +208,8 @@ namespace GalneRio.Service
             // Skipping the release can leave it running in the background.
             workBook.Close(Type.Missing, Type.Missing, Type.Missing);
             app.Quit();
-            Marshal.FinalReleaseComObject(workBook);
-            Marshal.FinalReleaseComObject(app);
+            ReleaseComObject(workBook);
+            ReleaseComObject(app);
 
             Mouse.OverrideCursor = null;
         }
@@ -382,8 +382,8 @@ namespace GalneRio.Service
             // Excel is closed and released even when there was no A final to write.
             workBook.Close(Type.Missing, Type.Missing, Type.Missing);
             app.Quit();
-            Marshal.FinalReleaseComObject(workBook);
-            Marshal.FinalReleaseComObject(app);
+            ReleaseComObject(workBook);
+            ReleaseComObject(app);
 
             Mouse.OverrideCursor = null;
         }

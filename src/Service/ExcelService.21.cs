@@ -210,8 +210,8 @@ namespace GalneRio.Service
                 {
                     xlWorkBook.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                     xlApp.Quit();
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkBook);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
+                    ReleaseComObject(xlWorkBook);
+                    ReleaseComObject(xlApp);
                     Mouse.OverrideCursor = null;
                 }
             }

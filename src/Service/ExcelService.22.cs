@@ -225,8 +225,8 @@ namespace GalneRio.Service
                 excelApplication.Quit();
 
                 // The workbook is released before the application it belongs to.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApplication);
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApplication);
 
                 //on enleve l'affichage du sablier
                 Mouse.OverrideCursor = null;

@@ -335,8 +335,8 @@ namespace GalneRio.Service
                 excelApp.Quit();
                 // The COM references are released after Quit so the Excel process does not stay
                 // alive in the background.
-                Marshal.FinalReleaseComObject(excelBook);
-                Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(excelBook);
+                ReleaseComObject(excelApp);
                 Mouse.OverrideCursor = null;
             }
 

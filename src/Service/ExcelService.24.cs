@@ -365,8 +365,8 @@ namespace GalneRio.Service
                 workbook.Close();
                 excelApp.Quit();
 
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workbook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(workbook);
+                ReleaseComObject(excelApp);
 		
 		        // The wait cursor set at the start is reset here so it is cleared on every path.
 		        System.Windows.Input.Mouse.OverrideCursor = null;

@@ -217,8 +217,8 @@ namespace GalneRio.Service
                 // that no hidden Excel process stays running after the export.
                 workBook.Close();
                 excelApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApp);
                 Mouse.OverrideCursor = null;
 
             }
@@ -381,8 +381,8 @@ namespace GalneRio.Service
             {
                 workBook.Close();
                 excelApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(workBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApp);
                 Mouse.OverrideCursor = null;
 
             }

@@ -118,8 +118,8 @@ namespace GalneRio.Service
 				wapp.Quit();
 
 				// The workbook is released before the application that owns it.
-				Marshal.FinalReleaseComObject(wb);
-				Marshal.FinalReleaseComObject(wapp);
+				ReleaseComObject(wb);
+				ReleaseComObject(wapp);
 
 				Mouse.OverrideCursor = null;
 			}
@@ -280,8 +280,8 @@ namespace GalneRio.Service
 				wb.Close(Type.Missing, Type.Missing, Type.Missing);
 				wapp.Quit();
 
-				Marshal.FinalReleaseComObject(wb);
-				Marshal.FinalReleaseComObject(wapp);
+				ReleaseComObject(wb);
+				ReleaseComObject(wapp);
 
 				Mouse.OverrideCursor = null;
 			}
@@ -449,8 +449,8 @@ namespace GalneRio.Service
 				wb.Close(Type.Missing, Type.Missing, Type.Missing);
 				wapp.Quit();
 
-				Marshal.FinalReleaseComObject(wb);
-				Marshal.FinalReleaseComObject(wapp);
+				ReleaseComObject(wb);
+				ReleaseComObject(wapp);
 
 				Mouse.OverrideCursor = null;
 			}

@@ -180,8 +180,8 @@ namespace GalneRio.Service
                 // no Excel process is left running.
                 workBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 excelApp.Quit();
-                Marshal.FinalReleaseComObject(workBook);
-                Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApp);
             }
         }
 
@@ -458,8 +458,8 @@ namespace GalneRio.Service
             {
                 workBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 excelApp.Quit();
-                Marshal.FinalReleaseComObject(workBook);
-                Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApp);
             }
 
         }

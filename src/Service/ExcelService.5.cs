@@ -264,8 +264,8 @@ namespace GalneRio.Service
                 // process can be left running with no window.
                 excelWorkbook.Close();
                 excelApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelWorkbook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(excelWorkbook);
+                ReleaseComObject(excelApp);
                 Mouse.OverrideCursor = null;
             }
         }
@@ -384,8 +384,8 @@ namespace GalneRio.Service
                 
                 excelWorkbook.Close();
                 excelApp.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelWorkbook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);                
+                ReleaseComObject(excelWorkbook);
+                ReleaseComObject(excelApp);                
                 Mouse.OverrideCursor = null;
             }
         }

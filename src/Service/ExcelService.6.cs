@@ -220,8 +220,8 @@ namespace GalneRio.Service
                 {
                     xlWorkBook.Close(Type.Missing, Type.Missing, Type.Missing);
                     xlApp.Quit();
-                    Marshal.FinalReleaseComObject(xlWorkBook);
-                    Marshal.FinalReleaseComObject(xlApp);
+                    ReleaseComObject(xlWorkBook);
+                    ReleaseComObject(xlApp);
                     Mouse.OverrideCursor = null;
                 }
             }
@@ -463,8 +463,8 @@ namespace GalneRio.Service
             {
                 xlWorkBook.Close(Type.Missing, Type.Missing, Type.Missing);
                 xlApp.Quit();
-                Marshal.FinalReleaseComObject(xlWorkBook);
-                Marshal.FinalReleaseComObject(xlApp);
+                ReleaseComObject(xlWorkBook);
+                ReleaseComObject(xlApp);
                 Mouse.OverrideCursor = null;
             }
 

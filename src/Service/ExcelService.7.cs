@@ -226,8 +226,8 @@ namespace GalneRio.Service
                     // alive in the background.
                     wkbook.Close(Type.Missing, Type.Missing, Type.Missing);
                     excelApp.Quit();
-                    Marshal.FinalReleaseComObject(wkbook);
-                    Marshal.FinalReleaseComObject(excelApp);
+                    ReleaseComObject(wkbook);
+                    ReleaseComObject(excelApp);
                     Mouse.OverrideCursor = null;
                 }
             }

@@ -178,8 +178,8 @@ namespace GalneRio.Service
 
                 // Only the workbook and application are released; ranges and sheets taken above
                 // stay with the runtime wrappers until they are collected.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelWorkBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(excelApp);
+                ReleaseComObject(excelWorkBook);
+                ReleaseComObject(excelApp);
                 // Restores the normal cursor set to Wait at the start, on both success and save
                 // failure.
                 Mouse.OverrideCursor = null;

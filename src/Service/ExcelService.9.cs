@@ -198,8 +198,8 @@ namespace GalneRio.Service
 
                 // Releasing the COM objects after Quit lets the Excel process end instead of
                 // staying in the background.
-                Marshal.FinalReleaseComObject(workbook);
-                Marshal.FinalReleaseComObject(xlApp);
+                ReleaseComObject(workbook);
+                ReleaseComObject(xlApp);
 
                 Mouse.OverrideCursor = null;
 

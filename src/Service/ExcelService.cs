@@ -94,8 +94,8 @@ namespace GalneRio.Service
                 xla.Quit();
                 // The workbook and application are closed and released in finally, on success or
                 // failure. Without the release, the Excel process can keep running after Quit.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(wb);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xla);
+                ReleaseComObject(wb);
+                ReleaseComObject(xla);
             }
         }
 
@@ -214,8 +214,8 @@ namespace GalneRio.Service
                 // Close Excel
                 wb.Close(Type.Missing, Type.Missing, Type.Missing);
                 xla.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(wb);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xla);
+                ReleaseComObject(wb);
+                ReleaseComObject(xla);
             }
         }
 
@@ -284,8 +284,8 @@ namespace GalneRio.Service
                 // Close Excel
                 wb.Close(Type.Missing, Type.Missing, Type.Missing);
                 xla.Quit();
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(wb);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xla);
+                ReleaseComObject(wb);
+                ReleaseComObject(xla);
             }
         }
     }
