@@ -1,0 +1,186 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GalneRio.Model;
+using GalneRio.Service;
+using Xunit;
+
+namespace GalneRio.Tests
+{
+    /// <summary>
+    /// Starts the stand-in federation server (stubs/CompetitionServer) on a free loopback port,
+    /// with a copy of its sample data in a temporary folder.
+    /// </summary>
+    public class CompetitionServerFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "GalneRioServer-" + Guid.NewGuid().ToString("N"));
+        public readonly string Url;
+        readonly Process server;
+
+        public CompetitionServerFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            string data = Path.Combine(Folder, "CompetitionData.xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompetitionData.xml"), data);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CompetitionServer.exe");
+            bool windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            server = Process.Start(new ProcessStartInfo(windows ? exe : "mono", (windows ? "" : "\"" + exe + "\" ") + port + " \"" + data + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port)) break;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+            Url = "http://127.0.0.1:" + port + "/soap/soapServer.php";
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [Collection("DataAccessService")]
+    public class WSIDataAccessServiceTests : IClassFixture<CompetitionServerFixture>
+    {
+        readonly CompetitionServerFixture server;
+        readonly WSIDataAccessService wsi = WSIDataAccessService.Instance;
+        readonly DataAccessService data = DataAccessService.Instance;
+
+        public WSIDataAccessServiceTests(CompetitionServerFixture server)
+        {
+            this.server = server;
+            wsi.WService.Url = server.Url;
+            data.ClearAll();
+        }
+
+        /// <summary>
+        /// The service calls of MainView.New, in its order, for the pool event.
+        /// </summary>
+        void NewEvent()
+        {
+            Assert.True(wsi.Login("asn.brest", "Kerhallet29"));
+            data.Clubs = wsi.GetClubs();
+            data.CurrentEvent = wsi.GetAvailableEvents().Single(e => e.Id == 345);
+            ObservableCollection<Epreuve> epreuves = wsi.GetEpreuves();
+            data.Epreuves = epreuves;
+            var clubs = new ObservableCollection<Club>();
+            foreach (Epreuve e in epreuves)
+            {
+                foreach (Category c in e.Categories)
+                {
+                    data.AddCategory(c);
+                }
+                e.Teams = wsi.GetTeam(e.Id.Value, data.CurrentEvent.Id.Value);
+                foreach (Team t in e.Teams.Where(t => !clubs.Contains(t.Club)))
+                {
+                    clubs.Add(t.Club);
+                }
+            }
+            data.Clubs = clubs;
+        }
+
+        [Fact]
+        public void NewEventBuildsTheModelFromTheServer()
+        {
+            NewEvent();
+            Assert.True(wsi.IsConnected);
+            Event evt = data.CurrentEvent;
+            Assert.Equal("Championnat Régional Eau Plate 2024", evt.Name);
+            Assert.Equal(new DateTime(2024, 3, 16), evt.BeginDate);
+            Assert.Equal(new DateTime(2024, 3, 17), evt.EndDate);
+            Assert.Equal("ASN Brest", evt.Organizer.Name);
+            Assert.Equal(SpecialityType.EauPlate, evt.Speciality);
+
+            Assert.Equal(6, data.Epreuves.Count);
+            Epreuve combine = data.GetEpreuve(1201);
+            Assert.Equal(Gender.Homme, combine.Gender);
+            Assert.Equal(SpecialityType.EauPlate, combine.Type);
+            Assert.Equal(5, combine.Categories.Count);
+            Assert.Equal(5, data.Categories.Count);
+            Assert.Equal(9, combine.Teams.Count);
+            Team fastest = combine.GetTeamById(120103);
+            Licensed swimmer = fastest.Engagements.Single().Licensed;
+            Assert.Equal("LE ROUX", swimmer.LastName);
+            Assert.Equal("SC Lorient", swimmer.Club.Name);
+            Assert.Equal("Seniors", swimmer.Category.Name);
+            Assert.Equal(SampleEvent.Time(1, 10, 92), fastest.Engagements[0].Perf);
+            Assert.Equal(SampleEvent.Time(5, 0, 0), combine.GetTeamById(120108).Engagements[0].Perf);
+            Assert.Equal(new DateTime(), combine.GetTeamById(120105).Engagements[0].Perf);
+
+            Team relay = data.GetEpreuve(1204).GetTeamById(120402);
+            Assert.Equal(4, relay.Engagements.Count);
+            Assert.Equal("Minimes", relay.Engagements[3].Licensed.Category.Name);
+            Assert.True(data.GetLicensed("5602005").IsOfficial);
+            Assert.Equal(4, data.Clubs.Count);
+        }
+
+        [Fact]
+        public void RefusedLoginLeavesTheServiceDisconnected()
+        {
+            Assert.False(wsi.Login("asn.brest", "wrong"));
+            Assert.False(wsi.IsConnected);
+        }
+
+        static HeatResult Swim(Heat heat, Team team, int lane, DateTime perf)
+        {
+            var result = new HeatResult { CurrentTeam = team, Heat = heat, Lane = lane, Perf = perf };
+            heat.AddHeatResult(result);
+            return result;
+        }
+
+        static Round OneHeat(Epreuve epreuve, RoundType type)
+        {
+            var round = new Round { Id = Guid.NewGuid(), Epreuve = epreuve, RoundType = type };
+            round.AddHeat(new Heat { Number = 1, Label = "Série 1", ParentRound = round });
+            epreuve.AddRound(round);
+            return round;
+        }
+
+        [Fact]
+        public void SendResultsOfAnIndividualRaceAndARelay()
+        {
+            NewEvent();
+            Epreuve combine = data.GetEpreuve(1201);
+            Round individual = OneHeat(combine, RoundType.Series);
+            Swim(individual.Heats[0], combine.GetTeamById(120101), 1, SampleEvent.Time(1, 11, 0));
+            Swim(individual.Heats[0], combine.GetTeamById(120103), 2, SampleEvent.Time(1, 9, 50));
+            Assert.True(wsi.SendResults(ResultService.ComputeResults(individual)));
+
+            Epreuve obstacles = data.GetEpreuve(1204);
+            // A relay is ranked as a timed final.
+            Round relay = OneHeat(obstacles, RoundType.Finales);
+            Swim(relay.Heats[0], obstacles.GetTeamById(120402), 1, SampleEvent.Time(2, 27, 5));
+            Assert.True(wsi.SendResults(ResultService.ComputeResults(relay)));
+
+            string[] lines = File.ReadAllLines(Path.Combine(server.Folder, "results.txt"));
+            Assert.Equal(3, lines.Length);
+            Assert.Contains(lines, l => l.Contains("5601001") && l.Contains("01'09\"50") && l.Contains("iPosition=1\t"));
+            Assert.Contains(lines, l => l.Contains("2901001") && l.Contains("01'11\"00") && l.Contains("iPosition=2\t"));
+            Assert.Contains(lines, l => l.Contains("5601002,5601005,5601006,5601004") && l.Contains("SC Lorient 1") && l.Contains("02'27\"05") && l.Contains("iEpreuveType=2"));
+        }
+    }
+}
