@@ -108,6 +108,9 @@ namespace GalneRio.View
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // The stored time, so typing edits it; TextChanged then hands back the same text and
+            // PerfValue ignores it.
+            maskedTextBoxPerf.Text = PerfValue;
             DisqualifiedCheckBox.IsChecked = HeatResult.IsDisqualified;
             #region detail display
             List<Engagement> engagements = HeatResult.CurrentTeam.Engagements.ToList();
@@ -187,6 +190,8 @@ namespace GalneRio.View
         /// </summary>
         private void maskedTextBoxPerf_TextChanged(object sender, EventArgs e)
         {            
+            // Setting the Mask in InitializeComponent can raise this before HeatResult is set.
+            if (HeatResult == null) return;
             PerfValue = maskedTextBoxPerf.Text;
         }
     }

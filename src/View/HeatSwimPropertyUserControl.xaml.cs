@@ -132,13 +132,13 @@ namespace GalneRio.View
         {
             get;
             set;
-        }
+        } = new List<ParticipantHeatUserControl>();
 
         public Dictionary<int,int> NbParticipantHeatsDict
         {
             get;
             set;
-        }
+        } = new Dictionary<int, int>();
         #endregion
 
         #region Commands

@@ -57,6 +57,14 @@ namespace GalneRio.View
 
         #endregion
 
+        /// <summary>
+        /// The only way this dialog returns true; the caller then reads IsTemporary.
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         #region INotifyPropertyChanged
 
         /// <summary>

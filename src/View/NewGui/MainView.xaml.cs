@@ -386,6 +386,12 @@ namespace GalneRio.View.NewGui
                         // notification of this window is not raised here.
                         DataService.IsDataLoaded = true;
                         Title = DataService.CurrentEvent.Name;
+                        // The tree and the header show the new event, as after Open.
+                        Meetings = DataService.CurrentEvent.Meetings;
+                        EventName = DataService.CurrentEvent.Name;
+                        BeginDate = DataService.CurrentEvent.BeginDate;
+                        EndDate = DataService.CurrentEvent.EndDate;
+                        Location = DataService.CurrentEvent.Location;
                     }
                 }
                 else
@@ -901,6 +907,7 @@ namespace GalneRio.View.NewGui
             if (mEle != null)
             {
                 SelectedMeetingElement = mEle;
+                MeetingElementDetail.CurrentMeetingElement = mEle;
             }
         }
 
