@@ -101,7 +101,10 @@ namespace GalneRio.Service
             return false;
         }
 
-        public bool SendResults(List<Result> results)
+        /// <summary>
+        /// finalResult false sends the results as temporary.
+        /// </summary>
+        public bool SendResults(List<Result> results, bool finalResult = true)
         {
             // Only the outcome of the last addResult call is returned; earlier calls that return
             // false do not change the result of the method.
@@ -162,7 +165,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          licensed.Club.Name,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, true);
+                                                         teamnb, finalResult);
                     }
                     else
                     {
@@ -202,7 +205,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          relayCompositionLabel,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, true);
+                                                         teamnb, finalResult);
                     }
                 }
 

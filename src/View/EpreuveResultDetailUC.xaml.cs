@@ -65,8 +65,7 @@ namespace GalneRio.View
         }
 
         /// <summary>
-        /// Results starts empty and nothing here adds to it; the grouping only shows once items are
-        /// put into Results.
+        /// Results are the ranking of the race's series, or of its finals when the event has them.
         /// </summary>
         private void ComputeResults()
         {
@@ -74,12 +73,18 @@ namespace GalneRio.View
             if (evt.IsRoundByTime)
             {
                 Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Series);
-
+                if (round != null)
+                {
+                    Results = new ObservableCollection<Result>(ResultService.ComputeResults(round));
+                }
             }
             if (evt.IsRoundByFinal)
             {
                 Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Finales);
-
+                if (round != null)
+                {
+                    Results = new ObservableCollection<Result>(ResultService.ComputeResults(round));
+                }
             }
             if (evt.IsRankedByCategories)
             {

@@ -206,9 +206,17 @@ namespace GalneRio.View.NewGui
             }
         }
 
+        /// <summary>
+        /// As in AddEpreuveWindow, the ticked race one place higher takes this race's place.
+        /// </summary>
         public void MoveUp()
         {
-
+            RaceData other = RaceDatas.ToList().Find(data => data.IsSelected && data.MeetingElement.Order == SelectedRaceData.MeetingElement.Order - 1);
+            if (other != null)
+            {
+                other.MeetingElement.Order = SelectedRaceData.MeetingElement.Order;
+                SelectedRaceData.MeetingElement.Order--;
+            }
         }
 
         /// <summary>
@@ -242,9 +250,17 @@ namespace GalneRio.View.NewGui
             }
         }
 
+        /// <summary>
+        /// As in AddEpreuveWindow, the ticked race one place lower takes this race's place.
+        /// </summary>
         public void MoveDown()
         {
-
+            RaceData other = RaceDatas.ToList().Find(data => data.IsSelected && data.MeetingElement.Order == SelectedRaceData.MeetingElement.Order + 1);
+            if (other != null)
+            {
+                other.MeetingElement.Order = SelectedRaceData.MeetingElement.Order;
+                SelectedRaceData.MeetingElement.Order++;
+            }
         }
 
         public bool CanMoveDown()

@@ -863,6 +863,225 @@ namespace GalneRio.View.NewGui
         #endregion
 
 
+        #region Window Command
+
+        private RelayCommand _windowCommand;
+        /// <summary>
+        /// Opens the window named by the menu item's CommandParameter, then saves.
+        /// </summary>
+        public ICommand WindowCommand
+        {
+            get
+            {
+                if (_windowCommand == null)
+                {
+                    _windowCommand = new RelayCommand(param => OpenWindow((string)param), param => CanOpenWindow((string)param));
+                }
+                return _windowCommand;
+            }
+        }
+        public void OpenWindow(string window)
+        {
+            switch (window)
+            {
+                case "StartList":
+                    new StartListWindow().ShowDialog();
+                    break;
+                case "ForfeitList":
+                    new ForfeitListWindow().ShowDialog();
+                    break;
+                case "EpreuveResult":
+                    new EpreuveResultWindow().ShowDialog();
+                    break;
+                case "AddEpreuve":
+                    new AddEpreuveWindow(SelectedMeeting).ShowDialog();
+                    break;
+                case "AddLicensed":
+                    AddLicensedWindow addLicensed = new AddLicensedWindow();
+                    // The event file saves a licensee's club, so one without club is not added.
+                    if (addLicensed.ShowDialog() == true && addLicensed.Club != null)
+                    {
+                        Licensed licensed = new Licensed(addLicensed.LicenceNumber, addLicensed.LastName, addLicensed.FirstName, addLicensed.BirthDate,
+                                                         addLicensed.Gender, addLicensed.Club, addLicensed.OrderNumber, null, "licencie", false);
+                        licensed.Category = DataService.GetCategoryByYear(licensed.BirthDate.Year);
+                        DataService.AddLicensed(licensed);
+                    }
+                    break;
+                case "AddLicensedToEpreuve":
+                    AddLicensedToEpreuveWindow addToEpreuve = new AddLicensedToEpreuveWindow();
+                    int orderNumber;
+                    if (addToEpreuve.ShowDialog() == true && int.TryParse(addToEpreuve.LicensedOrderNumber, out orderNumber))
+                    {
+                        DataService.AddEngagement(addToEpreuve.Epreuve, orderNumber, DateUtil.ParseMaskedStringToTime(addToEpreuve.Perf));
+                    }
+                    break;
+                case "SendResults":
+                    SendResults();
+                    break;
+            }
+            XMIService.WriteXmi();
+        }
+        public bool CanOpenWindow(string window)
+        {
+            switch (window)
+            {
+                case "AddEpreuve":
+                    return SelectedMeeting != null && SelectedMeeting.MeetingElements.ToList().Find(me => me.HasRound()) == null;
+                case "SendResults":
+                    return SelectedMeetingElement != null && SelectedMeetingElement.Round != null;
+                default:
+                    return IsDataLoaded;
+            }
+        }
+
+        /// <summary>
+        /// Sends the selected element's results, temporary or final, logging in first when needed.
+        /// </summary>
+        private void SendResults()
+        {
+            if (!WSIService.IsConnected)
+            {
+                new LoginView().ShowDialog();
+            }
+            SelectSendResultType sendType = new SelectSendResultType();
+            if (WSIService.IsConnected && sendType.ShowDialog() == true)
+            {
+                try
+                {
+                    bool isSent = WSIService.SendResults(ResultService.ComputeResults(SelectedMeetingElement.Round), !sendType.IsTemporary);
+                    MessageBox.Show(isSent ? "Les résultats ont été envoyés." : "La fédération n'a pas accepté les résultats.");
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("Le serveur de la fédération ne répond pas.");
+                }
+            }
+        }
+        #endregion
+
+        #region Export Commands
+
+        private RelayCommand _exportEventCommand;
+        /// <summary>
+        /// Writes the event-wide sheet named by the CommandParameter.
+        /// </summary>
+        public ICommand ExportEventCommand
+        {
+            get
+            {
+                if (_exportEventCommand == null)
+                {
+                    _exportEventCommand = new RelayCommand(param => ExportEvent((string)param), param => IsDataLoaded);
+                }
+                return _exportEventCommand;
+            }
+        }
+        public void ExportEvent(string export)
+        {
+            switch (export)
+            {
+                case "StartList": ExcelService.GenerateStartList(); break;
+                case "StartList2": ExcelService.GenerateStartList2(); break;
+                case "KPIProgram": ExcelService.GenerateKPIProgram(); break;
+                case "OrderList": ExcelService.GenerateOrderList(); break;
+                case "ClubList": ExcelService.GenerateClubList(); break;
+                case "LicensedByClubList": ExcelService.GenerateLicensedByClubList(); break;
+                case "GeneralResults": ExcelService.GenerateGeneralResults(); break;
+                case "GeneralBeachResults": ExcelService.GenerateGeneralBeachResults(); break;
+                case "GeneralResultMaster": ExcelService.GenerateGeneralResultMaster(); break;
+                case "ResultLicensed": ExcelService.GenerateResultLicensed(); break;
+                case "ResultByClubPool": ExcelService.GenerateResultByClub(ClubRanking(ResultService.ComputeClubResultPool()), "Classement des clubs eau plate"); break;
+                case "ResultByClubBeach": ExcelService.GenerateResultByClub(ClubRanking(ResultService.ComputeClubResultBeach()), "Classement des clubs cotier"); break;
+            }
+        }
+
+        /// <summary>
+        /// Clubs by points, most first, placed 1, 2, 3...
+        /// </summary>
+        private static List<ResultByClubData> ClubRanking(Dictionary<Club, int> pointsByClub)
+        {
+            int position = 0;
+            return pointsByClub.OrderByDescending(p => p.Value)
+                               .Select(p => new ResultByClubData { Position = ++position, Club = p.Key.Name, Point = p.Value })
+                               .ToList();
+        }
+
+        private RelayCommand _exportMeetingCommand;
+        /// <summary>
+        /// Writes the selected meeting's sheet named by the CommandParameter.
+        /// </summary>
+        public ICommand ExportMeetingCommand
+        {
+            get
+            {
+                if (_exportMeetingCommand == null)
+                {
+                    _exportMeetingCommand = new RelayCommand(param => ExportMeeting((string)param), param => SelectedMeeting != null);
+                }
+                return _exportMeetingCommand;
+            }
+        }
+        public void ExportMeeting(string export)
+        {
+            switch (export)
+            {
+                case "GeneralProgramByPage": OpenXmlService.GenerateGeneralProgram(SelectedMeeting); break;
+                case "GeneralProgramFinal": ExcelService.GenerateGeneralProgramFinal(SelectedMeeting); break;
+                case "ChronoSheetFinal": ExcelService.GenerateChronoSheetFinal(SelectedMeeting); break;
+                case "SwimSheet": ExcelService.GenerateSwimSheet(SelectedMeeting); break;
+                case "BeachProgramme": ExcelService.GenerateBeachProgramme(SelectedMeeting); break;
+                case "ProgrammeVideo": ExcelService.GenerateProgrammeVideo(SelectedMeeting); break;
+                case "BeachProgrammeVideo": ExcelService.GenerateBeachProgrammeVideo(SelectedMeeting); break;
+            }
+        }
+
+        private RelayCommand _exportRoundCommand;
+        /// <summary>
+        /// Writes the sheet named by the CommandParameter for the selected element's round, or
+        /// for each heat of that round.
+        /// </summary>
+        public ICommand ExportRoundCommand
+        {
+            get
+            {
+                if (_exportRoundCommand == null)
+                {
+                    _exportRoundCommand = new RelayCommand(param => ExportRound((string)param), param => SelectedMeetingElement != null && SelectedMeetingElement.Round != null);
+                }
+                return _exportRoundCommand;
+            }
+        }
+        public void ExportRound(string export)
+        {
+            Round round = SelectedMeetingElement.Round;
+            Meeting meeting = SelectedMeetingElement.Meeting;
+            switch (export)
+            {
+                case "RoundStartList": ExcelService.GenerateRoundStartList(round, meeting); break;
+                case "ChronoSheet": ExcelService.GenerateChronoSheet(round); break;
+                case "DisplayBeachSheets": ExcelService.GenerateDisplayBeachSheets(round, meeting); break;
+                case "SecretaryBeachSheets": ExcelService.GenerateSecretaryBeachSheets(round, meeting); break;
+                case "HeatBeachResult": ExcelService.GenerateHeatBeachResult(round, meeting); break;
+                case "HeatSwimResultByCateg": ExcelService.GenerateHeatSwimResultByCateg(round); break;
+                case "HeatSwimResult2": ExcelService.GenerateHeatSwimResult2(round); break;
+                case "HeatSwimResultVideo": ExcelService.GenerateHeatSwimResultVideo(round); break;
+                case "HeatBeachResultVideo": ExcelService.GenerateHeatBeachResultVideo(round); break;
+                case "DisplayBeachSheetsVideo": ExcelService.GenerateDisplayBeachSheetsVideo(round); break;
+                case "DisplayBeachFinalASheetsVideo": ExcelService.GenerateDisplayBeachFinalASheetsVideo(round); break;
+                case "DisplayBeachFinalBSheetsVideo": ExcelService.GenerateDisplayBeachFinalBSheetsVideo(round); break;
+            }
+            foreach (Heat heat in round.Heats)
+            {
+                switch (export)
+                {
+                    case "FinalChronoSheet": ExcelService.GenerateFinalChronoSheet(heat); break;
+                    case "HeatSwimResultHeatFinalVideo": ExcelService.GenerateHeatSwimResultHeatFinalVideo(heat, round); break;
+                    case "HeatBeachResultHeatFinalVideo": ExcelService.GenerateHeatBeachResultHeatFinalVideo(heat, round); break;
+                }
+            }
+        }
+        #endregion
+
         #region Constructeur
 
         public MainView()

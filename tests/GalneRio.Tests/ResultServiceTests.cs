@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalneRio.Model;
+using GalneRio.Service;
+using Xunit;
+
+namespace GalneRio.Tests
+{
+    /// <summary>
+    /// Rankings and points on the sample event, and the entry of a licensee in a race.
+    /// </summary>
+    [Collection("DataAccessService")]
+    public class ResultServiceTests
+    {
+        readonly SampleEvent sample = new SampleEvent();
+
+        static Result Of(List<Result> results, int teamId)
+        {
+            return results.Single(r => r.HeatResult.CurrentTeam.Id == teamId);
+        }
+
+        [Fact]
+        public void PoolSeriesRankedByTimeWithPoints()
+        {
+            List<Result> results = ResultService.ComputeResults(sample.Series);
+            Assert.Equal(6, results.Count);
+            Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { 100, 101, 103, 104 }.Select(id => Of(results, id).Position));
+            Assert.Equal(new[] { 20, 18, 16, 14 }, new[] { 100, 101, 103, 104 }.Select(id => Of(results, id).Point));
+            Assert.Equal(0, Of(results, 102).Position);
+            Assert.Equal(0, Of(results, 102).Point);
+            Assert.Equal(0, Of(results, 105).Position);
+        }
+
+        [Fact]
+        public void FinalBPlacedAfterFinalA()
+        {
+            List<Result> results = ResultService.ComputeSwimResultByTimeFinalHeat(sample.Finals);
+            Assert.Equal(1, Of(results, 100).Position);
+            Assert.Equal(2, Of(results, 101).Position);
+            Assert.Equal(3, Of(results, 103).Position);
+            Assert.Equal(16, Of(results, 103).Point);
+        }
+
+        [Fact]
+        public void BeachRoundRankedByPositions()
+        {
+            List<Result> results = ResultService.ComputeResults(sample.BeachElement.Round);
+            Assert.Equal(1, Of(results, 303).Position);
+            Assert.Equal(20, Of(results, 303).Point);
+            Assert.Equal(14, Of(results, 300).Point);
+        }
+
+        [Fact]
+        public void ClubResultsCountEachClubsThreeBestPlaces()
+        {
+            var finals = new Round { Id = Guid.NewGuid(), Epreuve = sample.Beach, RoundType = RoundType.Finales, Label = "Finales" };
+            var finalA = new Heat { Number = 1, Label = "Finale A", IsFinalA = true, ParentRound = finals };
+            finals.AddHeat(finalA);
+            sample.Beach.AddRound(finals);
+            for (int i = 0; i < 6; i++)
+            {
+                finalA.AddHeatResult(new HeatResult { CurrentTeam = sample.Beach.GetTeamById(300 + i), Heat = finalA, Lane = i + 1, Position = i + 1 });
+            }
+            sample.Swimmers[5].Club = sample.ClubA;
+
+            Dictionary<Club, int> points = ResultService.ComputeClubResultBeach();
+            Assert.Equal(20 + 16 + 13, points[sample.ClubA]);
+            Assert.Equal(18 + 14, points[sample.ClubB]);
+        }
+
+        [Fact]
+        public void LicenseeEnteredInARaceByOrderNumber()
+        {
+            DataAccessService data = DataAccessService.Instance;
+            Team team = data.AddEngagement(sample.Relay, 5, SampleEvent.Time(2, 10, 0));
+            Assert.Equal(202, team.Id);
+            Assert.Same(sample.Relay, team.Epreuve);
+            Assert.Contains(team, sample.Relay.Teams);
+            Engagement engagement = team.Engagements.Single();
+            Assert.Same(sample.Swimmers[4], engagement.Licensed);
+            Assert.Contains(engagement, sample.Swimmers[4].Engagements);
+            Assert.Equal(SampleEvent.Time(2, 10, 0), engagement.Perf);
+            Assert.Null(data.AddEngagement(sample.Relay, 99, new DateTime()));
+        }
+    }
+}
