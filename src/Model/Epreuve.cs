@@ -145,16 +145,14 @@ namespace GalneRio.Model
 				this.Label = "Messieurs";
 			}
 
-			// The label is built from the name parts after the first '-'. For "50m
-			// - Nage libre" the parts after the dash give the label "Dames  Nage
-			// libre" with extra spaces, because the Trim result is not assigned.
+			// The label is built from the name parts after the first '-'.
 			string[] test = this.Name.Split('-');
 			string nom = "";
 			for (int i = 1; i < test.Count(); i++)
 			{
 				nom += " " + test[i];
 			}
-			nom.Trim();
+			nom = nom.Trim();
 			this.Label += " " + nom;
 		}
 

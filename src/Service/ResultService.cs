@@ -209,9 +209,8 @@ namespace GalneRio.Service
                     ramainingHeats = ComputeSwimResultByTime(seriesRound);
                     ramainingHeats.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
                     // The series list is sorted by time, so removing the first eight drops the
-                    // swimmers who went on to the A final and are already ranked there; a series
-                    // round with fewer than eight results makes RemoveRange throw.
-                    ramainingHeats.RemoveRange(0, 8); //Remove 8 First because of final
+                    // swimmers who went on to the A final and are already ranked there.
+                    ramainingHeats.RemoveRange(0, Math.Min(8, ramainingHeats.Count)); //Remove 8 First because of final
                     listResults.AddRange(ramainingHeats);
                 }
             }

@@ -431,9 +431,9 @@ namespace GalneRio.Service
                 Licensed licensed = null;
                 Engagement engagement = null;
                 Epreuve epreuve = DataService.GetEpreuve(epreuveId);
-                // Engagement ids count across all teams of this call, starting at 1, so they are
-                // unique only within one download.
-                int countEngagement = 1;
+                // Engagement ids count on from the highest id already held, so they are unique
+                // in the event.
+                int countEngagement = DataService.Epreuves.SelectMany(e => e.Teams).SelectMany(t => t.Engagements).Select(e => e.Id).DefaultIfEmpty(0).Max() + 1;
                 foreach (SoapEquipe soapEquipe in soapEquipes)
                 {
                     team = new Team();

@@ -35,7 +35,9 @@ namespace GalneRio.Tests
         [Fact]
         public void FinalBPlacedAfterFinalA()
         {
-            List<Result> results = ResultService.ComputeSwimResultByTimeFinalHeat(sample.Finals);
+            // Fewer than eight in the series: no series swimmer follows the finalists.
+            List<Result> results = ResultService.ComputeResults(sample.Finals);
+            Assert.Equal(3, results.Count);
             Assert.Equal(1, Of(results, 100).Position);
             Assert.Equal(2, Of(results, 101).Position);
             Assert.Equal(3, Of(results, 103).Position);

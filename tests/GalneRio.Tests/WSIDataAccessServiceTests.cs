@@ -117,6 +117,7 @@ namespace GalneRio.Tests
 
             Assert.Equal(6, data.Epreuves.Count);
             Epreuve combine = data.GetEpreuve(1201);
+            Assert.Equal("Messieurs 100m combiné", combine.Label);
             Assert.Equal(Gender.Homme, combine.Gender);
             Assert.Equal(SpecialityType.EauPlate, combine.Type);
             Assert.Equal(5, combine.Categories.Count);
@@ -136,6 +137,16 @@ namespace GalneRio.Tests
             Assert.Equal("Minimes", relay.Engagements[3].Licensed.Category.Name);
             Assert.True(data.GetLicensed("5602005").IsOfficial);
             Assert.Equal(4, data.Clubs.Count);
+
+            // Entered in three races, one a relay: each entry reaches the licensee, and the event
+            // file keeps them.
+            Assert.Equal(new[] { 1201, 1203, 1205 }, data.GetLicensed("2901001").Engagements.Select(e => e.Team.Epreuve.Id.Value));
+            XMIDataAccessService.Instance.DataFolder = server.Folder;
+            XMIDataAccessService.Instance.DataFileName = Path.Combine(server.Folder, "event.weldaren");
+            XMIDataAccessService.Instance.WriteXmi();
+            data.ClearAll();
+            XMIDataAccessService.Instance.LoadXmi();
+            Assert.Equal(3, data.GetLicensed("2901001").Engagements.Count);
         }
 
         [Fact]
