@@ -285,8 +285,8 @@ namespace GalneRio.View
         /// </summary>
         public void AddElement()
         {
-            // CurrentEvent and SelectedEpreuve must be non-null here. Window_Loaded always selects
-            // the first epreuve, so SelectedEpreuve only ends up null if the list was empty.
+            // CurrentEvent and SelectedEpreuve must be non-null here; CanAddElement refuses a null
+            // SelectedEpreuve, which an empty race list leaves.
             if ((DataAccessService.Instance.CurrentEvent.IsRankedByCategories || DataAccessService.Instance.CurrentEvent.IsRelayRankedByCategories) && SelectedEpreuve.Number == 1 && SelectedEpreuve.Type == SpecialityType.Cotier)
             {
                 foreach (Category category in SelectedEpreuve.Categories)
@@ -329,13 +329,11 @@ namespace GalneRio.View
         }
 
         /// <summary>
-        /// Looks for an existing element in the meeting's own list, not in the list being edited.
-        /// An epreuve and round pair added in this window is therefore not refused again until
-        /// Validate replaces the meeting's list.
+        /// An epreuve and round pair already in the edited list is refused.
         /// </summary>
         public bool CanAddElement()
         {
-            return this.Meeting.MeetingElements.ToList().Find(me => me.Epreuve == this.SelectedEpreuve && me.RoundType == this.SelectedRoundType) == null;
+            return this.SelectedEpreuve != null && this.MeetingElements.ToList().Find(me => me.Epreuve == this.SelectedEpreuve && me.RoundType == this.SelectedRoundType) == null;
         }
 
         private RelayCommand _deleteCommand;
@@ -445,13 +443,9 @@ namespace GalneRio.View
             MeetingElements.Sort(me => me.Order, System.ComponentModel.ListSortDirection.Ascending);
         }
 
-        /// <summary>
-        /// The upper bound is taken from the meeting's own list count, not the edited list. The two
-        /// only match when they hold the same elements.
-        /// </summary>
         public bool CanMoveDown()
         {
-            return SelectedMeetingElement != null && SelectedMeetingElement.Order < Meeting.MeetingElements.Count;
+            return SelectedMeetingElement != null && SelectedMeetingElement.Order < MeetingElements.Count;
         }
 
         private RelayCommand _validateCommand;
@@ -511,10 +505,10 @@ namespace GalneRio.View
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Keeps the epreuves of the meeting's speciality and drops the two official epreuves
-            // named in settings. First() throws if nothing is left.
+            // named in settings.
             Epreuves = DataService.Epreuves.ToList().FindAll(ep => ep.Type == Meeting.SpecialityType && ep.Id != Properties.Settings.Default.EpreuveOfficialId && ep.Id != Properties.Settings.Default.EpreuveOfficialBeachId);
             Epreuves.Sort(Comparer.CompareEpreuveByName);
-            SelectedEpreuve = Epreuves.First();
+            SelectedEpreuve = Epreuves.FirstOrDefault();
 
             // Series is always offered; Finales is added only when the event runs rounds by final.
             RoundTypes.Add(RoundType.Series);
@@ -531,13 +525,11 @@ namespace GalneRio.View
         }
 
         /// <summary>
-        /// Swaps Order with the element one place above. The neighbour is looked up in the
-        /// meeting's list, so an element that exists only in the edited list is not found and
-        /// nothing changes.
+        /// Swaps Order with the element one place above in the edited list.
         /// </summary>
         private void MoveUpElement(MeetingElement mElement)
         {
-            MeetingElement otherMeetingElement = Meeting.MeetingElements.ToList().Find(me => me.Order == mElement.Order - 1);
+            MeetingElement otherMeetingElement = MeetingElements.ToList().Find(me => me.Order == mElement.Order - 1);
 
             if (otherMeetingElement != null)
             {
@@ -551,7 +543,7 @@ namespace GalneRio.View
         /// </summary>
         private void MoveDownElement(MeetingElement mElement)
         {
-            MeetingElement otherMeetingElement = Meeting.MeetingElements.ToList().Find(me => me.Order == mElement.Order + 1);
+            MeetingElement otherMeetingElement = MeetingElements.ToList().Find(me => me.Order == mElement.Order + 1);
             
             if (otherMeetingElement != null)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -65,32 +66,33 @@ namespace GalneRio.View
         }
 
         /// <summary>
-        /// Results are the ranking of the race's series, or of its finals when the event has them.
+        /// Results are the ranking of the race's series rounds (one per category element), or of
+        /// its finals rounds when the event has them.
         /// </summary>
         private void ComputeResults()
         {
             Event evt = DataAccessService.Instance.CurrentEvent;
             if (evt.IsRoundByTime)
             {
-                Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Series);
-                if (round != null)
+                List<Round> rounds = Epreuve.Rounds.ToList().FindAll(r => r.RoundType == RoundType.Series);
+                if (rounds.Count > 0)
                 {
-                    Results = new ObservableCollection<Result>(ResultService.ComputeResults(round));
+                    Results = new ObservableCollection<Result>(rounds.SelectMany(round => ResultService.ComputeResults(round)));
                 }
             }
             if (evt.IsRoundByFinal)
             {
-                Round round = Epreuve.Rounds.ToList().Find(r => r.RoundType == RoundType.Finales);
-                if (round != null)
+                List<Round> rounds = Epreuve.Rounds.ToList().FindAll(r => r.RoundType == RoundType.Finales);
+                if (rounds.Count > 0)
                 {
-                    Results = new ObservableCollection<Result>(ResultService.ComputeResults(round));
+                    Results = new ObservableCollection<Result>(rounds.SelectMany(round => ResultService.ComputeResults(round)));
                 }
             }
             if (evt.IsRankedByCategories)
             {
                 // Grouping uses the default view of Results, the same view the DataGrid binds to,
-                // so the grid shows one group per category name.
-                GetListCollectionView().GroupDescriptions.Add(new PropertyGroupDescription() { PropertyName = "Category.Name" });
+                // so the grid shows one group per team category name.
+                GetListCollectionView().GroupDescriptions.Add(new PropertyGroupDescription() { PropertyName = "HeatResult.CurrentTeam.Category.Name" });
             }
         }
         

@@ -47,19 +47,12 @@ namespace GalneRio.View
 
             set
             {
-                if (_currentMeetingElement == value)
-                {
-                    return;
-                }
-
-                // The field is assigned first so the lookup below reads the new element; a null
-                // value would throw when its Epreuve is read.
+                // Setting the same element again shows its heats as they now are.
                 _currentMeetingElement = value;
 
-                // The heats shown are those of the event's round whose type matches this element's
-                // round type. With no match an empty list is shown, and it is not attached to the
-                // event.
-                Round round = CurrentMeetingElement.Epreuve.Rounds.ToList().Find(r => r.RoundType == CurrentMeetingElement.RoundType);
+                // The heats shown are those of the element's own round. With none, or no element,
+                // an empty list is shown, and it is not attached to the event.
+                Round round = value != null ? value.Round : null;
                 if (round != null)
                 {
                     MeetingElementHeats = round.Heats;

@@ -474,6 +474,7 @@ namespace GalneRio.View.NewGui
             Save();
             DataService.ClearAll();
             Meetings.Clear();
+            MeetingElementDetail.CurrentMeetingElement = null;
             IsDataLoaded = false;
             EventName = "Bienvenue";
             Location = "";
@@ -695,6 +696,7 @@ namespace GalneRio.View.NewGui
                 SelectedMeetingElement.RemoveRounds();
                 OnPropertyChanged(SelectedMeetingElementPropertyName);
             }
+            MeetingElementDetail.CurrentMeetingElement = SelectedMeetingElement;
             // The file is written even when neither selection was set.
             XMIService.WriteXmi();
         }
@@ -795,8 +797,9 @@ namespace GalneRio.View.NewGui
                 worker.RunWorkerCompleted += (o, ea) =>
                 {
                     // RunWorkerCompleted is raised even when DoWork throws, so the busy state is
-                    // always cleared.
+                    // always cleared and the pane shows the new heats.
                     IsBusy = false;
+                    MeetingElementDetail.CurrentMeetingElement = SelectedMeetingElement;
                 };
                 // Busy is set before the worker starts, so the busy state is already on when the
                 // first DoWork statement runs.
