@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalneRio.Helpers;
 using GalneRio.Model;
+using GalneRio.View;
 
 namespace GalneRio.Service
 {
@@ -81,6 +82,40 @@ namespace GalneRio.Service
                 meetingElement.Epreuve.AddRound(round);
                 meetingElement.Rounds.Add(round);
             }
+        }
+
+        /// <summary>
+        /// A SERC round composed in AddRoundBeachWindow: the rows ticked Série make heat "Série 1",
+        /// those ticked Finale B heat "Finale B", those ticked Finale A heat "Finale A", numbered
+        /// from 1 in that order and left out when no row is ticked; a row ticked twice is in both.
+        /// Lanes run from 1 in row order. The round is then added to the race and to its element.
+        /// </summary>
+        public static void ComposeRound(Round round, IEnumerable<AddRoundBeachData> rows)
+        {
+            int number = 0;
+            AddComposedHeat(round, rows.Where(r => r.IsHeat), "Série 1", false, false, ref number);
+            AddComposedHeat(round, rows.Where(r => r.IsFinalB), "Finale B", false, true, ref number);
+            AddComposedHeat(round, rows.Where(r => r.IsFinalA), "Finale A", true, false, ref number);
+            round.Epreuve.AddRound(round);
+            round.MeetingElement.Rounds.Add(round);
+        }
+
+        private static void AddComposedHeat(Round round, IEnumerable<AddRoundBeachData> rows, string label, bool isFinalA, bool isFinalB, ref int number)
+        {
+            List<Team> teams = rows.Select(r => r.Team).ToList();
+            if (teams.Count == 0)
+            {
+                return;
+            }
+            number++;
+            Heat heat = CreateHeat(round, number, label);
+            heat.IsFinalA = isFinalA;
+            heat.IsFinalB = isFinalB;
+            for (int lane = 1; lane <= teams.Count; lane++)
+            {
+                AddResult(heat, teams[lane - 1], lane, EntryTime(teams[lane - 1]));
+            }
+            round.AddHeat(heat);
         }
 
         /// <summary>
@@ -255,7 +290,10 @@ namespace GalneRio.Service
             return teams.OrderBy(t => t, Comparer<Team>.Create(Comparer.CompareTeamByEngagementPerf)).ToList();
         }
 
-        private static Round CreateRound(MeetingElement meetingElement)
+        /// <summary>
+        /// The element's new round, with no heat; MainView hands it to AddRoundBeachWindow.
+        /// </summary>
+        public static Round CreateRound(MeetingElement meetingElement)
         {
             Round round = new Round();
             round.Id = Guid.NewGuid();

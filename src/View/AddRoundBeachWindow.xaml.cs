@@ -203,8 +203,12 @@ namespace GalneRio.View
 
         }
 
+        /// <summary>
+        /// The rows become the round's heats, and the round joins its race and element.
+        /// </summary>
         public void Validate()
         {
+            RoundFactory.ComposeRound(this.Round, this.RoundBeachDatas);
             this.DialogResult = true;
         }
 

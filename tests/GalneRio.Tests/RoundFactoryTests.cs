@@ -172,5 +172,35 @@ namespace GalneRio.Tests
             Assert.Equal(1, a.Number);
             Assert.Equal(new int?[] { 1, 2, 3, 4, 5, 6 }, TeamIds(a));
         }
+
+        [Fact]
+        public void SercRoundComposedFromTheRowsAndRankedByPosition()
+        {
+            DataAccessService.Instance.CurrentEvent = null;
+            Epreuve race = Race(1, 31, 32, 33, 34);
+            race.Name = "H - SERC";
+            MeetingElement element = Element(race, RoundType.Series, 6);
+            var rows = race.Teams.Select(t => new GalneRio.View.AddRoundBeachData { Team = t }).ToList();
+            rows[3].IsHeat = false;
+            rows[1].IsFinalA = true;
+
+            RoundFactory.ComposeRound(RoundFactory.CreateRound(element), rows);
+
+            Round round = element.Round;
+            Assert.Contains(round, race.Rounds);
+            Assert.Equal(new[] { "Série 1", "Finale A" }, round.Heats.Select(h => h.Label));
+            Assert.Equal(new int?[] { 1, 2, 3 }, TeamIds(round.Heats[0]));
+            Assert.Equal(new[] { 1, 2, 3 }, round.Heats[0].HeatResults.Select(hr => hr.Lane));
+            Assert.True(round.Heats[1].IsFinalA);
+            Assert.Equal(2, round.Heats[1].Number);
+            Assert.Equal(new int?[] { 2 }, TeamIds(round.Heats[1]));
+
+            round.Heats[0].HeatResults[0].Position = 2;
+            round.Heats[0].HeatResults[1].Position = 3;
+            round.Heats[0].HeatResults[2].Position = 1;
+            List<Result> ranking = ResultService.ComputeResults(round).FindAll(r => r.HeatResult.Heat == round.Heats[0]);
+            Assert.Equal(new int?[] { 3, 1, 2 }, ranking.OrderBy(r => r.Position).Select(r => r.HeatResult.CurrentTeam.Id));
+            Assert.Equal(20, ranking.Single(r => r.Position == 1).Point);
+        }
     }
 }

@@ -750,6 +750,12 @@ namespace GalneRio.View.NewGui
             bool? showDialog = selectSwimRacePropView.ShowDialog();
             if (showDialog != null && (bool)showDialog)
             {
+                // SERC races, left out of the dialog above, get the round composed in
+                // AddRoundBeachWindow; Cancel leaves them without one.
+                foreach (MeetingElement sercElement in meetingElements.FindAll(me => me.Epreuve.Name.ToLower().Contains("serc")))
+                {
+                    new AddRoundBeachWindow(RoundFactory.CreateRound(sercElement)).ShowDialog();
+                }
                 BackgroundWorker worker = new BackgroundWorker();
                 // Définir l'élément à exécuter
                 worker.DoWork += (o, ea) =>
