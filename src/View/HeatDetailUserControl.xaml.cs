@@ -129,11 +129,11 @@ namespace GalneRio.View
 
         /// <summary>
         /// Re-evaluated by the command, so the ARES button is available only when the current event
-        /// declares HasAres.
+        /// declares HasAres. A control left from a closed event is asked too, until it is collected.
         /// </summary>
         public bool CanReadAres()
         {
-            return DataAccessService.Instance.CurrentEvent.HasAres;
+            return DataAccessService.Instance.CurrentEvent != null && DataAccessService.Instance.CurrentEvent.HasAres;
         }
 
 
