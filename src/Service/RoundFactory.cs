@@ -111,10 +111,7 @@ namespace GalneRio.Service
             Heat heat = CreateHeat(round, number, label);
             heat.IsFinalA = isFinalA;
             heat.IsFinalB = isFinalB;
-            for (int lane = 1; lane <= teams.Count; lane++)
-            {
-                AddResult(heat, teams[lane - 1], lane, EntryTime(teams[lane - 1]));
-            }
+            AddTeams(heat, teams);
             round.AddHeat(heat);
         }
 
@@ -174,12 +171,8 @@ namespace GalneRio.Service
                 }
                 number++;
                 Heat heat = CreateHeat(round, number, "Série " + number);
-                List<Team> heatTeams = teams.GetRange(next - taken[i], taken[i]);
+                AddTeams(heat, teams.GetRange(next - taken[i], taken[i]));
                 next -= taken[i];
-                for (int lane = 1; lane <= heatTeams.Count; lane++)
-                {
-                    AddResult(heat, heatTeams[lane - 1], lane, EntryTime(heatTeams[lane - 1]));
-                }
                 round.AddHeat(heat);
             }
             return round;
@@ -319,6 +312,17 @@ namespace GalneRio.Service
             heat.Label = round.Category != null ? label + " " + round.Category.Name : label;
             heat.ParentRound = round;
             return heat;
+        }
+
+        /// <summary>
+        /// Lanes from 1 in list order, each team with its entry time.
+        /// </summary>
+        private static void AddTeams(Heat heat, List<Team> teams)
+        {
+            for (int lane = 1; lane <= teams.Count; lane++)
+            {
+                AddResult(heat, teams[lane - 1], lane, EntryTime(teams[lane - 1]));
+            }
         }
 
         private static void AddResult(Heat heat, Team team, int lane, DateTime engPerf)

@@ -433,7 +433,7 @@ namespace GalneRio.Service
                 Epreuve epreuve = DataService.GetEpreuve(epreuveId);
                 // Engagement ids count on from the highest id already held, so they are unique
                 // in the event.
-                int countEngagement = DataService.Epreuves.SelectMany(e => e.Teams).SelectMany(t => t.Engagements).Select(e => e.Id).DefaultIfEmpty(0).Max() + 1;
+                int countEngagement = DataService.NextEngagementId();
                 foreach (SoapEquipe soapEquipe in soapEquipes)
                 {
                     team = new Team();
