@@ -186,10 +186,10 @@ namespace GalneRio.Service
             Epreuve epreuveSerc = round.Epreuve;
             Event evt = DataAccessService.Instance.CurrentEvent;
             
-            // Individual series and team finals are ranked purely by time across all heats;
-            // individual finals instead rank the A and B finals and then append the remaining
-            // series swimmers.
-            if ((round.RoundType == RoundType.Series && round.Epreuve.Number == 1) || (round.RoundType == RoundType.Finales && round.Epreuve.Number > 1))
+            // Series and team finals are ranked purely by time across all heats; individual
+            // finals instead rank the A and B finals and then append the remaining series
+            // swimmers.
+            if (round.RoundType == RoundType.Series || (round.RoundType == RoundType.Finales && round.Epreuve.Number > 1))
             {
                 listResults = ComputeSwimResultByTime(round);
             }
@@ -209,8 +209,10 @@ namespace GalneRio.Service
                     ramainingHeats = ComputeSwimResultByTime(seriesRound);
                     ramainingHeats.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
                     // The series list is sorted by time, so removing the first eight drops the
-                    // swimmers who went on to the A final and are already ranked there.
+                    // swimmers who went on to the A final and are already ranked there; the B
+                    // finalists, ranked there too, are then removed by team.
                     ramainingHeats.RemoveRange(0, Math.Min(8, ramainingHeats.Count)); //Remove 8 First because of final
+                    ramainingHeats.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
                     listResults.AddRange(ramainingHeats);
                 }
             }
@@ -252,9 +254,9 @@ namespace GalneRio.Service
                     {
                         if (res.IsForfeit || res.IsDisqualified)
                         {
-                            // Forfeits and disqualifications keep their raw index place instead of
-                            // sharing a tied place, so they are never merged into a tie with the
-                            // swimmer before them.
+                            // Disqualifications keep their raw index place instead of sharing a
+                            // tied place, so they are never merged into a tie with the swimmer
+                            // before them; a forfeit is then unplaced below.
                             res.Position = (i + 1) + amCount;
                         }
                         else if (Comparer.CompareHeatResultByPerf(currentResult.HeatResult, allHeatResults[i]) == 0)
@@ -270,11 +272,16 @@ namespace GalneRio.Service
                     {
                         res.Position = (i + 1) + amCount;
                     }
+                    // As in the series, a forfeit is unplaced and scores nothing.
+                    if (res.IsForfeit)
+                    {
+                        res.Position = 0;
+                    }
                     // The point lookup is bounded by the index in the heat, not by the position,
                     // so with an offset of 8 the ninth B result would read PointByPlace[16];
                     // PointByPlace must therefore hold enough entries for amCount plus the B-final
                     // size.
-                    if (i <= 15)
+                    if (i <= 15 && res.Position != 0)
                     {
                         res.Point = DataAccessService.Instance.PointByPlace[res.Position - 1];
                     }
@@ -304,9 +311,9 @@ namespace GalneRio.Service
                     {
                         if (res.IsForfeit || res.IsDisqualified)
                         {
-                            // Every forfeit or disqualified swimmer after the first in the A final
-                            // is placed eighth, whatever the heat size, and is scored as eighth
-                            // place.
+                            // Every disqualified swimmer after the first in the A final is placed
+                            // eighth, whatever the heat size, and is scored as eighth place; a
+                            // forfeit is then unplaced below.
                             res.Position = 8;
                         }
                         else if (Comparer.CompareHeatResultByPerf(currentResult.HeatResult, allHeatResults[i]) == 0)
@@ -322,7 +329,12 @@ namespace GalneRio.Service
                     {
                         res.Position = (i + 1);
                     }
-                    if (i <= 15)
+                    // As in the series, a forfeit is unplaced and scores nothing.
+                    if (res.IsForfeit)
+                    {
+                        res.Position = 0;
+                    }
+                    if (i <= 15 && res.Position != 0)
                     {
                         res.Point = DataAccessService.Instance.PointByPlace[res.Position - 1];
                     }
@@ -558,7 +570,12 @@ namespace GalneRio.Service
                         {
                             res.Position = (i + 1) + amCount;
                         }
-                        if (i <= 15)
+                        // As in the series, a forfeit is unplaced and scores nothing.
+                        if (res.IsForfeit)
+                        {
+                            res.Position = 0;
+                        }
+                        if (i <= 15 && res.Position != 0)
                         {
                             res.Point = DataAccessService.Instance.PointByPlace[res.Position - 1];
                         }
@@ -619,7 +636,12 @@ namespace GalneRio.Service
                         {
                             res.Position = (i+1);
                         }
-                        if (i <= 15)
+                        // As in the series, a forfeit is unplaced and scores nothing.
+                        if (res.IsForfeit)
+                        {
+                            res.Position = 0;
+                        }
+                        if (i <= 15 && res.Position != 0)
                         {
                             res.Point = DataAccessService.Instance.PointByPlace[res.Position - 1];
                         }
@@ -756,7 +778,9 @@ namespace GalneRio.Service
         private static void computeClubResultAllCat(Round round, Dictionary<Club, int> dictClubPoint)
         {
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
-            List<Result> allResults = ComputeResults(round);
+            // A pool round is ranked here across all categories, even in an event ranked by
+            // category, where ComputeResults would rank it by category.
+            List<Result> allResults = round.Epreuve.Type == SpecialityType.EauPlate ? ComputeSwimResults(round) : ComputeResults(round);
             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
             Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();

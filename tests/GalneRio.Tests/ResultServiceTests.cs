@@ -30,6 +30,11 @@ namespace GalneRio.Tests
             Assert.Equal(0, Of(results, 102).Position);
             Assert.Equal(0, Of(results, 102).Point);
             Assert.Equal(0, Of(results, 105).Position);
+
+            // A relay's series is ranked by time too.
+            List<Result> relay = ResultService.ComputeResults(sample.RelayElement.Round);
+            Assert.Equal(new[] { 1, 2 }, new[] { 200, 201 }.Select(id => Of(relay, id).Position));
+            Assert.Equal(20, Of(relay, 200).Point);
         }
 
         [Fact]
@@ -42,6 +47,23 @@ namespace GalneRio.Tests
             Assert.Equal(2, Of(results, 101).Position);
             Assert.Equal(3, Of(results, 103).Position);
             Assert.Equal(16, Of(results, 103).Point);
+
+            // Nine timed in the series, the ninth in the B final: the series list after the
+            // finalists leaves out the B finalists too. A forfeit in a final scores nothing.
+            Heat a = sample.Finals.Heats.Single(h => h.IsFinalA);
+            Heat b = sample.Finals.Heats.Single(h => h.IsFinalB);
+            var teams = new List<Team>();
+            for (int i = 0; i < 5; i++)
+            {
+                teams.Add(new Team { Id = 106 + i, Epreuve = sample.Free50 });
+                sample.Series.Heats[0].AddHeatResult(new HeatResult { CurrentTeam = teams[i], Heat = sample.Series.Heats[0], Lane = 3 + i, Perf = SampleEvent.Time(0, 35 + i, 0) });
+            }
+            b.AddHeatResult(new HeatResult { CurrentTeam = teams[4], Heat = b, Lane = 3, Perf = SampleEvent.Time(0, 30, 90) });
+            b.AddHeatResult(new HeatResult { CurrentTeam = teams[0], Heat = b, Lane = 4, IsForfeit = true });
+            a.AddHeatResult(new HeatResult { CurrentTeam = sample.Free50.GetTeamById(104), Heat = a, Lane = 4, IsForfeit = true });
+            results = ResultService.ComputeResults(sample.Finals);
+            Assert.Equal(5, Of(results, 110).Position);
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { 104, 106 }.SelectMany(id => new[] { Of(results, id).Position, Of(results, id).Point }));
         }
 
         [Fact]
@@ -69,6 +91,19 @@ namespace GalneRio.Tests
             Dictionary<Club, int> points = ResultService.ComputeClubResultBeach();
             Assert.Equal(20 + 16 + 13, points[sample.ClubA]);
             Assert.Equal(18 + 14, points[sample.ClubB]);
+        }
+
+        [Fact]
+        public void ClubResultsRankedBothWaysCountEachRankingOnce()
+        {
+            DataAccessService.Instance.CurrentEvent.IsRankedByCategories = true;
+            DataAccessService.Instance.Epreuves.Remove(sample.Beach);
+            Dictionary<Club, int> points = ResultService.ComputeClubResult2();
+            // Across all categories: 20 + 14 and 18 + 16; by category: Cadet 20 + 16 and 18,
+            // Minime 20.
+            Assert.Equal(34 + 36, points[sample.ClubA]);
+            Assert.Equal(34 + 38, points[sample.ClubB]);
+            System.IO.Directory.Delete(System.IO.Path.GetDirectoryName(sample.Folder), true);
         }
 
         [Fact]
