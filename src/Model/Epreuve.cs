@@ -289,9 +289,9 @@ namespace GalneRio.Model
 				foreach (Engagement eng in t.Engagements)
 				{
 					// Birth years are compared inclusively. With MinBirth 2005 and MaxBirth 2008,
-					// athletes born in 2005 through 2008 match. The team is added once for every
-					// matching engagement, so a team with two matching athletes appears twice.
-					if (cat.MinBirth <= eng.Licensed.BirthDate.Year && cat.MaxBirth >= eng.Licensed.BirthDate.Year)
+					// athletes born in 2005 through 2008 match. The Contains check keeps a team
+					// with two matching athletes from being added twice.
+					if (!teams.Contains(t) && cat.MinBirth <= eng.Licensed.BirthDate.Year && cat.MaxBirth >= eng.Licensed.BirthDate.Year)
 					{
 						teams.Add(t);
 					}

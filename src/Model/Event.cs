@@ -366,7 +366,7 @@ namespace GalneRio.Model
 				}
 				// The dates use ToShortDateString, which depends on the current culture. A file
 				// written under one culture may read back differently under another. The flags are
-				// written as "True" or "False".
+				// written as "True" or "False". An unset NbOfficial is left out.
 				return new XElement("Event",
 					new XAttribute("Id", this.Id),
 					new XAttribute("Club", this.Organizer.Id),
@@ -375,7 +375,7 @@ namespace GalneRio.Model
 					new XAttribute("Location", this.Location),
 					new XAttribute("Description", this.Description),
 					new XAttribute("EntryLimiteDate", this.EntryLimiteDate.ToShortDateString()),
-					new XAttribute("NbOfficial", this.NbOfficial),
+					this.NbOfficial.HasValue ? new XAttribute("NbOfficial", this.NbOfficial) : null,
 					new XAttribute("Name", this.Name),
 					new XAttribute("TypePlanEau", (int)this.TypePlanEau),
 					new XAttribute("TypeBassin", (int)this.TypeBassin),

@@ -277,7 +277,7 @@ namespace GalneRio.Service
                 Location = (string)x.Attribute("Location"),
                 Description = (string)x.Attribute("Description"),
                 EntryLimiteDate = DateTime.Parse((string)x.Attribute("EntryLimiteDate")),
-                NbOfficial = Int(x, "NbOfficial"),
+                NbOfficial = (int?)x.Attribute("NbOfficial"),
                 Name = (string)x.Attribute("Name"),
                 TypePlanEau = (TypePlanEau)Int(x, "TypePlanEau"),
                 TypeBassin = (TypeBassin)Int(x, "TypeBassin"),

@@ -151,6 +151,19 @@ namespace GalneRio.Tests
         }
 
         [Fact]
+        public void AvailableTeamsOfACategoryListATeamOnce()
+        {
+            var epreuve = new Epreuve { Id = 1 };
+            var relay = new Team { Id = 1, Epreuve = epreuve };
+            foreach (int year in new[] { 2010, 2011, 2014 })
+            {
+                relay.AddEngagement(new Engagement { Licensed = new Licensed { BirthDate = new DateTime(year, 1, 1) }, Team = relay });
+            }
+            epreuve.AddTeam(relay);
+            Assert.Same(relay, epreuve.GetAvailableTeamsbyCategory(new Category { MinBirth = 2010, MaxBirth = 2011 }).Single());
+        }
+
+        [Fact]
         public void RemoveRoundsAlsoLeavesTheRace()
         {
             var epreuve = new Epreuve { Id = 1 };

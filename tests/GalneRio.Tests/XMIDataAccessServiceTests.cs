@@ -75,6 +75,13 @@ namespace GalneRio.Tests
             Assert.Equal(new[] { 1, 2 }, finalA.HeatResults.Select(hr => hr.Position));
             Assert.True(finals.Heats.Single(h => h.Number == 2).IsFinalB);
             Assert.Equal(new[] { 4, 3, 2, 1 }, evt.Meetings[1].MeetingElements[0].Round.Heats[0].HeatResults.Select(hr => hr.Position));
+
+            // An event whose number of officials is not set is saved and read back unset.
+            Assert.Equal(2, evt.NbOfficial);
+            evt.NbOfficial = null;
+            XMIDataAccessService.Instance.WriteXmi();
+            XMIDataAccessService.Instance.LoadXmi();
+            Assert.Null(data.CurrentEvent.NbOfficial);
             Directory.Delete(Path.GetDirectoryName(sample.Folder), true);
         }
     }
