@@ -106,9 +106,9 @@ namespace GalneRio.Service
         /// </summary>
         public bool SendResults(List<Result> results, bool finalResult = true)
         {
-            // Only the outcome of the last addResult call is returned; earlier calls that return
-            // false do not change the result of the method.
-            bool isAdded = false;
+            // True only when there are results and every addResult call returns true; a refused
+            // result does not stop the ones after it from being sent.
+            bool isAdded = results.Count > 0;
             try
             {
 
@@ -154,7 +154,7 @@ namespace GalneRio.Service
 
                         // The athlete key is the licence number for "licencie" entries; guests are
                         // sent as "inv|LastName|FirstName" because they have no federation number.
-                        isAdded = WService.addResult(DataAccessService.Instance.CurrentEvent.Id.Value,
+                        isAdded &= WService.addResult(DataAccessService.Instance.CurrentEvent.Id.Value,
                                                          epreuve.Id.Value,
                                                          licensed.Category.Id.Value,
                                                          licensed.Type == "licencie" ? licensed.Number : ("inv|" + licensed.LastName + "|" + licensed.FirstName),
@@ -194,7 +194,7 @@ namespace GalneRio.Service
                         {
                             perfTime = DateUtil.ParseTimeToWSIServiceString(result.HeatResult.Perf);
                         }
-                        isAdded = WService.addResult(DataAccessService.Instance.CurrentEvent.Id.Value,
+                        isAdded &= WService.addResult(DataAccessService.Instance.CurrentEvent.Id.Value,
                                                          epreuve.Id.Value,
                                                          licensed.Category.Id.Value,
                                                          "",
@@ -476,10 +476,9 @@ namespace GalneRio.Service
                                                 lic.BirthDate == DateTime.ParseExact(WebUtility.HtmlDecode(engagementSoap.dateNaissance.TrimEnd()), "dd/MM/yyyy", CultureInfo.InvariantCulture));
                             if (tmp == null)
                             {
-                                // Guest clubs are matched by name as received, without HTML
-                                // decoding, while a new club stores the decoded name; a name with
-                                // entities never matches and a new club is added on each download.
-                                Club club = DataService.Clubs.ToList().Find(c => string.Compare(c.Name, engagementSoap.clubInviteName) == 0);
+                                // Guest clubs are matched by their decoded name, the name a new
+                                // club is stored under.
+                                Club club = DataService.Clubs.ToList().Find(c => string.Compare(c.Name, WebUtility.HtmlDecode(engagementSoap.clubInviteName)) == 0);
                                 // Max throws on an empty club list, so clubs must be loaded before
                                 // guests are processed.
                                 int clubId = DataService.Clubs.ToList().Max(c => c.Id.Value);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 using GalneRio.Model;
 using GalneRio.Service;
 using Xunit;
@@ -150,6 +151,28 @@ namespace GalneRio.Tests
         }
 
         [Fact]
+        public void GuestsOfOneGuestClubShareItsClub()
+        {
+            // Two guests of a club whose name the service sends with an HTML entity.
+            string file = Path.Combine(server.Folder, "CompetitionData.xml");
+            XDocument doc = XDocument.Load(file);
+            XElement race = doc.Descendants("epreuve").Single(e => (string)e.Attribute("id") == "4601");
+            for (int i = 1; i <= 2; i++)
+            {
+                race.Add(new XElement("equipe", new XAttribute("id", 460190 + i), new XAttribute("perf", ""),
+                    new XElement("invite", new XAttribute("nom", "INVITE" + i), new XAttribute("prenom", "Yves"), new XAttribute("dateNaissance", "01/01/2000"),
+                                 new XAttribute("sexe", "M"), new XAttribute("clubInviteName", "Club d&#039;Ys"))));
+            }
+            doc.Save(file);
+            Assert.True(wsi.Login("asn.brest", "Kerhallet29"));
+            data.Clubs = wsi.GetClubs();
+            data.CurrentEvent = wsi.GetAvailableEvents().Single(e => e.Id == 358);
+            data.Epreuves = wsi.GetEpreuves();
+            wsi.GetTeam(4601, 358);
+            Assert.Single(data.Clubs, c => c.Name == "Club d'Ys");
+        }
+
+        [Fact]
         public void RefusedLoginLeavesTheServiceDisconnected()
         {
             Assert.False(wsi.Login("asn.brest", "wrong"));
@@ -192,6 +215,12 @@ namespace GalneRio.Tests
             Assert.Contains(lines, l => l.Contains("5601001") && l.Contains("01'09\"50") && l.Contains("iPosition=1\t"));
             Assert.Contains(lines, l => l.Contains("2901001") && l.Contains("01'11\"00") && l.Contains("iPosition=2\t"));
             Assert.Contains(lines, l => l.Contains("5601002,5601005,5601006,5601004") && l.Contains("SC Lorient 1") && l.Contains("02'27\"05") && l.Contains("iEpreuveType=2"));
+
+            // A result the service refuses (a race of another event) fails the sending, even when
+            // the last one is accepted.
+            Round refused = OneHeat(new Epreuve { Id = 4601, Name = "H - Sprint plage", Number = 1, Type = SpecialityType.EauPlate }, RoundType.Series);
+            Swim(refused.Heats[0], combine.GetTeamById(120106), 1, SampleEvent.Time(1, 13, 0));
+            Assert.False(wsi.SendResults(ResultService.ComputeResults(refused).Concat(ResultService.ComputeResults(individual)).ToList()));
         }
     }
 }
