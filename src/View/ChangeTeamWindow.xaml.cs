@@ -63,17 +63,15 @@ namespace GalneRio.View
             this.LicensedToBeReplaced = licensed;
             this.TextBlockLicensed.Text = string.Format("Remplacer {0} par :", licensed.FullName);
             var list = DataAccessService.Instance.Licenseds;
-            // This list of athletes already entered in the event is built but never used in the
-            // filter below.
             var alreadyInEpreuveLicenseds = epreuve.Teams.SelectMany(team => team.Engagements).Select(eng => eng.Licensed).ToList();
-            // Candidates are clubmates of the athlete being replaced, minus that athlete; both
-            // clubs must be non-null or this throws.
-            var licenseds = list.Where(lic => lic.Number != this.LicensedToBeReplaced.Number && lic.Club.Id == this.LicensedToBeReplaced.Club.Id).ToList();
+            // Candidates are clubmates of the athlete being replaced not yet entered in the event,
+            // so neither that athlete nor anyone already in a team; both clubs must be non-null or
+            // this throws.
+            var licenseds = list.Where(lic => lic.Number != this.LicensedToBeReplaced.Number && lic.Club.Id == this.LicensedToBeReplaced.Club.Id && !alreadyInEpreuveLicenseds.Contains(lic)).ToList();
             this.Licenseds = new SortableObservableCollection<Licensed>(licenseds);
             // Sorted by full name so the default pick below is the first alphabetically.
             this.Licenseds.Sort(lic => lic.FullName, ListSortDirection.Ascending);
-            // Preselects the first candidate; with no clubmates this stays null, and OK still
-            // closes with true.
+            // Preselects the first candidate; with no candidate this stays null, and OK stays off.
             this.SelectedLicensed = this.Licenseds.FirstOrDefault();
             this.DataContext = this;
         }
@@ -87,7 +85,8 @@ namespace GalneRio.View
                 if (_okCommand == null)
                 {
                     _okCommand = new RelayCommand(
-                        param => this.Validate()
+                        param => this.Validate(),
+                        param => this.SelectedLicensed != null
                     );
                 }
                 return _okCommand;

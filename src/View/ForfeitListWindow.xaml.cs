@@ -179,12 +179,17 @@ namespace GalneRio.View
             if (dialogResult != null && dialogResult == true)
             {
 
-                foreach (ForfeitData data in ForfeitDatas.Where(d => d.Licensed.Number == SelectedItem.Licensed.Number && d.Epreuve.Id == SelectedItem.Epreuve.Id))
+                // ToList picks the rows before any is changed: the selected row is one of them,
+                // and once it holds the new competitor the later rows would no longer match.
+                foreach (ForfeitData data in ForfeitDatas.Where(d => d.Licensed.Number == SelectedItem.Licensed.Number && d.Epreuve.Id == SelectedItem.Epreuve.Id).ToList())
                 {
                     // Engagements are matched by reference to the old competitor, so this must run
-                    // before data.Licensed is replaced below.
+                    // before data.Licensed is replaced below. Each competitor's own list follows, as
+                    // when the file is loaded, so a later forfeit reaches the right team.
                     foreach (var engagement in data.Team.Engagements.Where(eng => eng.Licensed == data.Licensed))
                     {
+                        data.Licensed.Engagements.Remove(engagement);
+                        window.SelectedLicensed.AddEngagement(engagement);
                         engagement.Licensed = window.SelectedLicensed;
                     }
                     data.Licensed = window.SelectedLicensed;
