@@ -355,15 +355,14 @@ namespace GalneRio.View
 
         /// <summary>
         /// Param is the row bound through CommandParameter, so it is a MeetingElement. The epreuve
-        /// goes back into the selectable list, and the element comes out of both the meeting list
-        /// and the edited list.
+        /// goes back into the selectable list, and the element comes out of the edited list; the
+        /// meeting loses it on Validate.
         /// </summary>
         public void DeleteMeetingElement(object param)
         {
             MeetingElement meetingElement = param as MeetingElement;
 
             Epreuves.Add(meetingElement.Epreuve);
-            Meeting.MeetingElements.Remove(meetingElement);
             MeetingElements.Remove(meetingElement);
 
             // Renumbering from 1 closes the gap left by the removal. For example, deleting order 2
@@ -488,9 +487,9 @@ namespace GalneRio.View
         }
         
         /// <summary>
-        /// Works on a copy of the meeting's element list, so adding and reordering leave the
-        /// meeting untouched until Validate. Removal is the exception and also removes from the
-        /// meeting straight away.
+        /// Works on a copy of the meeting's element list, so adding, removing and reordering leave
+        /// the meeting's list untouched until Validate. The elements themselves are shared, so
+        /// closing without Validate puts their places back.
         /// </summary>
         public AddEpreuveWindow(Meeting meeting)
         {
@@ -498,6 +497,17 @@ namespace GalneRio.View
 
             Meeting = meeting;
             MeetingElements = new SortableObservableCollection<MeetingElement>(Meeting.MeetingElements);
+            Dictionary<MeetingElement, int> orders = Meeting.MeetingElements.ToDictionary(me => me, me => me.Order);
+            Closed += (sender, e) =>
+            {
+                if (DialogResult != true)
+                {
+                    foreach (KeyValuePair<MeetingElement, int> order in orders)
+                    {
+                        order.Key.Order = order.Value;
+                    }
+                }
+            };
 
             this.DataContext = this;
         }
@@ -519,8 +529,8 @@ namespace GalneRio.View
             SelectedRoundType = RoundTypes.First();
 
             Categories = DataService.Categories;
-            // First() throws if the service holds no categories.
-            SelectedCategory = Categories.First();
+            // With no categories in the service the selection stays null.
+            SelectedCategory = Categories.FirstOrDefault();
             
         }
 
