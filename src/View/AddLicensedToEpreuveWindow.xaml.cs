@@ -179,13 +179,13 @@ namespace GalneRio.View
 
         /// <summary>
         /// The list and selection are set before InitializeComponent, and DataContext is set after
-        /// it. First() throws if the service has no epreuves. The list is the service's own
-        /// collection, not a copy.
+        /// it. With no epreuves in the service the selection stays null and Validate stays off. The
+        /// list is the service's own collection, not a copy.
         /// </summary>
         public AddLicensedToEpreuveWindow()
         {
             EpreuveList = DataAccessService.Instance.Epreuves;
-            Epreuve = EpreuveList.First();
+            Epreuve = EpreuveList.FirstOrDefault();
             InitializeComponent();
 
             this.DataContext = this;

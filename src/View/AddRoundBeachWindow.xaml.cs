@@ -156,11 +156,16 @@ namespace GalneRio.View
             if (teamOrderNumberInput.Count() % numberOfSlauersPerTeam == 0)
             {
                 List<int> selectedTeamOrderNumber = new List<int>();
+                int orderNumber;
                 for (int i = 0; i < numberOfSlauersPerTeam; i++)
                 {
-                    // int.Parse throws on any entry that is not a whole number, including an empty
-                    // piece left by a trailing ';'.
-                    selectedTeamOrderNumber.Add(int.Parse(teamOrderNumberInput[i]));
+                    // An entry that is not a whole number, including an empty piece left by a
+                    // trailing ';', adds no team.
+                    if (!int.TryParse(teamOrderNumberInput[i], out orderNumber))
+                    {
+                        return;
+                    }
+                    selectedTeamOrderNumber.Add(orderNumber);
                 }
 
                 // A null result means no team in this event has exactly these members, and nothing

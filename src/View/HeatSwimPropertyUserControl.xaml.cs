@@ -149,7 +149,9 @@ namespace GalneRio.View
             {
                 if (_validateCommand == null)
                 {
-                    _validateCommand = new RelayCommand(param => this.Validate());
+                    // Recalculating needs at least one lane, so the last lane may not be below the
+                    // first.
+                    _validateCommand = new RelayCommand(param => this.Validate(), param => NbEndLine >= NbStartLine);
                 }
                 return _validateCommand;
             }
@@ -195,8 +197,8 @@ namespace GalneRio.View
             // The dictionary must already be assigned; it is cleared here and never created in
             // this class.
             NbParticipantHeatsDict.Clear();
-            // The lane range is inclusive, so lanes 1 to 8 give 8. If the start line is above the
-            // end line by exactly one the result is zero and the division throws.
+            // The lane range is inclusive, so lanes 1 to 8 give 8. ValidateCommand refuses a start
+            // line above the end line, which would give zero or less and break the division.
             int laneNumber = (NbEndLine - NbStartLine) + 1;
             int firstHeatParticipant = NbParticipant % laneNumber;
 

@@ -147,7 +147,7 @@ namespace GalneRio.View
             {
                 if (_validateCommand == null)
                 {
-                    _validateCommand = new RelayCommand((param) => Validate());
+                    _validateCommand = new RelayCommand((param) => Validate(), (param) => CanValidate());
                 }
 
                 return _validateCommand;
@@ -171,6 +171,14 @@ namespace GalneRio.View
             DisplayHeatParticipantControl();
 
 
+        }
+
+        /// <summary>
+        /// The selected event needs at least one lane, so its last lane may not be below its first.
+        /// </summary>
+        public bool CanValidate()
+        {
+            return SelectedEpreuve != null && DictDetail[SelectedEpreuve].NbEndLine >= DictDetail[SelectedEpreuve].NbStartLine;
         }
 
         #endregion
@@ -299,8 +307,8 @@ namespace GalneRio.View
             {
                 data.DictHeatParticipant.Clear();
                 // Lanes are counted inclusively, e.g. start 1 and end 8 give 8 lanes. Equal bounds
-                // give 1, and an end below the start gives 0 or less, which makes the % and /
-                // below throw or misbehave.
+                // give 1; CanValidate refuses an end below the start, which would give 0 or less
+                // and make the % and / below throw or misbehave.
                 int nbLine = data.NbEndLine - data.NbStartLine + 1;
                 int mod = data.NbParticipant % nbLine;
                 int div = data.NbParticipant / nbLine;
@@ -433,9 +441,9 @@ namespace GalneRio.View
                 Epreuves.Add(item.Epreuve);
             }
 
-            // First() throws if the meeting has no elements. Setting SelectedEpreuve also computes
-            // and shows that event's heats.
-            SelectedEpreuve = Epreuves.First();
+            // A meeting with no elements leaves no event selected. Setting SelectedEpreuve also
+            // computes and shows that event's heats.
+            SelectedEpreuve = Epreuves.FirstOrDefault();
         }
 
         #endregion

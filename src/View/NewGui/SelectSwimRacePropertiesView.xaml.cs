@@ -95,9 +95,12 @@ namespace GalneRio.View.NewGui
             computeHeatsDetails(SelectedSwimRacePropertiesData);
         }
 
+        /// <summary>
+        /// The selected race needs at least one lane, so its last lane may not be below its first.
+        /// </summary>
         public bool CanValueChanged()
         {
-            return SelectedSwimRacePropertiesData != null;
+            return SelectedSwimRacePropertiesData != null && SelectedSwimRacePropertiesData.EndLane >= SelectedSwimRacePropertiesData.StartLane;
         }
         private RelayCommand _validateCommand;
         public ICommand ValidateCommand
@@ -184,9 +187,9 @@ namespace GalneRio.View.NewGui
         {
             // on calcule comment répartir les nageurs dans les découpages en séries qui nous sont proposés
             int currentLaneCount = racePropertiesData.EndLane - racePropertiesData.StartLane + 1;
-            // Lane count is EndLane - StartLane + 1, so lanes 3 to 6 give 4. If EndLane is below
-            // StartLane the count can be zero and this modulo throws DivideByZeroException. The
-            // remainder is the size of the partial heat, for example 10 teams on 4 lanes leaves 2.
+            // Lane count is EndLane - StartLane + 1, so lanes 3 to 6 give 4; CanValueChanged keeps
+            // EndLane at or above StartLane, so the count is at least 1. The remainder is the size
+            // of the partial heat, for example 10 teams on 4 lanes leaves 2.
             int teamsInNonCompletedHeat = racePropertiesData.NumberOfTeams % currentLaneCount;
             // Integer division gives the number of full heats: 10 teams on 4 lanes makes 2 full
             // heats, so 3 heats in all.
