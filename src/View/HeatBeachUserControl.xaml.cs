@@ -136,11 +136,12 @@ namespace GalneRio.View
 
         /// <summary>
         /// The incoming DataContext is the Heat; it is captured before DataContext is replaced by
-        /// the control itself, and reordering these lines would lose it.
+        /// the control itself, and reordering these lines would lose it. When Loaded fires again
+        /// the DataContext is already this control, so the heat captured the first time is kept.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            this.CurrentHeat = this.DataContext as Heat;
+            this.CurrentHeat = this.DataContext as Heat ?? this.CurrentHeat;
 
             this.DataContext = this;
 

@@ -144,11 +144,12 @@ namespace GalneRio.View
 
         /// <summary>
         /// Captures the Heat passed as DataContext before replacing it with this control so
-        /// AresCommand binds here.
+        /// AresCommand binds here. When Loaded fires again the DataContext is already this control,
+        /// so the heat captured the first time is kept.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            this.CurrentHeat = this.DataContext as Heat;
+            this.CurrentHeat = this.DataContext as Heat ?? this.CurrentHeat;
 
             this.DataContext = this;
 
