@@ -803,9 +803,14 @@ namespace GalneRio.View.NewGui
                 worker.RunWorkerCompleted += (o, ea) =>
                 {
                     // RunWorkerCompleted is raised even when DoWork throws, so the busy state is
-                    // always cleared and the pane shows the new heats.
+                    // always cleared and the pane shows the new heats; DoWork's exception is in
+                    // ea.Error and is shown to the user.
                     IsBusy = false;
                     MeetingElementDetail.CurrentMeetingElement = SelectedMeetingElement;
+                    if (ea.Error != null)
+                    {
+                        MessageBox.Show("La génération des séries ou des documents a échoué : " + ea.Error.Message);
+                    }
                 };
                 // Busy is set before the worker starts, so the busy state is already on when the
                 // first DoWork statement runs.
@@ -980,7 +985,7 @@ namespace GalneRio.View.NewGui
             {
                 if (_exportEventCommand == null)
                 {
-                    _exportEventCommand = new RelayCommand(param => ExportEvent((string)param), param => IsDataLoaded);
+                    _exportEventCommand = new RelayCommand(param => ReportFailedExport(() => ExportEvent((string)param)), param => IsDataLoaded);
                 }
                 return _exportEventCommand;
             }
@@ -1005,6 +1010,22 @@ namespace GalneRio.View.NewGui
         }
 
         /// <summary>
+        /// Runs an export command. An export that could not fill or save its sheet throws; the
+        /// user is told instead of the exception leaving the command.
+        /// </summary>
+        private static void ReportFailedExport(Action export)
+        {
+            try
+            {
+                export();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Le fichier n'a pas pu être écrit : " + ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Clubs by points, most first, placed 1, 2, 3...
         /// </summary>
         private static List<ResultByClubData> ClubRanking(Dictionary<Club, int> pointsByClub)
@@ -1025,7 +1046,7 @@ namespace GalneRio.View.NewGui
             {
                 if (_exportMeetingCommand == null)
                 {
-                    _exportMeetingCommand = new RelayCommand(param => ExportMeeting((string)param), param => SelectedMeeting != null);
+                    _exportMeetingCommand = new RelayCommand(param => ReportFailedExport(() => ExportMeeting((string)param)), param => SelectedMeeting != null);
                 }
                 return _exportMeetingCommand;
             }
@@ -1055,7 +1076,7 @@ namespace GalneRio.View.NewGui
             {
                 if (_exportRoundCommand == null)
                 {
-                    _exportRoundCommand = new RelayCommand(param => ExportRound((string)param), param => SelectedMeetingElement != null && SelectedMeetingElement.Round != null);
+                    _exportRoundCommand = new RelayCommand(param => ReportFailedExport(() => ExportRound((string)param)), param => SelectedMeetingElement != null && SelectedMeetingElement.Round != null);
                 }
                 return _exportRoundCommand;
             }
