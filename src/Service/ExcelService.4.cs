@@ -114,65 +114,66 @@ namespace GalneRio.Service
             // Create a new workBook in the Excel
             Workbook workBook = excelApp.Workbooks.Add(Type.Missing);
 
-            // Get the sheet from the index workSheet
-            Worksheet workSheet = workBook.Worksheets[1];
-            // Modify the sheet
-            workSheet.PageSetup.CenterHeader = "&18KPI Programme";
-            workSheet.PageSetup.FitToPagesWide = 1;
-            // False removes the page-height limit, so the sheet is one page wide and as many pages
-            // tall as needed.
-            workSheet.PageSetup.FitToPagesTall = false;
-            // Zoom must be false for FitToPagesWide/Tall to take effect.
-            workSheet.PageSetup.Zoom = false;
-            workSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-
-            int row = 1;
-            int col = 1;
-            bool categoryEp = false;
-
-            // Each category gets its own column, starting at B. Its name goes in row 1 and its
-            // entry counts start at row 2.
-            foreach (Category cat in DataAccessService.Instance.Categories)
-            {
-                categoryEp = false;
-                row = 1;
-                // The column is moved forward for the header and then moved back. The first event
-                // of the category moves it forward again. For the first category: col goes 1→2
-                // (header in B1), back to 1, then 2 again, so the counts land in column B. The
-                // second category uses C, and so on.
-                col++;
-                workSheet.Cells[row, col] = cat.Name;
-                row++;
-                col--;
-
-                foreach (Epreuve ep in epreuves)
-                {
-                    // Event names in column A are rewritten for every category. They land on the
-                    // same rows because row restarts at 2 and the event order is fixed.
-                    workSheet.Cells[row, 1] = ep.Name;
-
-                    if (!categoryEp)
-                    {
-                        col++;
-                        categoryEp = true;
-                    }
-                    // Counts the teams of this event whose category matches by Id, not by
-                    // reference.
-                    workSheet.Cells[row, col] = ep.Teams.ToList().FindAll(t => t.Category.Id == cat.Id).Count;
-                    row++;
-                }
-            }
-
-            workSheet.Cells.Columns.AutoFit();
-
             try
             {
-                // Any exception from SaveAs is swallowed. The workbook is still closed and Excel
-                // released in finally.
+                // Get the sheet from the index workSheet
+                Worksheet workSheet = workBook.Worksheets[1];
+                // Modify the sheet
+                workSheet.PageSetup.CenterHeader = "&18KPI Programme";
+                workSheet.PageSetup.FitToPagesWide = 1;
+                // False removes the page-height limit, so the sheet is one page wide and as many pages
+                // tall as needed.
+                workSheet.PageSetup.FitToPagesTall = false;
+                // Zoom must be false for FitToPagesWide/Tall to take effect.
+                workSheet.PageSetup.Zoom = false;
+                workSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+
+                int row = 1;
+                int col = 1;
+                bool categoryEp = false;
+
+                // Each category gets its own column, starting at B. Its name goes in row 1 and its
+                // entry counts start at row 2.
+                foreach (Category cat in DataAccessService.Instance.Categories)
+                {
+                    categoryEp = false;
+                    row = 1;
+                    // The column is moved forward for the header and then moved back. The first event
+                    // of the category moves it forward again. For the first category: col goes 1→2
+                    // (header in B1), back to 1, then 2 again, so the counts land in column B. The
+                    // second category uses C, and so on.
+                    col++;
+                    workSheet.Cells[row, col] = cat.Name;
+                    row++;
+                    col--;
+
+                    foreach (Epreuve ep in epreuves)
+                    {
+                        // Event names in column A are rewritten for every category. They land on the
+                        // same rows because row restarts at 2 and the event order is fixed.
+                        workSheet.Cells[row, 1] = ep.Name;
+
+                        if (!categoryEp)
+                        {
+                            col++;
+                            categoryEp = true;
+                        }
+                        // Counts the teams of this event whose category matches by Id, not by
+                        // reference.
+                        workSheet.Cells[row, col] = ep.Teams.ToList().FindAll(t => t.Category.Id == cat.Id).Count;
+                        row++;
+                    }
+                }
+
+                workSheet.Cells.Columns.AutoFit();
+
+                // Any exception from SaveAs is passed on to the caller. The workbook is still closed
+                // and Excel released in finally.
                 workBook.SaveAs(finfo.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -216,243 +217,244 @@ namespace GalneRio.Service
             // Create a new workBook in the Excel
             Workbook workBook = excelApp.Workbooks.Add(Type.Missing);
 
-            // Get the sheet from the index workSheet
-            Worksheet workSheet = workBook.Worksheets[1];
-            // Modify the sheet
-            workSheet.PageSetup.CenterHeader = "&18StartList";
-            workSheet.PageSetup.FitToPagesWide = 1;
-            workSheet.PageSetup.FitToPagesTall = false;
-            workSheet.PageSetup.Zoom = false;
-            workSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-            string[,] header = { { "", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Temps" } };
-            string[,] headerc = { { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" } };
-
-            int row = 1;
-            int col = 1;
-            // The "HeaderBordure" style must exist in the workbook before any range below assigns
-            // it.
-            addSuperHeader(workBook);
-            addHeaderBordure(workBook);
-
-
-            int ligne = 1;
-            string txt = "";
-            int start = 0;
-            bool firstLicensed = true;
-            int startHeader = 0;
-            foreach (Epreuve ep in epreuves)
-            {
-                if (ep.Teams.Count > 0)
-                {
-                    col = 1;
-                    ligne = 1;
-                    // Event title row merged across A..G, the seven columns of the swimming
-                    // header.
-                    Microsoft.Office.Interop.Excel.Range rangeLab = workSheet.Range["A" + row, "G" + row];
-                    rangeLab.Merge();
-                    rangeLab.Style = "HeaderBordure";
-                    workSheet.Cells[row, col] = ep.Label;
-                    
-                    row++;
-                    Microsoft.Office.Interop.Excel.Range range = workSheet.Range["A" + row, "G" + row];
-                    range.Style = "HeaderBordure";
-                    range.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-                    // A 1×7 array fills A..G in a single call. Its size must match the range
-                    // width.
-                    range.Value2 = header;
-                    row++;
-
-
-                    List<Team> teamsList = ep.Teams.ToList();
-                    // Teams are placed in seed-time order before lines are numbered.
-                    teamsList.Sort(Comparer.CompareTeamByEngagementPerf);
-                    // First data row of this event. Black borders start here, below the blue
-                    // header.
-                    startHeader = row;
-                    foreach (Team team in teamsList)
-                    {
-                        if (!team.IsForfeit)
-                        {
-                            firstLicensed = true;
-                            foreach (Engagement eng in team.Engagements)
-                            {
-                                // Column A is left empty here because it holds the merged line
-                                // number.
-                                col = 2;
-                                Licensed licensed = eng.Licensed;
-                                if (!licensed.IsForfeit)
-                                {
-                                    workSheet.Cells[row, col] = licensed.LastName;
-                                    col++;
-                                    workSheet.Cells[row, col] = licensed.FirstName;
-                                    col++;
-                                    workSheet.Cells[row, col] = licensed.BirthDate.Year;
-                                    col++;
-                                    if (licensed.Category == null)
-                                    {
-                                        workSheet.Cells[row, col] = "";
-                                    }
-                                    else
-                                    {
-                                        workSheet.Cells[row, col] = licensed.Category.Name;
-                                    }
-                                    col++;
-                                    if (firstLicensed)
-                                    {
-                                        // Last row of this team's block. A team of 4 engagements
-                                        // starting at row 10 gives start = 13, so A10:A13, F10:F13
-                                        // and G10:G13 are merged. This matches the rows used
-                                        // because row advances for every engagement, forfeited or
-                                        // not.
-                                        start = row + team.Engagements.Count - 1;
-                                        if (ep.Type == SpecialityType.EauPlate)
-                                        {
-                                            // Line number merged over the team's rows. Column A is
-                                            // only used for flat-water events.
-                                            Microsoft.Office.Interop.Excel.Range range1 = workSheet.Range["A" + row, "A" + start];
-                                            range1.Merge();
-                                            range1.Value2 = ligne;
-                                        }
-                                        Microsoft.Office.Interop.Excel.Range range2 = workSheet.Range["F" + row, "F" + start];
-                                        range2.Merge();
-                                        // Club and seed time are taken from the first non-forfeit
-                                        // member and shown once per team.
-                                        range2.Value2 = licensed.Club.Name;
-                                        Microsoft.Office.Interop.Excel.Range range3 = workSheet.Range["G" + row, "G" + start];
-                                        range3.Merge();
-                                        txt = DateUtil.ParseTimeExcelToFormatString(eng.Perf);
-                                        range3.Value2 = txt;
-                                        firstLicensed = false;
-                                    }
-                                }
-                               // The row advances even for a forfeited member, so the team block
-                               // keeps the size of Engagements.Count.
-                               row++;
-                            }
-                        }
-                    // Line numbers advance once per team, forfeited teams included.
-                    ligne++;
-                    }
-                    // Black borders wrap every data row of the event, from startHeader to the last
-                    // row written.
-                    Microsoft.Office.Interop.Excel.Range range4 = workSheet.Range["A" + startHeader, "G" + (row - 1)];
-                    range4.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                }
-                // Leaves a blank row after each event. It also advances for events without teams.
-                row++;
-            }
-
-            foreach (Epreuve ep in epreuvesc)
-            {
-                if (ep.Teams.Count > 0)
-                {
-                    col = 1;
-                    ligne = 1;
-                    // Beach events use six columns (A..F) because they have no time column.
-                    Microsoft.Office.Interop.Excel.Range rangeLab = workSheet.Range["A" + row, "F" + row];
-                    rangeLab.Merge();
-                    rangeLab.Style = "HeaderBordure";
-                    workSheet.Cells[row, col] = ep.Label;
-
-                    row++;
-                    Microsoft.Office.Interop.Excel.Range range = workSheet.Range["A" + row, "F" + row];
-                    range.Style = "HeaderBordure";
-                    range.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-                    // The 1×6 header matches the A..F range.
-                    range.Value2 = headerc;
-                    row++;
-
-                    // Beach teams are listed by club name, then team last name, instead of seed
-                    // time.
-                    List<Team> teamsList = (from team in ep.Teams.ToList() select team).OrderBy(team => team.Club.Name).ThenBy(team => team.LastName).ToList();
-                    startHeader = row;
-                    foreach (Team team in teamsList)
-                    {
-                        if (!team.IsForfeit)
-                        {
-                            firstLicensed = true;
-                            foreach (Engagement eng in team.Engagements)
-                            {
-                                // Column A carries each athlete's race number, so writing starts
-                                // in column 1.
-                                col = 1;
-                                Licensed licensed = eng.Licensed;
-                                if (!licensed.IsForfeit)
-                                {
-                                    workSheet.Cells[row, col] = licensed.OrderNumber;
-                                    col++;
-                                    workSheet.Cells[row, col] = licensed.LastName;
-                                    col++;
-                                    workSheet.Cells[row, col] = licensed.FirstName;
-                                    col++;
-                                    workSheet.Cells[row, col] = licensed.BirthDate.Year;
-                                    col++;
-                                    if (licensed.Category == null)
-                                    {
-                                        workSheet.Cells[row, col] = "";
-                                    }
-                                    else
-                                    {
-                                        workSheet.Cells[row, col] = licensed.Category.Name;
-                                    }
-                                    col++;
-                                    
-                                    if (firstLicensed)
-                                    {
-                                        // Same block arithmetic as for flat water: club merged
-                                        // over rows row..row+Engagements.Count-1.
-                                        start = row + team.Engagements.Count - 1;
-                                        Microsoft.Office.Interop.Excel.Range range2 = workSheet.Range["F" + row, "F" + start];
-                                        range2.Merge();
-                                        range2.Value2 = licensed.Club.Name;
-                                        
-                                        firstLicensed = false;
-                                    }
-                                }
-                               // The row advances for forfeited members too, keeping the merged
-                               // club cell aligned with the team's rows.
-                               row++;
-                            }
-                        }
-                    }
-                    Microsoft.Office.Interop.Excel.Range range4 = workSheet.Range["A" + startHeader, "F" + (row - 1)];
-                    range4.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range4.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                }
-                // Blank separator row after each beach event.
-                row++;
-            }
-
-            // AutoFit runs after all cells are filled so column widths match the final contents.
-            workSheet.Cells.Columns.AutoFit();
-
             try
             {
+                // Get the sheet from the index workSheet
+                Worksheet workSheet = workBook.Worksheets[1];
+                // Modify the sheet
+                workSheet.PageSetup.CenterHeader = "&18StartList";
+                workSheet.PageSetup.FitToPagesWide = 1;
+                workSheet.PageSetup.FitToPagesTall = false;
+                workSheet.PageSetup.Zoom = false;
+                workSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+                string[,] header = { { "", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Temps" } };
+                string[,] headerc = { { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" } };
+
+                int row = 1;
+                int col = 1;
+                // The "HeaderBordure" style must exist in the workbook before any range below assigns
+                // it.
+                addSuperHeader(workBook);
+                addHeaderBordure(workBook);
+
+
+                int ligne = 1;
+                string txt = "";
+                int start = 0;
+                bool firstLicensed = true;
+                int startHeader = 0;
+                foreach (Epreuve ep in epreuves)
+                {
+                    if (ep.Teams.Count > 0)
+                    {
+                        col = 1;
+                        ligne = 1;
+                        // Event title row merged across A..G, the seven columns of the swimming
+                        // header.
+                        Microsoft.Office.Interop.Excel.Range rangeLab = workSheet.Range["A" + row, "G" + row];
+                        rangeLab.Merge();
+                        rangeLab.Style = "HeaderBordure";
+                        workSheet.Cells[row, col] = ep.Label;
+                    
+                        row++;
+                        Microsoft.Office.Interop.Excel.Range range = workSheet.Range["A" + row, "G" + row];
+                        range.Style = "HeaderBordure";
+                        range.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+                        // A 1×7 array fills A..G in a single call. Its size must match the range
+                        // width.
+                        range.Value2 = header;
+                        row++;
+
+
+                        List<Team> teamsList = ep.Teams.ToList();
+                        // Teams are placed in seed-time order before lines are numbered.
+                        teamsList.Sort(Comparer.CompareTeamByEngagementPerf);
+                        // First data row of this event. Black borders start here, below the blue
+                        // header.
+                        startHeader = row;
+                        foreach (Team team in teamsList)
+                        {
+                            if (!team.IsForfeit)
+                            {
+                                firstLicensed = true;
+                                foreach (Engagement eng in team.Engagements)
+                                {
+                                    // Column A is left empty here because it holds the merged line
+                                    // number.
+                                    col = 2;
+                                    Licensed licensed = eng.Licensed;
+                                    if (!licensed.IsForfeit)
+                                    {
+                                        workSheet.Cells[row, col] = licensed.LastName;
+                                        col++;
+                                        workSheet.Cells[row, col] = licensed.FirstName;
+                                        col++;
+                                        workSheet.Cells[row, col] = licensed.BirthDate.Year;
+                                        col++;
+                                        if (licensed.Category == null)
+                                        {
+                                            workSheet.Cells[row, col] = "";
+                                        }
+                                        else
+                                        {
+                                            workSheet.Cells[row, col] = licensed.Category.Name;
+                                        }
+                                        col++;
+                                        if (firstLicensed)
+                                        {
+                                            // Last row of this team's block. A team of 4 engagements
+                                            // starting at row 10 gives start = 13, so A10:A13, F10:F13
+                                            // and G10:G13 are merged. This matches the rows used
+                                            // because row advances for every engagement, forfeited or
+                                            // not.
+                                            start = row + team.Engagements.Count - 1;
+                                            if (ep.Type == SpecialityType.EauPlate)
+                                            {
+                                                // Line number merged over the team's rows. Column A is
+                                                // only used for flat-water events.
+                                                Microsoft.Office.Interop.Excel.Range range1 = workSheet.Range["A" + row, "A" + start];
+                                                range1.Merge();
+                                                range1.Value2 = ligne;
+                                            }
+                                            Microsoft.Office.Interop.Excel.Range range2 = workSheet.Range["F" + row, "F" + start];
+                                            range2.Merge();
+                                            // Club and seed time are taken from the first non-forfeit
+                                            // member and shown once per team.
+                                            range2.Value2 = licensed.Club.Name;
+                                            Microsoft.Office.Interop.Excel.Range range3 = workSheet.Range["G" + row, "G" + start];
+                                            range3.Merge();
+                                            txt = DateUtil.ParseTimeExcelToFormatString(eng.Perf);
+                                            range3.Value2 = txt;
+                                            firstLicensed = false;
+                                        }
+                                    }
+                                   // The row advances even for a forfeited member, so the team block
+                                   // keeps the size of Engagements.Count.
+                                   row++;
+                                }
+                            }
+                        // Line numbers advance once per team, forfeited teams included.
+                        ligne++;
+                        }
+                        // Black borders wrap every data row of the event, from startHeader to the last
+                        // row written.
+                        Microsoft.Office.Interop.Excel.Range range4 = workSheet.Range["A" + startHeader, "G" + (row - 1)];
+                        range4.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    }
+                    // Leaves a blank row after each event. It also advances for events without teams.
+                    row++;
+                }
+
+                foreach (Epreuve ep in epreuvesc)
+                {
+                    if (ep.Teams.Count > 0)
+                    {
+                        col = 1;
+                        ligne = 1;
+                        // Beach events use six columns (A..F) because they have no time column.
+                        Microsoft.Office.Interop.Excel.Range rangeLab = workSheet.Range["A" + row, "F" + row];
+                        rangeLab.Merge();
+                        rangeLab.Style = "HeaderBordure";
+                        workSheet.Cells[row, col] = ep.Label;
+
+                        row++;
+                        Microsoft.Office.Interop.Excel.Range range = workSheet.Range["A" + row, "F" + row];
+                        range.Style = "HeaderBordure";
+                        range.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+                        // The 1×6 header matches the A..F range.
+                        range.Value2 = headerc;
+                        row++;
+
+                        // Beach teams are listed by club name, then team last name, instead of seed
+                        // time.
+                        List<Team> teamsList = (from team in ep.Teams.ToList() select team).OrderBy(team => team.Club.Name).ThenBy(team => team.LastName).ToList();
+                        startHeader = row;
+                        foreach (Team team in teamsList)
+                        {
+                            if (!team.IsForfeit)
+                            {
+                                firstLicensed = true;
+                                foreach (Engagement eng in team.Engagements)
+                                {
+                                    // Column A carries each athlete's race number, so writing starts
+                                    // in column 1.
+                                    col = 1;
+                                    Licensed licensed = eng.Licensed;
+                                    if (!licensed.IsForfeit)
+                                    {
+                                        workSheet.Cells[row, col] = licensed.OrderNumber;
+                                        col++;
+                                        workSheet.Cells[row, col] = licensed.LastName;
+                                        col++;
+                                        workSheet.Cells[row, col] = licensed.FirstName;
+                                        col++;
+                                        workSheet.Cells[row, col] = licensed.BirthDate.Year;
+                                        col++;
+                                        if (licensed.Category == null)
+                                        {
+                                            workSheet.Cells[row, col] = "";
+                                        }
+                                        else
+                                        {
+                                            workSheet.Cells[row, col] = licensed.Category.Name;
+                                        }
+                                        col++;
+                                    
+                                        if (firstLicensed)
+                                        {
+                                            // Same block arithmetic as for flat water: club merged
+                                            // over rows row..row+Engagements.Count-1.
+                                            start = row + team.Engagements.Count - 1;
+                                            Microsoft.Office.Interop.Excel.Range range2 = workSheet.Range["F" + row, "F" + start];
+                                            range2.Merge();
+                                            range2.Value2 = licensed.Club.Name;
+                                        
+                                            firstLicensed = false;
+                                        }
+                                    }
+                                   // The row advances for forfeited members too, keeping the merged
+                                   // club cell aligned with the team's rows.
+                                   row++;
+                                }
+                            }
+                        }
+                        Microsoft.Office.Interop.Excel.Range range4 = workSheet.Range["A" + startHeader, "F" + (row - 1)];
+                        range4.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range4.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    }
+                    // Blank separator row after each beach event.
+                    row++;
+                }
+
+                // AutoFit runs after all cells are filled so column widths match the final contents.
+                workSheet.Cells.Columns.AutoFit();
+
                 workBook.SaveAs(finfo.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

@@ -120,5 +120,73 @@ namespace GalneRio.Tests
             Assert.StartsWith(Path.Combine(sample.Folder, "Video"),
                               Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "Result-*", SearchOption.AllDirectories).Single());
         }
+
+        [Fact]
+        public void ExportsThrowAndResetTheCursorWhenTheSaveFails()
+        {
+            // A unique event name keeps GenerateStartList2's folder in the home directory apart.
+            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = name;
+            string meetingFolder = Path.Combine(sample.Folder, sample.Pool.Label);
+            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
+            var exports = new List<Tuple<Action, string>>
+            {
+                Tuple.Create<Action, string>(() => ExcelService.GenerateStartList2(), Path.Combine(personal, "StartList.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgram(sample.Pool), Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgramFinal(sample.Pool), Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgram(sample.RelayElement),
+                                             Path.Combine(meetingFolder, "ProgrammeGenerale-Reunion 1-" + sample.Relay.Label + ".xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheet(sample.Pool), Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheetFinal(sample.Pool), Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateKPIProgram(), Path.Combine(sample.Folder, "KPIProgramme -" + name + ".xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateStartList(), Path.Combine(sample.Folder, "StartList -" + name + ".xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateOrderList(), Path.Combine(sample.Folder, "OrderList -" + name + ".xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateProgrammeVideo(sample.Pool), Path.Combine(sample.Folder, "Video", "Startlist-Reunion 1.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),
+                                             Path.Combine(meetingFolder, "Startlist-" + sample.Free50.Label + ".xlsx")),
+            };
+            try
+            {
+                foreach (var export in exports)
+                {
+                    Directory.CreateDirectory(export.Item2);
+                    Assert.ThrowsAny<Exception>(export.Item1);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                }
+            }
+            finally
+            {
+                Directory.Delete(personal, true);
+            }
+        }
+
+        [Fact]
+        public void ExportsResetTheCursorWhenFillingTheSheetFails()
+        {
+            // A licensee whose club the import did not find.
+            sample.Swimmers[0].Club = null;
+            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = name;
+            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
+            var exports = new List<Action>
+            {
+                () => ExcelService.GenerateStartList2(),
+                () => ExcelService.GenerateOrderList(),
+                () => ExcelService.GenerateProgrammeVideo(sample.Pool),
+                () => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),
+            };
+            try
+            {
+                foreach (Action export in exports)
+                {
+                    Assert.Throws<NullReferenceException>(export);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                }
+            }
+            finally
+            {
+                Directory.Delete(personal, true);
+            }
+        }
     }
 }
