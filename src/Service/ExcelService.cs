@@ -42,7 +42,7 @@ namespace GalneRio.Service
                 addHeaderBordure(wb);
 
                 sheets = wb.Sheets;
-                wsh = sheets.Add(wb.Worksheets, System.Type.Missing, sheets[1], System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
+                wsh = sheets.Add(sheets[1], System.Type.Missing, System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
                 wsh.Name = worksheetname;
 
                 // &16 sets the header font size, and each &B toggles bold around the sheet name.
@@ -131,7 +131,7 @@ namespace GalneRio.Service
                 addHeaderBordure(wb);
 
                 sheets = wb.Sheets;
-                wsh = sheets.Add(wb.Worksheets, System.Type.Missing, sheets[1], System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
+                wsh = sheets.Add(sheets[1], System.Type.Missing, System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
                 wsh.Name = worksheetname;
 
                 wsh.PageSetup.CenterHeader = "&16 &B" + worksheetname + "&B";
@@ -252,7 +252,7 @@ namespace GalneRio.Service
                 addHeaderBordure(wb);
 
                 sheets = wb.Sheets;
-                wsh = sheets.Add(wb.Worksheets, System.Type.Missing, sheets[1], System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
+                wsh = sheets.Add(sheets[1], System.Type.Missing, System.Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
                 wsh.Name = worksheetname;
 
                 // &16 sets the font size and &B switches bold on and off. The second line, at size 9,
