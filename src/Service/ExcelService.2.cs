@@ -97,8 +97,8 @@ namespace GalneRio.Service
                             heatResultCounter = heatResultCounter + 1;
                             ColumnCounter = 2;
                             var lic = engagement.Licensed;
-                            // Forfeit members get no row and RowCounter is not advanced, but they stay
-                            // in the Engagements count used for endRow.
+                            // Forfeit members get no row and RowCounter is not advanced, so they are
+                            // also left out of the count used for endRow.
                             if (lic.IsForfeit)
                             {
                                 continue;
@@ -112,10 +112,10 @@ namespace GalneRio.Service
                             if (first)
                             {
                                 first = false;
-                                // Rows for a team span from its first row through its member count
-                                // minus one. For example, 4 members starting at row 3 merge rows 3 to
-                                // 6.
-                                var endRow = RowCounter + heatResult.CurrentTeam.Engagements.Count - 1;
+                                // Rows for a team span from its first row through its count of
+                                // members not forfeit minus one. For example, 4 such members starting
+                                // at row 3 merge rows 3 to 6.
+                                var endRow = RowCounter + heatResult.CurrentTeam.Engagements.Count(e => !e.Licensed.IsForfeit) - 1;
                                 var engagementRange = oWSheet.Range["A" + RowCounter, "A" + endRow];
                                 engagementRange.Merge(Type.Missing);
                                 engagementRange.Value2 = heatResult.Heat.Label;
@@ -260,8 +260,8 @@ namespace GalneRio.Service
                     {
                         ColumnCounter = 1;
                         var first = true;
-                        // Forfeit members are skipped without taking a row, but they still count
-                        // toward endRow below.
+                        // Forfeit members are skipped without taking a row, and they do not count
+                        // toward endRow below either.
                         foreach (var engagement in heatResult.CurrentTeam.Engagements)
                         {
                             heatResultCounter = heatResultCounter + 1;
@@ -278,9 +278,9 @@ namespace GalneRio.Service
                             if (first)
                             {
                                 first = false;
-                                // The block spans the member count. For example, 3 members starting at
-                                // row 5 merge rows 5 to 7.
-                                var endRow = RowCounter + heatResult.CurrentTeam.Engagements.Count - 1;
+                                // The block spans the members not forfeit. For example, 3 such members
+                                // starting at row 5 merge rows 5 to 7.
+                                var endRow = RowCounter + heatResult.CurrentTeam.Engagements.Count(e => !e.Licensed.IsForfeit) - 1;
                                 var engagementRange = oWSheet.Range["A" + RowCounter, "A" + endRow];
                                 engagementRange.Merge(Type.Missing);
                                 engagementRange.Value2 = heatResult.Heat.Label;

@@ -115,10 +115,11 @@ namespace GalneRio.Service
                                     if (firstLine)
                                     {
                                         // The merged lane, club and time cells span one row per
-                                        // engagement of the team, counted before forfeited members
-                                        // are skipped. Example: row 10 with 3 engagements gives
-                                        // rows 10 to 12.
-                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - 1;
+                                        // engagement from this one to the team's last, since the
+                                        // forfeited members before it already took their rows.
+                                        // Example: 3 engagements, the first forfeited, reach here at
+                                        // row 11 and give rows 11 to 12.
+                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - hr.CurrentTeam.Engagements.IndexOf(infoEng) - 1;
                                         //format lane only for flat water events
                                         if (epreuve.Type == SpecialityType.EauPlate)
                                         {
@@ -145,8 +146,8 @@ namespace GalneRio.Service
                                     }
                                 }
                                 // The row advances even for a forfeited member, so that member
-                                // leaves a blank row inside the team's merged block and the block
-                                // height stays equal to Engagements.Count.
+                                // leaves a blank row in the team's block and the team takes
+                                // Engagements.Count rows.
                                 row++;
                             }
                         }
@@ -254,7 +255,7 @@ namespace GalneRio.Service
                                         // Rows run from the current row to the team's last
                                         // engagement, including forfeited members, which stay
                                         // blank.
-                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - 1;
+                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - hr.CurrentTeam.Engagements.IndexOf(infoEng) - 1;
                                         //format lane only for flat water events
                                         if (epreuve.Type == SpecialityType.EauPlate)
                                         {
@@ -379,9 +380,9 @@ namespace GalneRio.Service
 
                                     if (firstLine)
                                     {
-                                        // The block covers every engagement of the team, forfeited
-                                        // members included, which remain empty rows.
-                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - 1;
+                                        // The block runs from this engagement to the team's last,
+                                        // forfeited members included, which remain empty rows.
+                                        endRowFormated = row + hr.CurrentTeam.Engagements.Count - hr.CurrentTeam.Engagements.IndexOf(infoEng) - 1;
                                         //format lane only for flat water events
                                         if (roundType== SpecialityType.EauPlate)
                                         {

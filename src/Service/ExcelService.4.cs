@@ -310,10 +310,11 @@ namespace GalneRio.Service
                                         {
                                             // Last row of this team's block. A team of 4 engagements
                                             // starting at row 10 gives start = 13, so A10:A13, F10:F13
-                                            // and G10:G13 are merged. This matches the rows used
-                                            // because row advances for every engagement, forfeited or
-                                            // not.
-                                            start = row + team.Engagements.Count - 1;
+                                            // and G10:G13 are merged; if its first member is forfeited,
+                                            // this runs at row 11 and merges A11:A13, F11:F13 and
+                                            // G11:G13. This matches the rows used because row advances
+                                            // for every engagement, forfeited or not.
+                                            start = row + team.Engagements.Count - team.Engagements.IndexOf(eng) - 1;
                                             if (ep.Type == SpecialityType.EauPlate)
                                             {
                                                 // Line number merged over the team's rows. Column A is
@@ -420,8 +421,8 @@ namespace GalneRio.Service
                                         if (firstLicensed)
                                         {
                                             // Same block arithmetic as for flat water: club merged
-                                            // over rows row..row+Engagements.Count-1.
-                                            start = row + team.Engagements.Count - 1;
+                                            // from this row to the team's last row.
+                                            start = row + team.Engagements.Count - team.Engagements.IndexOf(eng) - 1;
                                             Microsoft.Office.Interop.Excel.Range range2 = workSheet.Range["F" + row, "F" + start];
                                             range2.Merge();
                                             range2.Value2 = licensed.Club.Name;

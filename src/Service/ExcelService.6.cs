@@ -393,7 +393,7 @@ namespace GalneRio.Service
                                     curCol++;
                                     if (bFirstMet)
                                     {
-                                        nMergeFirstCol = curRow+hr.CurrentTeam.Engagements.Count-1;
+                                        nMergeFirstCol = curRow+hr.CurrentTeam.Engagements.Count-hr.CurrentTeam.Engagements.IndexOf(curEng)-1;
                                         if (curEpreuve.Type == SpecialityType.EauPlate)
                                         {
                                             Excel.Range rLane = xlWorkSheet.Range[

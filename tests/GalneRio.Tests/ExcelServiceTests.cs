@@ -121,6 +121,51 @@ namespace GalneRio.Tests
                               Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "Result-*", SearchOption.AllDirectories).Single());
         }
 
+        /// <summary>
+        /// The merged blocks, on every sheet of the one workbook under the event folder whose name
+        /// starts so, that begin on a row where column B holds the name and run on below it.
+        /// </summary>
+        List<string> BlocksRunningPast(string fileNameStart, string name)
+        {
+            string file = Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "*.xlsx", SearchOption.AllDirectories)
+                                   .Single(f => Path.GetFileName(f).StartsWith(fileNameStart));
+            using (var workbook = new XLWorkbook(file))
+            {
+                return workbook.Worksheets.SelectMany(ws => ws.MergedRanges
+                    .Where(m => m.RowCount() > 1 && ws.Cell(m.FirstRow().RowNumber(), 2).GetString() == name)
+                    .Select(m => ws.Name + "!" + m.RangeAddress)).ToList();
+            }
+        }
+
+        [Fact]
+        public void TeamBlocksOfAForfeitFirstMemberEndWithTheTeam()
+        {
+            // Bernard withdraws; his teams stay in: the relay team 201 and a beach team he now
+            // shares with Thomas, both with Thomas's row as their first written row.
+            Team beachTeam = sample.Beach.GetTeamById(301);
+            var engagement = new Engagement { Id = 3012, Perf = new DateTime(), Licensed = sample.Swimmers[3], Team = beachTeam };
+            sample.Swimmers[3].AddEngagement(engagement);
+            beachTeam.AddEngagement(engagement);
+            sample.Swimmers[1].IsForfeit = true;
+            foreach (Engagement e in sample.Swimmers[1].Engagements) e.Team.IsForfeit = false;
+            sample.RelayElement.RoundType = RoundType.Finales;
+
+            var exports = new List<Tuple<Action, string>>
+            {
+                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheet(sample.Pool), "Chrono"),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheetFinal(sample.Pool), "Chrono"),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgram(sample.Pool), "ProgrammeGeneral-"),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgramFinal(sample.Pool), "ProgrammeGeneral-"),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateStartList(), "StartList"),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateRoundStartList(sample.RelayElement.Round, sample.Pool), "Startlist-"),
+            };
+            foreach (var export in exports)
+            {
+                export.Item1();
+                Assert.Empty(BlocksRunningPast(export.Item2, "Thomas"));
+            }
+        }
+
         [Fact]
         public void ExportsThrowAndResetTheCursorWhenTheSaveFails()
         {
