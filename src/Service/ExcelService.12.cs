@@ -56,7 +56,7 @@ namespace GalneRio.Service
                 dir.Create();
 
             // An existing file of the same name is overwritten by SaveAs, or the save fails
-            // silently below.
+            // below and the error goes to the caller.
             FileInfo fileInfo = new FileInfo(path + "\\" + fullFileName);
 
             // Start Excel and get Application object.
@@ -65,161 +65,161 @@ namespace GalneRio.Service
             // Get a new workbook.
             Excel.Workbook oWB = oXL.Workbooks.Add();
 
-            // Get the active sheet
-            Excel.Worksheet oSheet = (Excel.Worksheet)oWB.Worksheets[1];
-
-            Excel.Sheets oSheets = null;
-
-            int line = 1;
-            int col = 1;
-
-            int beginLine = 0;
-            int endLine = 0;
-
-            addSuperHeader(oWB);
-            addHeaderBordure(oWB);
-
-            oSheets = oWB.Sheets;
-
-            // The results sheet is inserted after the first sheet and becomes the one the table
-            // goes on; the sheet fetched above is not written to.
-            oSheet = oWB.Worksheets.Add(Type.Missing, oSheets[1], Type.Missing, XlSheetType.xlWorksheet);
-            oSheet.Name = "Resultat";
-            oSheet.PageSetup.CenterHeader = "&18Result " + excelFileName;
-            oSheet.PageSetup.FitToPagesWide = 1;
-            oSheet.PageSetup.FitToPagesTall = false;
-            oSheet.PageSetup.Zoom = false;
-            oSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-
-            // Row 1 stays empty; each heat then starts one row further down, so the first heat
-            // title lands on row 3.
-            line++;
-
-            List<HeatResult> hrs = new List<HeatResult>();
-
-            Excel.Range range1 = null;
-            Excel.Range range2 = null;
-
-            string range1Name = "";
-            string range2Name = "";
-
-            foreach (Heat h in selectedRound.Heats)
+            try
             {
+                // Get the active sheet
+                Excel.Worksheet oSheet = (Excel.Worksheet)oWB.Worksheets[1];
 
-                h.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
+                Excel.Sheets oSheets = null;
 
-                string[,] headers = new string[,]
-            {
+                int line = 1;
+                int col = 1;
+
+                int beginLine = 0;
+                int endLine = 0;
+
+                addSuperHeader(oWB);
+                addHeaderBordure(oWB);
+
+                oSheets = oWB.Sheets;
+
+                // The results sheet is inserted after the first sheet and becomes the one the table
+                // goes on; the sheet fetched above is not written to.
+                oSheet = oWB.Worksheets.Add(Type.Missing, oSheets[1], Type.Missing, XlSheetType.xlWorksheet);
+                oSheet.Name = "Resultat";
+                oSheet.PageSetup.CenterHeader = "&18Result " + excelFileName;
+                oSheet.PageSetup.FitToPagesWide = 1;
+                oSheet.PageSetup.FitToPagesTall = false;
+                oSheet.PageSetup.Zoom = false;
+                oSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+
+                // Row 1 stays empty; each heat then starts one row further down, so the first heat
+                // title lands on row 3.
+                line++;
+
+                List<HeatResult> hrs = new List<HeatResult>();
+
+                Excel.Range range1 = null;
+                Excel.Range range2 = null;
+
+                string range1Name = "";
+                string range2Name = "";
+
+                foreach (Heat h in selectedRound.Heats)
                 {
-                    "Position",
-                    "Numéro",
-                    "Nom",
-                    "Prénom",
-                    "Club"
-                }
-            };
 
-                col = 1;
+                    h.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
 
-                line++;
-
-                // Columns A to E match the five headers; changing the header count means changing
-                // "E" here and in the ranges below.
-                range2 = oSheet.Range["A" + line, "E" + line];
-
-                range2.Merge(Type.Missing);
-
-                range2.Value2 = h.Label;
-                range2.Style = "HeaderBordure";
-
-                line++;
-
-                range1Name = "A" + line;
-                range2Name = "E" + line;
-
-                range1 = oSheet.Range[range1Name, range2Name];
-                // Style is shared by every cell using the same named style, so setting Bold
-                // through it affects more than this header row.
-                range1.Style.Font.Bold = true;
-                range1.Font.Color = 0xFF0000;
-                range1.Interior.Color = 0xF5F5DC;
-                range1.Value2 = headers;
-                // This restyles the heat title range again, not the header row, since range2 still
-                // points at the title.
-                range2.Style = "HeaderBordure";
-                range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-                line++;
-
-                beginLine = line;
-
-                hrs.Clear();
-
-                // Ordering is done on this copy; the list built by ToList just above is never
-                // kept, so sorting it leaves the heat's own results untouched.
-                hrs = h.HeatResults.ToList();
-                hrs.Sort(Comparer.CompareHeatResultByPosition);
-
-                foreach (HeatResult hr in hrs)
+                    string[,] headers = new string[,]
                 {
+                    {
+                        "Position",
+                        "Numéro",
+                        "Nom",
+                        "Prénom",
+                        "Club"
+                    }
+                };
+
                     col = 1;
 
-                    // Disqualified is checked before forfeit, so an entry flagged as both shows
-                    // only "DQ". The description is appended with no separator.
-                    if (hr.IsDisqualified)
-                        oSheet.Cells[line, col] = "DQ" + hr.DisqDescription;
-                    else if (hr.IsForfeit)
-                        oSheet.Cells[line, col] = "Forfeit" + hr.DisqDescription;
-                    else
-                        oSheet.Cells[line, col] = hr.Position;
+                    line++;
 
-                    col += 1;
-                    oSheet.Cells[line, col] = hr.CurrentTeam.OrderNumber;
-                    col += 1;
-                    oSheet.Cells[line, col] = hr.CurrentTeam.LastName;
-                    col += 1;
-                    oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
-                    col += 1;
-                    oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
+                    // Columns A to E match the five headers; changing the header count means changing
+                    // "E" here and in the ranges below.
+                    range2 = oSheet.Range["A" + line, "E" + line];
 
-                    col += 1;
+                    range2.Merge(Type.Missing);
+
+                    range2.Value2 = h.Label;
+                    range2.Style = "HeaderBordure";
+
+                    line++;
+
+                    range1Name = "A" + line;
+                    range2Name = "E" + line;
+
+                    range1 = oSheet.Range[range1Name, range2Name];
+                    // Style is shared by every cell using the same named style, so setting Bold
+                    // through it affects more than this header row.
+                    range1.Style.Font.Bold = true;
+                    range1.Font.Color = 0xFF0000;
+                    range1.Interior.Color = 0xF5F5DC;
+                    range1.Value2 = headers;
+                    // This restyles the heat title range again, not the header row, since range2 still
+                    // points at the title.
+                    range2.Style = "HeaderBordure";
+                    range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                    range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                    range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                    range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                    range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                    range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+                    line++;
+
+                    beginLine = line;
+
+                    hrs.Clear();
+
+                    // Ordering is done on this copy; the list built by ToList just above is never
+                    // kept, so sorting it leaves the heat's own results untouched.
+                    hrs = h.HeatResults.ToList();
+                    hrs.Sort(Comparer.CompareHeatResultByPosition);
+
+                    foreach (HeatResult hr in hrs)
+                    {
+                        col = 1;
+
+                        // Disqualified is checked before forfeit, so an entry flagged as both shows
+                        // only "DQ". The description is appended with no separator.
+                        if (hr.IsDisqualified)
+                            oSheet.Cells[line, col] = "DQ" + hr.DisqDescription;
+                        else if (hr.IsForfeit)
+                            oSheet.Cells[line, col] = "Forfeit" + hr.DisqDescription;
+                        else
+                            oSheet.Cells[line, col] = hr.Position;
+
+                        col += 1;
+                        oSheet.Cells[line, col] = hr.CurrentTeam.OrderNumber;
+                        col += 1;
+                        oSheet.Cells[line, col] = hr.CurrentTeam.LastName;
+                        col += 1;
+                        oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
+                        col += 1;
+                        oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
+
+                        col += 1;
+                        line += 1;
+                    }
+
+                    // With a heat that has no results, endLine is one row above beginLine, so the
+                    // black border goes onto the header row instead of an empty block.
+                    endLine = line - 1;
+
+                    range1 = oSheet.Range["A" + beginLine, "E" + endLine];
+                    range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+
+                    // Leaves one blank row between heats.
                     line += 1;
                 }
 
-                // With a heat that has no results, endLine is one row above beginLine, so the
-                // black border goes onto the header row instead of an empty block.
-                endLine = line - 1;
+                // The range runs one row past the last written row; AutoFit after filling sizes
+                // columns to the longest name or club.
+                Excel.Range finalRange = oSheet.Range["A1", "E" + line];
+                finalRange.HorizontalAlignment = XlHAlign.xlHAlignLeft;
+                finalRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
+                finalRange.Cells.Columns.AutoFit();
 
-                range1 = oSheet.Range["A" + beginLine, "E" + endLine];
-                range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-
-                // Leaves one blank row between heats.
-                line += 1;
-            }
-
-            // The range runs one row past the last written row; AutoFit after filling sizes
-            // columns to the longest name or club.
-            Excel.Range finalRange = oSheet.Range["A1", "E" + line];
-            finalRange.HorizontalAlignment = XlHAlign.xlHAlignLeft;
-            finalRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
-            finalRange.Cells.Columns.AutoFit();
-
-            // Save the sheet and close
-            try
-            {
-                // A failed save is swallowed, so the caller gets no signal; the finally block
-                // still closes the workbook and quits Excel, which keeps the Excel process from
-                // lingering and restores the cursor.
+                // Save the sheet and close
+                // A failed save goes to the caller once the finally block has closed the workbook
+                // and quit Excel, which keeps the Excel process from lingering and restores the
+                // cursor.
                 oWB.SaveAs(fileInfo.FullName,
                 Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                 Type.Missing, XlSaveAsAccessMode.xlNoChange,
@@ -227,7 +227,7 @@ namespace GalneRio.Service
             }
             catch (Exception)
             {
-                
+                throw;
             }
             finally
             {
@@ -253,7 +253,7 @@ namespace GalneRio.Service
             if (!string.IsNullOrEmpty(path))
             {
                 // Unlike the results export, colons are not replaced here, so a label containing
-                // ":" yields an invalid file name and the save fails silently.
+                // ":" yields an invalid file name and the save fails.
                 string category = selectedRound.Epreuve.Label.Replace("/", "-");
                 // The round type's enum name is used as is, so the file reads
                 // "Result-<event>-Series" in English rather than "Séries".
@@ -285,152 +285,152 @@ namespace GalneRio.Service
                 // Get a new workbook.
                 Excel.Workbook oWB = oXL.Workbooks.Add();
 
-                // Get the active sheet
-                Excel.Worksheet oSheet = (Excel.Worksheet)oWB.Worksheets[1];
-
-                Excel.Sheets oSheets = null;
-
-                int line = 1;
-                int col = 1;
-
-                int beginLine = 0;
-                int endLine = 0;
-
-                addSuperHeader(oWB);
-                addHeaderBordure(oWB);
-
-                oSheets = oWB.Sheets;
-
-                oSheet = oWB.Worksheets.Add(Type.Missing, oSheets[1], Type.Missing, XlSheetType.xlWorksheet);
-                oSheet.Name = "Resultat";
-                // "&18" is the Excel header code for an 18-point font size.
-                oSheet.PageSetup.CenterHeader = "&18" + roundLabel;
-                oSheet.PageSetup.FitToPagesWide = 1;
-                oSheet.PageSetup.FitToPagesTall = false;
-                oSheet.PageSetup.Zoom = false;
-                oSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-
-                line++;
-
-                List<HeatResult> hrs = new List<HeatResult>();
-
-                Excel.Range range1 = null;
-                string range1Name = "";
-                string range2Name = "";
-
-                // The heat count is shown as "HEAT n - total". Example: heat 2 of 4 gives "RESULT
-                // - HEAT 2 - 4".
-                int cpt = selectedRound.Heats.Count;
-
-                foreach (Heat h in selectedRound.Heats)
+                try
                 {
+                    // Get the active sheet
+                    Excel.Worksheet oSheet = (Excel.Worksheet)oWB.Worksheets[1];
 
-                    h.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
+                    Excel.Sheets oSheets = null;
 
-                    string[,] headers = new string[,]
+                    int line = 1;
+                    int col = 1;
+
+                    int beginLine = 0;
+                    int endLine = 0;
+
+                    addSuperHeader(oWB);
+                    addHeaderBordure(oWB);
+
+                    oSheets = oWB.Sheets;
+
+                    oSheet = oWB.Worksheets.Add(Type.Missing, oSheets[1], Type.Missing, XlSheetType.xlWorksheet);
+                    oSheet.Name = "Resultat";
+                    // "&18" is the Excel header code for an 18-point font size.
+                    oSheet.PageSetup.CenterHeader = "&18" + roundLabel;
+                    oSheet.PageSetup.FitToPagesWide = 1;
+                    oSheet.PageSetup.FitToPagesTall = false;
+                    oSheet.PageSetup.Zoom = false;
+                    oSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+
+                    line++;
+
+                    List<HeatResult> hrs = new List<HeatResult>();
+
+                    Excel.Range range1 = null;
+                    string range1Name = "";
+                    string range2Name = "";
+
+                    // The heat count is shown as "HEAT n - total". Example: heat 2 of 4 gives "RESULT
+                    // - HEAT 2 - 4".
+                    int cpt = selectedRound.Heats.Count;
+
+                    foreach (Heat h in selectedRound.Heats)
                     {
+
+                        h.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
+
+                        string[,] headers = new string[,]
                         {
-                            "Position",
-                            "Numéro",
-                            "Nom",
-                            "Prénom",
-                            "Pays",
-                            "Club",
-                            "CIO"
-                        }
-                    };
+                            {
+                                "Position",
+                                "Numéro",
+                                "Nom",
+                                "Prénom",
+                                "Pays",
+                                "Club",
+                                "CIO"
+                            }
+                        };
 
-                    col = 1;
-                    oSheet.Cells[line, col] = "Epreuve";
-                    col++;
-                    oSheet.Cells[line, col] = h.ParentRound.Epreuve.Label;
-                    line++;
-                    line++;
-
-                    col = 1;
-                    oSheet.Cells[line, col] = "Course";
-                    col++;
-
-                    string heatLabel = "RESULT - ";
-                    // B final is checked before A final, so a heat flagged as both is labelled B.
-                    if (h.IsFinalB)
-                        heatLabel += "B FINAL ";
-                    else if (h.IsFinalA)
-                        heatLabel += "A FINAL ";
-                    else
-                        heatLabel += "HEAT " + h.Number + " - " + cpt;
-
-
-                    oSheet.Cells[line, col] = heatLabel;
-                    line++;
-
-
-                    range1Name = "A" + line;
-                    range2Name = "G" + line;
-
-                    range1 = oSheet.Range[range1Name, range2Name];
-                    range1.Style.Font.Bold = true;
-                    range1.Font.Color = 0xFF0000;
-                    range1.Interior.Color = 0xF5F5DC;
-                    range1.Value2 = headers;
-                    range1.Style = "HeaderBordure";
-                    range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-                    line++;
-
-                    beginLine = line;
-
-                    hrs.Clear();
-
-                    hrs = h.HeatResults.ToList();
-                    hrs.Sort(Comparer.CompareHeatResultByPosition);
-
-                    // Every entry prints Position, with no DQ or forfeit marking, and only five
-                    // values go into the seven header columns, so "Pays" is filled with the club
-                    // and "Club" and "CIO" stay empty under it.
-                    foreach (HeatResult hr in hrs)
-                    {
                         col = 1;
-                        oSheet.Cells[line, col] = hr.Position;
-                        col += 1;
-                        oSheet.Cells[line, col] = hr.CurrentTeam.OrderNumber;
-                        col += 1;
-                        oSheet.Cells[line, col] = hr.CurrentTeam.LastName;
-                        col += 1;
-                        oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
-                        col += 1;
-                        oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
+                        oSheet.Cells[line, col] = "Epreuve";
+                        col++;
+                        oSheet.Cells[line, col] = h.ParentRound.Epreuve.Label;
+                        line++;
+                        line++;
 
-                        col += 1;
+                        col = 1;
+                        oSheet.Cells[line, col] = "Course";
+                        col++;
+
+                        string heatLabel = "RESULT - ";
+                        // B final is checked before A final, so a heat flagged as both is labelled B.
+                        if (h.IsFinalB)
+                            heatLabel += "B FINAL ";
+                        else if (h.IsFinalA)
+                            heatLabel += "A FINAL ";
+                        else
+                            heatLabel += "HEAT " + h.Number + " - " + cpt;
+
+
+                        oSheet.Cells[line, col] = heatLabel;
+                        line++;
+
+
+                        range1Name = "A" + line;
+                        range2Name = "G" + line;
+
+                        range1 = oSheet.Range[range1Name, range2Name];
+                        range1.Style.Font.Bold = true;
+                        range1.Font.Color = 0xFF0000;
+                        range1.Interior.Color = 0xF5F5DC;
+                        range1.Value2 = headers;
+                        range1.Style = "HeaderBordure";
+                        range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+                        line++;
+
+                        beginLine = line;
+
+                        hrs.Clear();
+
+                        hrs = h.HeatResults.ToList();
+                        hrs.Sort(Comparer.CompareHeatResultByPosition);
+
+                        // Every entry prints Position, with no DQ or forfeit marking, and only five
+                        // values go into the seven header columns, so "Pays" is filled with the club
+                        // and "Club" and "CIO" stay empty under it.
+                        foreach (HeatResult hr in hrs)
+                        {
+                            col = 1;
+                            oSheet.Cells[line, col] = hr.Position;
+                            col += 1;
+                            oSheet.Cells[line, col] = hr.CurrentTeam.OrderNumber;
+                            col += 1;
+                            oSheet.Cells[line, col] = hr.CurrentTeam.LastName;
+                            col += 1;
+                            oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
+                            col += 1;
+                            oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
+
+                            col += 1;
+                            line += 1;
+                        }
+
+                        endLine = line - 1;
+
+                        range1 = oSheet.Range["A" + beginLine, "G" + endLine];
+                        range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+
                         line += 1;
                     }
 
-                    endLine = line - 1;
+                    Excel.Range finalRange = oSheet.Range["A1", "G" + line];
+                    finalRange.HorizontalAlignment = XlHAlign.xlHAlignCenter;
+                    finalRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
+                    finalRange.Cells.Columns.AutoFit();
 
-                    range1 = oSheet.Range["A" + beginLine, "G" + endLine];
-                    range1.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range1.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range1.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range1.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range1.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    range1.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-
-                    line += 1;
-                }
-
-                Excel.Range finalRange = oSheet.Range["A1", "G" + line];
-                finalRange.HorizontalAlignment = XlHAlign.xlHAlignCenter;
-                finalRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
-                finalRange.Cells.Columns.AutoFit();
-
-                // Save the sheet and close
-                try
-                {
+                    // Save the sheet and close
                     oWB.SaveAs(fileInfo.FullName,
                     Type.Missing, Type.Missing, Type.Missing, Type.Missing,
                     Type.Missing, XlSaveAsAccessMode.xlNoChange,
@@ -438,7 +438,7 @@ namespace GalneRio.Service
                 }
                 catch (Exception)
                 {
-                    
+                    throw;
                 }
                 finally
                 {

@@ -39,157 +39,157 @@ namespace GalneRio.Service
 
             Excel.Application xlApp = new Excel.Application();
             Excel.Workbook workbook = xlApp.Workbooks.Add(Type.Missing);
-            Excel.Worksheet ws = null;
-
-
-            List<Model.Heat> heats = round.Heats.ToList();
-            // Sorting heats first means each lane's list is filled in heat-number order, so rows
-            // on a sheet run by heat.
-            heats.Sort(Comparer.CompareHeatByNumber);
-
-            Dictionary<int, List<Model.HeatResult>> lanes = new Dictionary<int, List<Model.HeatResult>>();
-
-            foreach (Model.Heat heat in heats)
+            try
             {
-                foreach (Model.HeatResult hr in heat.HeatResults)
+                Excel.Worksheet ws = null;
+
+
+                List<Model.Heat> heats = round.Heats.ToList();
+                // Sorting heats first means each lane's list is filled in heat-number order, so rows
+                // on a sheet run by heat.
+                heats.Sort(Comparer.CompareHeatByNumber);
+
+                Dictionary<int, List<Model.HeatResult>> lanes = new Dictionary<int, List<Model.HeatResult>>();
+
+                foreach (Model.Heat heat in heats)
                 {
-                    if (lanes.Keys.Contains(hr.Lane))
+                    foreach (Model.HeatResult hr in heat.HeatResults)
                     {
-                        lanes[hr.Lane].Add(hr);
-                    }
-                    else
-                    {
-                        var results = new List<Model.HeatResult>();
-                        results.Add(hr);
-                        lanes.Add(hr.Lane, results);
+                        if (lanes.Keys.Contains(hr.Lane))
+                        {
+                            lanes[hr.Lane].Add(hr);
+                        }
+                        else
+                        {
+                            var results = new List<Model.HeatResult>();
+                            results.Add(hr);
+                            lanes.Add(hr.Lane, results);
+                        }
                     }
                 }
-            }
-            // Rebuilding the dictionary orders lanes by number. Worksheets.Add inserts each new
-            // sheet before the active one, so the tab order in the saved file follows from that
-            // insertion rule, not from this order alone.
-            lanes = lanes.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+                // Rebuilding the dictionary orders lanes by number. Worksheets.Add inserts each new
+                // sheet before the active one, so the tab order in the saved file follows from that
+                // insertion rule, not from this order alone.
+                lanes = lanes.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
 
 
-            // A 1x8 array so the whole header row A:H is written in one assignment.
-            string[,] title = {
+                // A 1x8 array so the whole header row A:H is written in one assignment.
+                string[,] title = {
+                    {
+                        "Série", "Nom","Prénom","Club","Temps 1 ","Temps 2 ","Temps 3","Temps Total" 
+                    }
+                };
+                Excel.Range range = null;
+                int row = 1;
+                int col = 3;
+                string a1 = "";
+                string a2 = "";
+                string nom = "";
+                string pr = "";
+                string club = "";
+                int count = 0;
+
+
+
+                foreach (KeyValuePair<int, List<Model.HeatResult>> lane in lanes)
                 {
-                    "Série", "Nom","Prénom","Club","Temps 1 ","Temps 2 ","Temps 3","Temps Total" 
-                }
-            };
-            Excel.Range range = null;
-            int row = 1;
-            int col = 3;
-            string a1 = "";
-            string a2 = "";
-            string nom = "";
-            string pr = "";
-            string club = "";
-            int count = 0;
-
-
-
-            foreach (KeyValuePair<int, List<Model.HeatResult>> lane in lanes)
-            {
-                ws = (Excel.Worksheet)workbook.Worksheets.Add();
-                ws.Name = "Ligne " + lane.Key;
+                    ws = (Excel.Worksheet)workbook.Worksheets.Add();
+                    ws.Name = "Ligne " + lane.Key;
 
                 
 
-                ws.PageSetup.FitToPagesWide = 1;
-                ws.PageSetup.FitToPagesTall = false;
-                ws.PageSetup.Zoom = false;
+                    ws.PageSetup.FitToPagesWide = 1;
+                    ws.PageSetup.FitToPagesTall = false;
+                    ws.PageSetup.Zoom = false;
 
-                ws.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
-                ws.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
-
-
-                row = 1;
-                var r = ws.Range["A1", "H1"];
-                r.Merge();
-                r.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
+                    ws.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
+                    ws.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
 
 
-                row++;
-                a1 = "A" + row;
-                a2 = "H" + row;
-                range = ws.Range[a1, a2];
-                range.Style.Font.Bold = true;
-                // Excel colours are BGR integers, so 16711680 (0xFF0000) is blue, not red.
-                range.Font.Color = 16711680;
-                range.Interior.Color = 16119260;
-                range.Value2 = title;
-
-                range.Columns.AutoFit();
+                    row = 1;
+                    var r = ws.Range["A1", "H1"];
+                    r.Merge();
+                    r.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
 
 
-                row++;
-                foreach (Model.HeatResult hr in lane.Value)
-                {
-                    col = 1;
-                    nom = "";
-                    pr = "";
-                    club = "";
-                    count = 0;
-
-                    // A team with several licensees gets one row, with names, first names and
-                    // clubs stacked on separate lines in the same cells; count only decides when
-                    // to insert the line break.
-                    foreach (Model.Licensed l in hr.CurrentTeam.GetRelatedLicenseds())
-                    {
-                        if (count != 0)
-                        {
-                            nom += "\n";
-                            pr += "\n";
-                            club += "\n";
-                        }
-                        nom += l.LastName;
-                        pr += l.FirstName;
-                        club += l.Club.Name;
-                        count++;
-                    }
-
-                    ws.Cells[row, col] = hr.Heat.Number;
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = nom;
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = pr;
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = club;
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    // Blank-space text gives the time columns some width when AutoFit runs,
-                    // leaving room to write times by hand.
-                    ws.Cells[row, col] = "           ";
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = "           ";
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = "           ";
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-                    ws.Cells[row, col] = "           ";
-                    ws.Cells[row, col].Style.Font.Size = 16;
-                    col++;
-
-                    // Refitting after every row lets column widths grow with the longest entry so
-                    // far; the last call decides the final widths.
-                    ws.Cells.Columns.AutoFit();
                     row++;
+                    a1 = "A" + row;
+                    a2 = "H" + row;
+                    range = ws.Range[a1, a2];
+                    range.Style.Font.Bold = true;
+                    // Excel colours are BGR integers, so 16711680 (0xFF0000) is blue, not red.
+                    range.Font.Color = 16711680;
+                    range.Interior.Color = 16119260;
+                    range.Value2 = title;
+
+                    range.Columns.AutoFit();
+
+
+                    row++;
+                    foreach (Model.HeatResult hr in lane.Value)
+                    {
+                        col = 1;
+                        nom = "";
+                        pr = "";
+                        club = "";
+                        count = 0;
+
+                        // A team with several licensees gets one row, with names, first names and
+                        // clubs stacked on separate lines in the same cells; count only decides when
+                        // to insert the line break.
+                        foreach (Model.Licensed l in hr.CurrentTeam.GetRelatedLicenseds())
+                        {
+                            if (count != 0)
+                            {
+                                nom += "\n";
+                                pr += "\n";
+                                club += "\n";
+                            }
+                            nom += l.LastName;
+                            pr += l.FirstName;
+                            club += l.Club.Name;
+                            count++;
+                        }
+
+                        ws.Cells[row, col] = hr.Heat.Number;
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = nom;
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = pr;
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = club;
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        // Blank-space text gives the time columns some width when AutoFit runs,
+                        // leaving room to write times by hand.
+                        ws.Cells[row, col] = "           ";
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = "           ";
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = "           ";
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+                        ws.Cells[row, col] = "           ";
+                        ws.Cells[row, col].Style.Font.Size = 16;
+                        col++;
+
+                        // Refitting after every row lets column widths grow with the longest entry so
+                        // far; the last call decides the final widths.
+                        ws.Cells.Columns.AutoFit();
+                        row++;
+                    }
                 }
-            }
-            try
-            {
-                // A failed save is swallowed, so the caller gets no sign that no file was written.
+                // A failed save goes to the caller once Excel is closed below.
                 workbook.SaveAs(file.FullName);
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {

@@ -120,5 +120,87 @@ namespace GalneRio.Tests
             Assert.StartsWith(Path.Combine(sample.Folder, "Video"),
                               Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "Result-*", SearchOption.AllDirectories).Single());
         }
+
+        [Fact]
+        public void ProgrammesChronoSheetsAndBeachResultsReportAFailedSave()
+        {
+            // The event name is made unique: the chrono sheets are written under the user's documents.
+            string eventName = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = eventName;
+            string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
+            string chrono = documents + "\\" + eventName + "\\Chrono\\\\";
+            string video = DataAccessService.Instance.CurrentEvent.VideoPath + "\\";
+            string coast = Path.Combine(sample.Folder, "Reunion 2");
+            Round beachRound = sample.BeachElement.Round;
+            string beachLabel = beachRound.Epreuve.Label.Replace("/", "-");
+            // The programmes are named after the minute: both the current one and the next are blocked.
+            Func<string, string[]> stamped = name => new[] { DateTime.Now, DateTime.Now.AddMinutes(1) }
+                .Select(t => name + t.Hour + "-" + t.Minute + ".xlsx").ToArray();
+            var exports = new (Action export, string[] targets)[]
+            {
+                (() => ExcelService.GenerateBeachProgrammeVideo(sample.Coast), stamped(video + "Startlist-Reunion 2")),
+                (() => ExcelService.GenerateBeachProgramme(sample.Coast), stamped(coast + @"\Programme-Reunion 2")),
+                (() => ExcelService.GenerateChronoSheet(sample.Series), new[] { chrono + "Chrono - " + sample.Series.Epreuve.Label.Replace("*", "x") + ".xlsx" }),
+                (() => ExcelService.GenerateSwimSheet(sample.Pool), new[] { Path.Combine(sample.Folder, "Reunion 1") + "\\Chrono - Reunion 1.xlsx" }),
+                (() => ExcelService.GenerateFinalChronoSheet(sample.Finals.Heats.First(h => h.IsFinalA)), new[] { chrono + "Chrono - Finale A.xlsx" }),
+                (() => ExcelService.GenerateHeatBeachResult(beachRound, sample.Coast), new[] { Path.Combine(coast, "Resultat") + "\\" + beachLabel.Replace(":", "-") + "-Séries.xlsx" }),
+                (() => ExcelService.GenerateHeatBeachResultVideo(beachRound), new[] { video + "Result-" + beachLabel + "-Series.xlsx" }),
+                (() => ExcelService.GenerateHeatSwimResultByCateg(sample.Series), new[] { Path.Combine(sample.Folder, "Reunion 1", "Resultat") + @"\Résultat-" + sample.Series.Epreuve.Label.Replace("/", "-") + ".xlsx" }),
+            };
+            try
+            {
+                foreach (var (export, targets) in exports)
+                {
+                    // A folder where the file should go: the save cannot write it.
+                    foreach (string target in targets)
+                    {
+                        Directory.CreateDirectory(target);
+                    }
+                    Assert.ThrowsAny<Exception>(export);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                }
+            }
+            finally
+            {
+                // Only what this test made under the documents is removed.
+                if (Directory.Exists(Path.Combine(documents, eventName)))
+                {
+                    Directory.Delete(Path.Combine(documents, eventName), true);
+                }
+                if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
+                {
+                    Directory.Delete(documents);
+                }
+            }
+        }
+
+        [Fact]
+        public void ExportsStoppedEarlyResetTheWaitCursor()
+        {
+            // An element whose round is not generated yet, and a round without any result.
+            sample.Coast.MeetingElements.Add(new MeetingElement { Epreuve = sample.Beach, RoundType = RoundType.Finales, Order = 2, Meeting = sample.Coast });
+            Round relay = sample.RelayElement.Round;
+            foreach (Heat heat in relay.Heats)
+            {
+                heat.HeatResults.Clear();
+            }
+            var exports = new Action[]
+            {
+                () => ExcelService.GenerateBeachProgrammeVideo(sample.Coast),
+                () => ExcelService.GenerateBeachProgramme(sample.Coast),
+                () => ExcelService.GenerateSwimSheet(sample.Coast),
+                () => ExcelService.GenerateHeatSwimResultByCateg(relay),
+            };
+            foreach (Action export in exports)
+            {
+                Assert.ThrowsAny<Exception>(export);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+
+            // No video folder: nothing is written.
+            DataAccessService.Instance.CurrentEvent.VideoPath = null;
+            ExcelService.GenerateBeachProgrammeVideo(sample.Pool);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+        }
     }
 }
