@@ -49,14 +49,16 @@ namespace GalneRio.Service
                 WS.PageSetup.Zoom = false;
                 WS.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
                 WS.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
-                // Each array holds nine labels, one for each row of the label column. Only the first
-                // set is followed by values; the other two sets write labels only.
-                string[,] DAJoGV = {{"Epreuve:", "Nom:", "Prénom:", "Licence:",
-               "Catégorie:", "Club:", "Temps:", "Série:","Ligne:"}};
-                string[,] tous = { { "Epreuve:", "Nom:", "Nom:", "Nom:", "Nom:", "Club:", "Temps:", "Série:", "Ligne:" } };
-                string[,] relais = { { "Epreuve:", "Nom:", "Nom:", "", "", "Club:", "Temps:", "Série:", "Ligne:" } };
+                // Each array is one column of nine labels, one for each row of the label column.
+                // Only the first set is followed by values; the other two sets write labels only.
+                string[,] DAJoGV = {{"Epreuve:"}, {"Nom:"}, {"Prénom:"}, {"Licence:"},
+               {"Catégorie:"}, {"Club:"}, {"Temps:"}, {"Série:"},{"Ligne:"}};
+                string[,] tous = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
+                string[,] relais = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "" }, { "" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
 
                 int index = 1;
+                // Rows of the pages already filled: each page holds four sheets in 45 rows.
+                int page = 0;
                 int colonne = 2;
                 int ligne = 2;
                 string eventName = DataAccessService.Instance.CurrentEvent.Name;
@@ -81,30 +83,29 @@ namespace GalneRio.Service
                     {//for each series
                         foreach (HeatResult hr in heat.HeatResults)
                         {
-                            // Index picks one of four sheet slots in a two-by-two grid. Top rows start
-                            // at row 2 and bottom rows at row 25. Left sheets start at column 2 and
-                            // right sheets at column 7.
+                            // Index picks one of four sheet slots in a two-by-two grid on the current
+                            // page. Top rows start at row 2 of the page and bottom rows at row 25. Left
+                            // sheets start at column 2 and right sheets at column 7.
                             if (index == 1)
                             {
-                                ligne = 2;
+                                ligne = page + 2;
                                 colonne = 2;
                             }
                             else if (index == 2)
                             {
-                                ligne = 2;
+                                ligne = page + 2;
                                 colonne = 7;
 
                             }
                             else if (index == 3)
                             {
-                                ligne = 25;
+                                ligne = page + 25;
                                 colonne = 2;
                             }
                             else if (index == 4)
                             {
-                                ligne = 25;
+                                ligne = page + 25;
                                 colonne = 7;
-                                index = 1;
 
                             }
                             // The header is merged across the sheet's three value columns, starting
@@ -224,9 +225,10 @@ namespace GalneRio.Service
                                 // This keeps the row where the first timekeeper box starts, so the
                                 // final-time box can line up with it.
                                 int colonne2 = ligne;
-                                colonne = 1;
-                                // Each timekeeper box is three rows tall. The label sits in column 1
-                                // and the blank writing space is merged across the next two columns.
+                                colonne--;
+                                // Each timekeeper box is three rows tall. The label sits in the sheet's
+                                // label column and the blank writing space is merged across the next
+                                // two columns.
                                 // Moving ligne on by 3 stacks the boxes with no gap between them.
                                 CR = (Excel.Range)WS.Cells[ligne, colonne];
                                 CR1 = WS.Cells[ligne + 2, colonne];
@@ -266,7 +268,8 @@ namespace GalneRio.Service
                                 MCR = WS.Range[CR2, CR3];
                                 MCR.Merge(System.Reflection.Missing.Value);
                                 MCR.Value2 = "";
-                                // The final-time label sits in column 4, spanning two rows level with
+                                // The final-time label sits three columns right of the label column
+                                // (column 4 on the left), spanning two rows level with
                                 // the first timekeeper box. Its blank box spans the seven rows below
                                 // it, down to the bottom of the third timekeeper box.
                                 colonne = colonne + 3;
@@ -294,11 +297,13 @@ namespace GalneRio.Service
 
                             index++;
                             // Once four sheets have been placed, a horizontal page break is added
-                            // above row 46.
+                            // below them (above row 46 on the first page) and the next sheet starts
+                            // the next page in the first slot.
                             if (index > 4)
                             {
-                                WS.HPageBreaks.Add(WS.Range["A46", Type.Missing]);
-
+                                page += 45;
+                                WS.HPageBreaks.Add(WS.Range["A" + (page + 1), Type.Missing]);
+                                index = 1;
                             }
                         }
                     }

@@ -392,13 +392,16 @@ namespace GalneRio.Service
                         hrs = h.HeatResults.ToList();
                         hrs.Sort(Comparer.CompareHeatResultByPosition);
 
-                        // Every entry prints Position, with no DQ or forfeit marking, and only five
-                        // values go into the seven header columns, so "Pays" is filled with the club
-                        // and "Club" and "CIO" stay empty under it.
                         foreach (HeatResult hr in hrs)
                         {
                             col = 1;
-                            oSheet.Cells[line, col] = hr.Position;
+                            // DQ and forfeit entries are marked as in the results export above.
+                            if (hr.IsDisqualified)
+                                oSheet.Cells[line, col] = "DQ" + hr.DisqDescription;
+                            else if (hr.IsForfeit)
+                                oSheet.Cells[line, col] = "Forfeit" + hr.DisqDescription;
+                            else
+                                oSheet.Cells[line, col] = hr.Position;
                             col += 1;
                             oSheet.Cells[line, col] = hr.CurrentTeam.OrderNumber;
                             col += 1;
@@ -406,7 +409,17 @@ namespace GalneRio.Service
                             col += 1;
                             oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
                             col += 1;
+                            // As in the other video exports, "Pays" gets the CIO code of the club's
+                            // country and "CIO" the country code; a club missing from the country
+                            // file leaves both empty.
+                            string country, cio;
+                            DataAccessService.Instance.DictCountry.TryGetValue(hr.CurrentTeam.ClubName.Trim(), out country);
+                            DataAccessService.Instance.DictCountryCIO.TryGetValue(country ?? "", out cio);
+                            oSheet.Cells[line, col] = cio;
+                            col += 1;
                             oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
+                            col += 1;
+                            oSheet.Cells[line, col] = country;
 
                             col += 1;
                             line += 1;

@@ -202,5 +202,44 @@ namespace GalneRio.Tests
             ExcelService.GenerateBeachProgrammeVideo(sample.Pool);
             Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
         }
+
+        [Fact]
+        public void SwimSheetGivesEachTimingSheetItsOwnPlace()
+        {
+            ExcelService.GenerateSwimSheet(sample.Pool);
+            string file = Directory.GetFiles(sample.Folder, "Chrono - Reunion 1.xlsx", SearchOption.AllDirectories).Single();
+            using (var workbook = new XLWorkbook(file))
+            {
+                IXLWorksheet ws = workbook.Worksheet("Fiches Nage");
+                // The first sheet's labels run down column A, one per row.
+                Assert.Equal(new[] { "Epreuve:", "Nom:", "Ligne:" }, new[] { "A4", "A5", "A12" }.Select(a => ws.Cell(a).GetString()));
+                // The second sheet, on the right, keeps its swimmer and has its own timekeeper boxes.
+                Assert.Equal("Petit", ws.Cell("G5").GetString());
+                Assert.Equal("Chrono 1", ws.Cell("F14").GetString());
+                Assert.StartsWith("Temps", ws.Cell("I14").GetString());
+                // Four sheets a page: the fifth opens the second page, top left.
+                Assert.Equal("Dubois", ws.Cell("B50").GetString());
+                Assert.Equal(new[] { 45, 90 }, ws.PageSetup.RowBreaks);
+            }
+        }
+
+        [Fact]
+        public void BeachVideoResultsFillCountryColumnsAndMarkDisqualifications()
+        {
+            Round beachRound = sample.BeachElement.Round;
+            List<HeatResult> results = beachRound.Heats.First().HeatResults.ToList();
+            results[1].IsDisqualified = true;
+            results[2].IsForfeit = true;
+            ExcelService.GenerateHeatBeachResultVideo(beachRound);
+            string file = Directory.GetFiles(sample.Folder, "Result-*", SearchOption.AllDirectories).Single();
+            using (var workbook = new XLWorkbook(file))
+            {
+                Func<string, IXLRow> row = name => workbook.Worksheet("Resultat").RowsUsed().Single(r => r.Cell(3).GetString() == name);
+                // Pays, Club, CIO
+                Assert.Equal(new[] { "BEL", "Belgique", "BE" }, new[] { 5, 6, 7 }.Select(c => row("Thomas").Cell(c).GetString()));
+                Assert.Equal("DQ", row("Bernard").Cell(1).GetString());
+                Assert.Equal("Forfeit", row("Dubois").Cell(1).GetString());
+            }
+        }
     }
 }
