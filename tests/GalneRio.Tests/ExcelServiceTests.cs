@@ -233,5 +233,126 @@ namespace GalneRio.Tests
                 Directory.Delete(personal, true);
             }
         }
+
+        [Fact]
+        public void ProgrammesChronoSheetsAndBeachResultsReportAFailedSave()
+        {
+            // The event name is made unique: the chrono sheets are written under the user's documents.
+            string eventName = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = eventName;
+            string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
+            string chrono = documents + "\\" + eventName + "\\Chrono\\\\";
+            string video = DataAccessService.Instance.CurrentEvent.VideoPath + "\\";
+            string coast = Path.Combine(sample.Folder, "Reunion 2");
+            Round beachRound = sample.BeachElement.Round;
+            string beachLabel = beachRound.Epreuve.Label.Replace("/", "-");
+            // The programmes are named after the minute: both the current one and the next are blocked.
+            Func<string, string[]> stamped = name => new[] { DateTime.Now, DateTime.Now.AddMinutes(1) }
+                .Select(t => name + t.Hour + "-" + t.Minute + ".xlsx").ToArray();
+            var exports = new (Action export, string[] targets)[]
+            {
+                (() => ExcelService.GenerateBeachProgrammeVideo(sample.Coast), stamped(video + "Startlist-Reunion 2")),
+                (() => ExcelService.GenerateBeachProgramme(sample.Coast), stamped(coast + @"\Programme-Reunion 2")),
+                (() => ExcelService.GenerateChronoSheet(sample.Series), new[] { chrono + "Chrono - " + sample.Series.Epreuve.Label.Replace("*", "x") + ".xlsx" }),
+                (() => ExcelService.GenerateSwimSheet(sample.Pool), new[] { Path.Combine(sample.Folder, "Reunion 1") + "\\Chrono - Reunion 1.xlsx" }),
+                (() => ExcelService.GenerateFinalChronoSheet(sample.Finals.Heats.First(h => h.IsFinalA)), new[] { chrono + "Chrono - Finale A.xlsx" }),
+                (() => ExcelService.GenerateHeatBeachResult(beachRound, sample.Coast), new[] { Path.Combine(coast, "Resultat") + "\\" + beachLabel.Replace(":", "-") + "-Séries.xlsx" }),
+                (() => ExcelService.GenerateHeatBeachResultVideo(beachRound), new[] { video + "Result-" + beachLabel + "-Series.xlsx" }),
+                (() => ExcelService.GenerateHeatSwimResultByCateg(sample.Series), new[] { Path.Combine(sample.Folder, "Reunion 1", "Resultat") + @"\Résultat-" + sample.Series.Epreuve.Label.Replace("/", "-") + ".xlsx" }),
+            };
+            try
+            {
+                foreach (var (export, targets) in exports)
+                {
+                    // A folder where the file should go: the save cannot write it.
+                    foreach (string target in targets)
+                    {
+                        Directory.CreateDirectory(target);
+                    }
+                    Assert.ThrowsAny<Exception>(export);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                }
+            }
+            finally
+            {
+                // Only what this test made under the documents is removed.
+                if (Directory.Exists(Path.Combine(documents, eventName)))
+                {
+                    Directory.Delete(Path.Combine(documents, eventName), true);
+                }
+                if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
+                {
+                    Directory.Delete(documents);
+                }
+            }
+        }
+
+        [Fact]
+        public void ExportsStoppedEarlyResetTheWaitCursor()
+        {
+            // An element whose round is not generated yet, and a round without any result.
+            sample.Coast.MeetingElements.Add(new MeetingElement { Epreuve = sample.Beach, RoundType = RoundType.Finales, Order = 2, Meeting = sample.Coast });
+            Round relay = sample.RelayElement.Round;
+            foreach (Heat heat in relay.Heats)
+            {
+                heat.HeatResults.Clear();
+            }
+            var exports = new Action[]
+            {
+                () => ExcelService.GenerateBeachProgrammeVideo(sample.Coast),
+                () => ExcelService.GenerateBeachProgramme(sample.Coast),
+                () => ExcelService.GenerateSwimSheet(sample.Coast),
+                () => ExcelService.GenerateHeatSwimResultByCateg(relay),
+            };
+            foreach (Action export in exports)
+            {
+                Assert.ThrowsAny<Exception>(export);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+
+            // No video folder: nothing is written.
+            DataAccessService.Instance.CurrentEvent.VideoPath = null;
+            ExcelService.GenerateBeachProgrammeVideo(sample.Pool);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+        }
+
+        [Fact]
+        public void SwimSheetGivesEachTimingSheetItsOwnPlace()
+        {
+            ExcelService.GenerateSwimSheet(sample.Pool);
+            string file = Directory.GetFiles(sample.Folder, "Chrono - Reunion 1.xlsx", SearchOption.AllDirectories).Single();
+            using (var workbook = new XLWorkbook(file))
+            {
+                IXLWorksheet ws = workbook.Worksheet("Fiches Nage");
+                // The first sheet's labels run down column A, one per row.
+                Assert.Equal(new[] { "Epreuve:", "Nom:", "Ligne:" }, new[] { "A4", "A5", "A12" }.Select(a => ws.Cell(a).GetString()));
+                // The second sheet, on the right, keeps its swimmer and has its own timekeeper boxes.
+                Assert.Equal("Petit", ws.Cell("G5").GetString());
+                Assert.Equal("Chrono 1", ws.Cell("F14").GetString());
+                Assert.StartsWith("Temps", ws.Cell("I14").GetString());
+                // Four sheets a page: the fifth opens the second page, top left.
+                Assert.Equal("Dubois", ws.Cell("B50").GetString());
+                Assert.Equal(new[] { 45, 90 }, ws.PageSetup.RowBreaks);
+            }
+        }
+
+        [Fact]
+        public void BeachVideoResultsFillCountryColumnsAndMarkDisqualifications()
+        {
+            Round beachRound = sample.BeachElement.Round;
+            List<HeatResult> results = beachRound.Heats.First().HeatResults.ToList();
+            results[1].IsDisqualified = true;
+            results[2].IsForfeit = true;
+            ExcelService.GenerateHeatBeachResultVideo(beachRound);
+            string file = Directory.GetFiles(sample.Folder, "Result-*", SearchOption.AllDirectories).Single();
+            using (var workbook = new XLWorkbook(file))
+            {
+                Func<string, IXLRow> row = name => workbook.Worksheet("Resultat").RowsUsed().Single(r => r.Cell(3).GetString() == name);
+                // Pays, Club, CIO
+                Assert.Equal(new[] { "BEL", "Belgique", "BE" }, new[] { 5, 6, 7 }.Select(c => row("Thomas").Cell(c).GetString()));
+                Assert.Equal("DQ", row("Bernard").Cell(1).GetString());
+                Assert.Equal("Forfeit", row("Dubois").Cell(1).GetString());
+            }
+        }
     }
 }
