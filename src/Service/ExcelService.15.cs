@@ -18,11 +18,10 @@ namespace GalneRio.Service {
         /// folder; nothing is written when that path is null or empty.
         /// </summary>
         public static void GenerateHeatSwimResult(Round selectedRound) {
-            // The wait cursor is reset only in the finally block, so it stays set if an exception
-            // is thrown before the save step.
-            System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
             string defaultPath = DataAccessService.Instance.CurrentEvent.VideoPath;
             if (!string.IsNullOrEmpty(defaultPath)) {
+                // The wait cursor is set only when a file is made, and the finally block resets it.
+                System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
                 string replaceString = selectedRound.Epreuve.Label.Replace("/", "-");
                 String file = "Result-" + replaceString + "-" + selectedRound.RoundType.ToString();
                 if (selectedRound.Category != null) {
@@ -41,147 +40,149 @@ namespace GalneRio.Service {
                 Microsoft.Office.Interop.Excel.Application objExcel = new Microsoft.Office.Interop.Excel.
                     Application();
                 Microsoft.Office.Interop.Excel.Workbook objBook = objExcel.Workbooks.Add();
-                Worksheet worksheet = objBook.Worksheets[1];
-                // addSuperHeader and addHeaderBordure run on the workbook before the "Resultat"
-                // sheet exists; the "HeaderBordure" style applied to each table header is used by
-                // name here.
-                Sheets excelSheets = null;
-                int startRow = 1;
-                int row = 1;
-                int rowStartBordered = 0;
-                int rowEndBordered = 0;
-                int heatNumberParRound = 0;
-                addSuperHeader(objBook);
+                try {
+                    Worksheet worksheet = objBook.Worksheets[1];
+                    // addSuperHeader and addHeaderBordure run on the workbook before the "Resultat"
+                    // sheet exists; the "HeaderBordure" style applied to each table header is used by
+                    // name here.
+                    Sheets excelSheets = null;
+                    int startRow = 1;
+                    int row = 1;
+                    int rowStartBordered = 0;
+                    int rowEndBordered = 0;
+                    int heatNumberParRound = 0;
+                    addSuperHeader(objBook);
 
-                addHeaderBordure(objBook);
-                excelSheets = objBook.Sheets;
-                // Inserting before the first sheet makes "Resultat" the first tab of the workbook.
-                worksheet = excelSheets.Add(excelSheets[1], Type.Missing, Type.Missing, XlSheetType.xlWorksheet);
-                worksheet.Name = "Resultat";
-                worksheet.PageSetup.CenterHeader = "&18" + file;
-                worksheet.PageSetup.FitToPagesWide = 1;
-                // Fit to one page wide with any number of pages tall; Zoom must be false for the
-                // FitToPages settings to take effect.
-                worksheet.PageSetup.FitToPagesTall = false;
-                worksheet.PageSetup.Zoom = false;
-                worksheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+                    addHeaderBordure(objBook);
+                    excelSheets = objBook.Sheets;
+                    // Inserting before the first sheet makes "Resultat" the first tab of the workbook.
+                    worksheet = excelSheets.Add(excelSheets[1], Type.Missing, Type.Missing, XlSheetType.xlWorksheet);
+                    worksheet.Name = "Resultat";
+                    worksheet.PageSetup.CenterHeader = "&18" + file;
+                    worksheet.PageSetup.FitToPagesWide = 1;
+                    // Fit to one page wide with any number of pages tall; Zoom must be false for the
+                    // FitToPages settings to take effect.
+                    worksheet.PageSetup.FitToPagesTall = false;
+                    worksheet.PageSetup.Zoom = false;
+                    worksheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
 
-                // Row 1 stays empty, so the first heat block starts at row 2.
-                startRow++;
-
-                List<HeatResult> hrResult = new List<HeatResult>();
-                Range newRange = null;
-                string rgStartBordure = "";
-                string rgEndBordure = "";
-                // Used in titles such as "HEAT 2 - 4", meaning heat 2 of 4 in this round.
-                heatNumberParRound = selectedRound.Heats.Count;
-                foreach (var heat in selectedRound.Heats.OrderBy(h => h.Number)) {
-                    string[,] headerValues = {
-                            {"Position","Nom", "Prénom", "Pays", "Club","Temps", "CIO"}
-                        };
-                    // Despite its name, row holds the column index; columns 1 to 7 map to A to G.
-                    row = 1;
-                    worksheet.Cells[startRow, row] = "Epreuve";
-                    row++;
-                    worksheet.Cells[startRow, row] = heat.ParentRound.Epreuve.Label;
-
-                    startRow++;
-                    // Two increments leave a blank row between the event line and the heat title.
+                    // Row 1 stays empty, so the first heat block starts at row 2.
                     startRow++;
 
-                    row = 1;
-                    worksheet.Cells[startRow, row] = "Course";
-                    row++;
-                    string heatName = "RESULT - ";
-                    // A heat marked both as final B and as final A is titled as final B.
-                    if (heat.IsFinalB) {
-                        heatName += "B FINAL ";
-                    } else if (heat.IsFinalA) {
-                        heatName += "A FINAL ";
-                    } else {
-                        heatName += "HEAT " + heat.Number + " - " + heatNumberParRound;
-                    }
-
-                    worksheet.Cells[startRow, row] = heatName;
-
-                    startRow++;
-                    rgStartBordure = "A" + startRow;
-                    rgEndBordure = "G" + startRow;
-                    newRange = worksheet.Range[rgStartBordure, rgEndBordure];
-                    newRange.Font.Bold = true;
-                    newRange.Font.Color = 0x000000FF;
-                    newRange.Interior.Color = 0x00F00F0F;
-                    // Assigning a 1 x 7 array fills A to G of this row in one call.
-                    newRange.Value2 = headerValues;
-                    newRange.Style = "HeaderBordure";
-                    newRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Blue);
-                    newRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Blue);
-                    newRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Blue);
-                    newRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Blue);
-                    newRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Blue);
-                    newRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Blue);
-
-                    startRow++;
-                    rowStartBordered = startRow;
-                    hrResult.Clear();
-                    hrResult = heat.HeatResults.ToList();
-                    hrResult.Sort(Comparer.CompareHeatResultByPosition);
-
-                    foreach (var currentHeatResult in hrResult) {
+                    List<HeatResult> hrResult = new List<HeatResult>();
+                    Range newRange = null;
+                    string rgStartBordure = "";
+                    string rgEndBordure = "";
+                    // Used in titles such as "HEAT 2 - 4", meaning heat 2 of 4 in this round.
+                    heatNumberParRound = selectedRound.Heats.Count;
+                    foreach (var heat in selectedRound.Heats.OrderBy(h => h.Number)) {
+                        string[,] headerValues = {
+                                {"Position","Nom", "Prénom", "Pays", "Club","Temps", "CIO"}
+                            };
+                        // Despite its name, row holds the column index; columns 1 to 7 map to A to G.
                         row = 1;
-                        worksheet.Cells[startRow, row] = currentHeatResult.Position;
+                        worksheet.Cells[startRow, row] = "Epreuve";
                         row++;
-                        worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.LastName;
-                        row++;
-                        worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.FirstName;
-                        row++;
+                        worksheet.Cells[startRow, row] = heat.ParentRound.Epreuve.Label;
 
-                        // Country is looked up by the trimmed club name, then its CIO entry; an
-                        // unknown key in either dictionary throws and leaves the save unreached.
-                        string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                        worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
-                        row++;
+                        startRow++;
+                        // Two increments leave a blank row between the event line and the heat title.
+                        startRow++;
 
-                        worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.ClubName;
+                        row = 1;
+                        worksheet.Cells[startRow, row] = "Course";
                         row++;
+                        string heatName = "RESULT - ";
+                        // A heat marked both as final B and as final A is titled as final B.
+                        if (heat.IsFinalB) {
+                            heatName += "B FINAL ";
+                        } else if (heat.IsFinalA) {
+                            heatName += "A FINAL ";
+                        } else {
+                            heatName += "HEAT " + heat.Number + " - " + heatNumberParRound;
+                        }
 
-                        worksheet.Cells[startRow, row] = DateUtil.ParseTimeExcelToFormatString(currentHeatResult.EngPerf);
-                        // The cell holds the text returned by ParseTimeExcelToFormatString; this
-                        // format applies if Excel stores it as a number.
-                        worksheet.Cells[startRow, row].NumberFormat = "mm:ss,00";
-                        row++;
+                        worksheet.Cells[startRow, row] = heatName;
 
-                        worksheet.Cells[startRow, row] = countrysimple;
-                        row++;
+                        startRow++;
+                        rgStartBordure = "A" + startRow;
+                        rgEndBordure = "G" + startRow;
+                        newRange = worksheet.Range[rgStartBordure, rgEndBordure];
+                        newRange.Font.Bold = true;
+                        newRange.Font.Color = 0x000000FF;
+                        newRange.Interior.Color = 0x00F00F0F;
+                        // Assigning a 1 x 7 array fills A to G of this row in one call.
+                        newRange.Value2 = headerValues;
+                        newRange.Style = "HeaderBordure";
+                        newRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Blue);
+                        newRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Blue);
+                        newRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Blue);
+                        newRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Blue);
+                        newRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Blue);
+                        newRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Blue);
+
+                        startRow++;
+                        rowStartBordered = startRow;
+                        hrResult.Clear();
+                        hrResult = heat.HeatResults.ToList();
+                        hrResult.Sort(Comparer.CompareHeatResultByPosition);
+
+                        foreach (var currentHeatResult in hrResult) {
+                            row = 1;
+                            worksheet.Cells[startRow, row] = currentHeatResult.Position;
+                            row++;
+                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.LastName;
+                            row++;
+                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.FirstName;
+                            row++;
+
+                            // Country is looked up by the trimmed club name, then its CIO entry; an
+                            // unknown key in either dictionary throws, and the finally block still
+                            // closes Excel.
+                            string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
+                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
+                            row++;
+
+                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.ClubName;
+                            row++;
+
+                            worksheet.Cells[startRow, row] = DateUtil.ParseTimeExcelToFormatString(currentHeatResult.EngPerf);
+                            // The cell holds the text returned by ParseTimeExcelToFormatString; this
+                            // format applies if Excel stores it as a number.
+                            worksheet.Cells[startRow, row].NumberFormat = "mm:ss,00";
+                            row++;
+
+                            worksheet.Cells[startRow, row] = countrysimple;
+                            row++;
+                            startRow++;
+                        }
+
+                        // With no results this gives rowEndBordered = rowStartBordered - 1, so the
+                        // border range covers the header row and the row after it.
+                        rowEndBordered = startRow - 1;
+
+                        newRange = worksheet.Range["A" + rowStartBordered, "G" + rowEndBordered];
+                        newRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
+                        newRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
+                        newRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
+                        newRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Black);
+                        newRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Black);
+                        newRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Black);
+
+                        // Leaves one blank row before the next heat block.
                         startRow++;
                     }
-
-                    // With no results this gives rowEndBordered = rowStartBordered - 1, so the
-                    // border range covers the header row and the row after it.
-                    rowEndBordered = startRow - 1;
-
-                    newRange = worksheet.Range["A" + rowStartBordered, "G" + rowEndBordered];
-                    newRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
-                    newRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
-                    newRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
-                    newRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Black);
-                    newRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Black);
-                    newRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Black);
-
-                    // Leaves one blank row before the next heat block.
-                    startRow++;
-                }
-                // Column G is outside this range, so the country code column is neither centered
-                // nor auto-fitted.
-                newRange = worksheet.Range["A1", "F" + startRow];
-                newRange.HorizontalAlignment = XlHAlign.xlHAlignCenter;
-                newRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
-                newRange.Cells.Columns.AutoFit();
+                    // Column G is outside this range, so the country code column is neither centered
+                    // nor auto-fitted.
+                    newRange = worksheet.Range["A1", "F" + startRow];
+                    newRange.HorizontalAlignment = XlHAlign.xlHAlignCenter;
+                    newRange.VerticalAlignment = XlVAlign.xlVAlignCenter;
+                    newRange.Cells.Columns.AutoFit();
 
 
-                try {
                     objBook.SaveAs(excelFile.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-                } catch (Exception e) {
+                } catch (Exception) {
+                    throw;
                 } finally {
                     //Close excel
                     objBook.Close(Type.Missing, Type.Missing, Type.Missing);

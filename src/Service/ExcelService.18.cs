@@ -71,159 +71,159 @@ namespace GalneRio.Service
 
                 //on créé un fichier excel
                 Microsoft.Office.Interop.Excel._Workbook validationWorkBook = excel.Workbooks.Add(System.Type.Missing);
-
-                //on défini la feuille de calcul (l'onglet actuel).
-                Microsoft.Office.Interop.Excel._Worksheet validationWorkSheet = validationWorkBook.Worksheets[1];
-
-                Sheets excelSheets = null;
-
-                int currentRowIndex = 1;
-                int currentColumnIndex = 1;
-
-                //Add super header and Bordure
-                addSuperHeader(validationWorkBook);
-                addHeaderBordure(validationWorkBook);
-
-                excelSheets = validationWorkBook.Sheets;
-                // The results sheet is inserted after the first sheet of the new workbook and
-                // becomes the sheet that is filled.
-                validationWorkSheet = (_Worksheet)validationWorkBook.Worksheets.Add(Type.Missing, excelSheets[1], Type.Missing, XlSheetType.xlWorksheet);
-                validationWorkSheet.Name = "Resultat";
-                // "&18" is the Excel header code that sets the header text to 18 point.
-                validationWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
-                validationWorkSheet.PageSetup.FitToPagesWide = 1;
-                // Zoom must be false for the FitToPages settings to apply; width fits one page and
-                // the height is left free to run onto several pages.
-                validationWorkSheet.PageSetup.FitToPagesTall = false;
-                validationWorkSheet.PageSetup.Zoom = false;
-                validationWorkSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-                currentRowIndex++;
-
-                List<HeatResult> heatResults = new List<HeatResult>();
-
-                //On ajoute le tableau
-                Microsoft.Office.Interop.Excel.Range headerRange;
-
-                string rowRef1 = string.Empty;
-                string rowRef2 = string.Empty;
-
-                heatFinal.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
-                string[,] entete = {
-                                        {"Position","Numéro","Nom", "Prénom","Pays", "Club", "CIO"}
-                                    };
-
-                currentColumnIndex = 1;
-                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Epreuve";
-                currentColumnIndex++;
-                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = selectedRound.Epreuve.Label;
-                currentRowIndex++;
-
-                currentRowIndex++;
-                currentColumnIndex = 1;
-                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Course";
-
-                currentColumnIndex++;
-                validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = courseName;
-                currentRowIndex++;
-
-                // A to G covers the seven titles in entete, one cell each.
-                rowRef1 = "A" + currentRowIndex;
-                rowRef2 = "G" + currentRowIndex;
-
-                headerRange = validationWorkSheet.get_Range(rowRef1, rowRef2);
-                headerRange.Style.Font.Bold = true;
-                headerRange.Font.Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Interior.Color = ColorTranslator.ToOle(Color.FromArgb(220, 245, 245));
-
-                headerRange.Value2 = entete;
-                // The named style is applied before the borders so the blue edges set next are not
-                // replaced by it.
-                headerRange.Style = "HeaderBordure";
-
-                headerRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Blue);
-                headerRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Blue);
-
-                currentRowIndex++;
-
-                int firstRowData = currentRowIndex;
-                heatResults.Clear();
-                heatResults = heatFinal.HeatResults.ToList();
-                heatResults.Sort(Comparer.CompareHeatResultByPosition);
-                foreach (HeatResult hr in heatResults)
-                {
-                    currentColumnIndex = 1;
-                    int position = 1;
-                    if (heatFinal.IsFinalA)
-                    {
-                        position = hr.Position;
-                    }
-                    else if (heatFinal.IsFinalB)
-                    {
-                        // B-final places are shifted down by 8 so the B final counts from its own
-                        // first place, e.g. an overall Position of 9 is written as 1 and 12 as 4.
-                        position = hr.Position - 8;
-                    }
-
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;
-
-                    currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;
-
-                    currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.LastName;
-
-                    currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
-
-                    currentColumnIndex++;
-                    // The club name is trimmed and looked up to get a country, and that country is
-                    // looked up to get its CIO code; either lookup throws if its key is absent,
-                    // which ends the export before the save and outside the try/finally.
-                    string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                    // The fifth column gets the CIO code, while the country name itself goes in
-                    // the seventh column below.
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
-
-
-                    currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
-
-                    currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
-
-                    currentRowIndex++;
-                }
-                // If there are no results, lastRowData is the header row, so the black border
-                // range covers only that row.
-                int lastRowData = currentRowIndex - 1;
-
-                Microsoft.Office.Interop.Excel.Range dataBorderRange = validationWorkSheet.get_Range("A" + firstRowData, "G" + lastRowData);
-                dataBorderRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
-                dataBorderRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
-                dataBorderRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
-                dataBorderRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Black);
-                dataBorderRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Black);
-                dataBorderRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Black);
-
-
-                currentRowIndex++;
-
-
-                // The alignment and autofit range runs from A1 down to one blank row past the
-                // data.
-                Microsoft.Office.Interop.Excel.Range dataRange = validationWorkSheet.get_Range("A1", "G" + currentRowIndex);
-                dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
-                dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
-                dataRange.Cells.Columns.AutoFit();
-
-
-                //Save and close current excel document
                 try
                 {
+
+                    //on défini la feuille de calcul (l'onglet actuel).
+                    Microsoft.Office.Interop.Excel._Worksheet validationWorkSheet = validationWorkBook.Worksheets[1];
+
+                    Sheets excelSheets = null;
+
+                    int currentRowIndex = 1;
+                    int currentColumnIndex = 1;
+
+                    //Add super header and Bordure
+                    addSuperHeader(validationWorkBook);
+                    addHeaderBordure(validationWorkBook);
+
+                    excelSheets = validationWorkBook.Sheets;
+                    // The results sheet is inserted after the first sheet of the new workbook and
+                    // becomes the sheet that is filled.
+                    validationWorkSheet = (_Worksheet)validationWorkBook.Worksheets.Add(Type.Missing, excelSheets[1], Type.Missing, XlSheetType.xlWorksheet);
+                    validationWorkSheet.Name = "Resultat";
+                    // "&18" is the Excel header code that sets the header text to 18 point.
+                    validationWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
+                    validationWorkSheet.PageSetup.FitToPagesWide = 1;
+                    // Zoom must be false for the FitToPages settings to apply; width fits one page and
+                    // the height is left free to run onto several pages.
+                    validationWorkSheet.PageSetup.FitToPagesTall = false;
+                    validationWorkSheet.PageSetup.Zoom = false;
+                    validationWorkSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+                    currentRowIndex++;
+
+                    List<HeatResult> heatResults = new List<HeatResult>();
+
+                    //On ajoute le tableau
+                    Microsoft.Office.Interop.Excel.Range headerRange;
+
+                    string rowRef1 = string.Empty;
+                    string rowRef2 = string.Empty;
+
+                    heatFinal.HeatResults.ToList().Sort(Comparer.CompareHeatResultByPosition);
+                    string[,] entete = {
+                                            {"Position","Numéro","Nom", "Prénom","Pays", "Club", "CIO"}
+                                        };
+
+                    currentColumnIndex = 1;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Epreuve";
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = selectedRound.Epreuve.Label;
+                    currentRowIndex++;
+
+                    currentRowIndex++;
+                    currentColumnIndex = 1;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Course";
+
+                    currentColumnIndex++;
+                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = courseName;
+                    currentRowIndex++;
+
+                    // A to G covers the seven titles in entete, one cell each.
+                    rowRef1 = "A" + currentRowIndex;
+                    rowRef2 = "G" + currentRowIndex;
+
+                    headerRange = validationWorkSheet.get_Range(rowRef1, rowRef2);
+                    headerRange.Style.Font.Bold = true;
+                    headerRange.Font.Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Interior.Color = ColorTranslator.ToOle(Color.FromArgb(220, 245, 245));
+
+                    headerRange.Value2 = entete;
+                    // The named style is applied before the borders so the blue edges set next are not
+                    // replaced by it.
+                    headerRange.Style = "HeaderBordure";
+
+                    headerRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Blue);
+                    headerRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Blue);
+
+                    currentRowIndex++;
+
+                    int firstRowData = currentRowIndex;
+                    heatResults.Clear();
+                    heatResults = heatFinal.HeatResults.ToList();
+                    heatResults.Sort(Comparer.CompareHeatResultByPosition);
+                    foreach (HeatResult hr in heatResults)
+                    {
+                        currentColumnIndex = 1;
+                        int position = 1;
+                        if (heatFinal.IsFinalA)
+                        {
+                            position = hr.Position;
+                        }
+                        else if (heatFinal.IsFinalB)
+                        {
+                            // B-final places are shifted down by 8 so the B final counts from its own
+                            // first place, e.g. an overall Position of 9 is written as 1 and 12 as 4.
+                            position = hr.Position - 8;
+                        }
+
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;
+
+                        currentColumnIndex++;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;
+
+                        currentColumnIndex++;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.LastName;
+
+                        currentColumnIndex++;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
+
+                        currentColumnIndex++;
+                        // The club name is trimmed and looked up to get a country, and that country is
+                        // looked up to get its CIO code; either lookup throws if its key is absent,
+                        // which ends the export before the save, and the finally block still cleans up.
+                        string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
+                        // The fifth column gets the CIO code, while the country name itself goes in
+                        // the seventh column below.
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
+
+
+                        currentColumnIndex++;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
+
+                        currentColumnIndex++;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
+
+                        currentRowIndex++;
+                    }
+                    // If there are no results, lastRowData is the header row, so the black border
+                    // range covers only that row.
+                    int lastRowData = currentRowIndex - 1;
+
+                    Microsoft.Office.Interop.Excel.Range dataBorderRange = validationWorkSheet.get_Range("A" + firstRowData, "G" + lastRowData);
+                    dataBorderRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
+                    dataBorderRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
+                    dataBorderRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
+                    dataBorderRange.Borders[XlBordersIndex.xlEdgeTop].Color = ColorTranslator.ToOle(Color.Black);
+                    dataBorderRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = ColorTranslator.ToOle(Color.Black);
+                    dataBorderRange.Borders[XlBordersIndex.xlInsideVertical].Color = ColorTranslator.ToOle(Color.Black);
+
+
+                    currentRowIndex++;
+
+
+                    // The alignment and autofit range runs from A1 down to one blank row past the
+                    // data.
+                    Microsoft.Office.Interop.Excel.Range dataRange = validationWorkSheet.get_Range("A1", "G" + currentRowIndex);
+                    dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
+                    dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
+                    dataRange.Cells.Columns.AutoFit();
+
+
+                    //Save and close current excel document
                     validationWorkBook.SaveAs(fileInfo.FullName,
                                         Missing.Value,
                                         Missing.Value,
@@ -239,6 +239,7 @@ namespace GalneRio.Service
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {

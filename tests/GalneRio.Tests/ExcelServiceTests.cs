@@ -120,5 +120,52 @@ namespace GalneRio.Tests
             Assert.StartsWith(Path.Combine(sample.Folder, "Video"),
                               Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "Result-*", SearchOption.AllDirectories).Single());
         }
+
+        [Fact]
+        public void ExportsThatCannotSaveThrowAndResetTheCursor()
+        {
+            string label = sample.Free50.Label, video = Path.Combine(sample.Folder, "Video");
+            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
+            Round beachRound = sample.BeachElement.Round;
+            var saves = new List<Tuple<Action, string>>
+            {
+                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResult2(sample.Series), Path.Combine(sample.Folder, "Reunion 1", "Resultat", "Result-" + label + ".xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResult(sample.Series), Path.Combine(video, "Result-" + label + "-Series.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResultVideo(sample.Series), Path.Combine(video, "Result-" + label + "-Series.xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals), Path.Combine(video, "Result-" + label + "-A FINAL .xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals), Path.Combine(video, "Result-" + label + "-A FINAL .xlsx")),
+                Tuple.Create<Action, string>(() => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast), Path.Combine(sample.Folder, "Reunion 2", "Admin", sample.Beach.Label + "-Séries.xlsx")),
+            };
+            foreach (Tuple<Action, string> save in saves)
+            {
+                // A folder where the file should go: the save cannot write it.
+                Directory.CreateDirectory(save.Item2);
+                Assert.ThrowsAny<Exception>(save.Item1);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+        }
+
+        [Fact]
+        public void ExportsThatFailWhileFillingTheSheetResetTheCursor()
+        {
+            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
+            // Martin's club is missing from the country file and he has no category.
+            sample.Swimmers[0].Club = new Club { Id = 12, Name = "Atlantide", FullName = "Equipe d'Atlantide", Affiliation = 3 };
+            sample.Swimmers[0].Category = null;
+            var exports = new List<Action>
+            {
+                () => ExcelService.GenerateHeatSwimResult2(sample.Series),
+                () => ExcelService.GenerateHeatSwimResult(sample.Series),
+                () => ExcelService.GenerateHeatSwimResultVideo(sample.Series),
+                () => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals),
+                () => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals),
+                () => { sample.Swimmers[0].Club = null; ExcelService.GenerateDisplayBeachSheets(sample.BeachElement.Round, sample.Coast); },
+            };
+            foreach (Action export in exports)
+            {
+                Assert.ThrowsAny<Exception>(export);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+        }
     }
 }
