@@ -20,7 +20,7 @@ namespace GalneRio.Service
         {
             Mouse.OverrideCursor = Cursors.Wait;
             List<Result> results = ResultService.ComputeResults(selectedRound);
-            results.OrderBy(r => r.HeatResult.Perf);
+            results.Sort(Comparer.CompareResultByPosition);
             List<Meeting> meetings = DataAccessService.Instance.CurrentEvent.Meetings.ToList();
             MeetingElement me = null;
 

@@ -140,7 +140,7 @@ namespace GalneRio.Service {
                             // unknown key in either dictionary throws, and the finally block still
                             // closes Excel.
                             string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
+                            worksheet.Cells[startRow, row] = countrysimple;
                             row++;
 
                             worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.ClubName;
@@ -152,7 +152,7 @@ namespace GalneRio.Service {
                             worksheet.Cells[startRow, row].NumberFormat = "mm:ss,00";
                             row++;
 
-                            worksheet.Cells[startRow, row] = countrysimple;
+                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
                             row++;
                             startRow++;
                         }
@@ -172,8 +172,8 @@ namespace GalneRio.Service {
                         // Leaves one blank row before the next heat block.
                         startRow++;
                     }
-                    // Column G is outside this range, so the country code column is neither centered
-                    // nor auto-fitted.
+                    // Column G is outside this range, so the CIO code column is neither centered nor
+                    // auto-fitted.
                     newRange = worksheet.Range["A1", "F" + startRow];
                     newRange.HorizontalAlignment = XlHAlign.xlHAlignCenter;
                     newRange.VerticalAlignment = XlVAlign.xlVAlignCenter;

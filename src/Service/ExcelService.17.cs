@@ -65,6 +65,7 @@ namespace GalneRio.Service
                     // For a heat this reads as the heat number and the total number of heats. For
                     // example, heat 2 of 5 gives "RESULT - HEAT 2 - 5".
                     coursePhrase += "HEAT " + heatFinal.Number + " - " + nbHeats;
+                    fileName += "HEAT " + heatFinal.Number;
                 }
 
 
@@ -185,7 +186,7 @@ namespace GalneRio.Service
                         colonne = 1;
 
                         // Position relative ou absolue pour les finaux A et B
-                        int position = 1;
+                        int position = hr.Position;
                         if (heatFinal.IsFinalA)
                         {
                             position = hr.Position;
@@ -208,7 +209,7 @@ namespace GalneRio.Service
                         // country is not in either dictionary, the lookup throws KeyNotFoundException
                         // before anything is saved.
                         string abrCountry = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
+                        worksheetResultat.Cells[currentLine, colonne] = abrCountry;
                         colonne++;
 
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.ClubName;
@@ -219,7 +220,7 @@ namespace GalneRio.Service
                         worksheetResultat.Cells[currentLine, colonne].NumberFormat = "mm:ss,00";
                         colonne++;
 
-                        worksheetResultat.Cells[currentLine, colonne] = abrCountry;
+                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
                         colonne++;
 
                         currentLine++;

@@ -51,6 +51,7 @@ namespace GalneRio.Service
                 else
                 {
                     courseName += "HEAT " + heatFinal.Number + " - " + nbHeats;
+                    fileName += "HEAT " + heatFinal.Number;
                 }
 
                 string fullfileNameExtension = fileName + ".xlsx";
@@ -62,8 +63,8 @@ namespace GalneRio.Service
                 }
 
                 // For example, a label "Sprint/Relay" with category "U19" on a B final gives
-                // "Result-Sprint-Relay--U19B FINAL .xlsx". Heats add nothing to the name, so every
-                // heat of a round saves to the same file name.
+                // "Result-Sprint-Relay--U19B FINAL .xlsx". Heats add their number, e.g.
+                // "Result-Sprint-Relay--U19HEAT 2.xlsx", so each heat of a round has its own file.
                 FileInfo fileInfo = new FileInfo(outPutDirectory + "\\" + fullfileNameExtension);
 
                 //On créé une application excel
@@ -158,7 +159,7 @@ namespace GalneRio.Service
                     foreach (HeatResult hr in heatResults)
                     {
                         currentColumnIndex = 1;
-                        int position = 1;
+                        int position = hr.Position;
                         if (heatFinal.IsFinalA)
                         {
                             position = hr.Position;
@@ -186,16 +187,16 @@ namespace GalneRio.Service
                         // looked up to get its CIO code; either lookup throws if its key is absent,
                         // which ends the export before the save, and the finally block still cleans up.
                         string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        // The fifth column gets the CIO code, while the country name itself goes in
-                        // the seventh column below.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
+                        // The fifth column ("Pays") gets the country, while its CIO code goes in the
+                        // seventh column ("CIO") below.
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
 
 
                         currentColumnIndex++;
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
 
                         currentRowIndex++;
                     }

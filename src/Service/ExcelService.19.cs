@@ -160,10 +160,11 @@ namespace GalneRio.Service
                                 colIndex++;
                                 if (affTeam)
                                 {
-                                    // The merge spans every engagement of the team, forfeits included,
-                                    // because rowIndex advances for each engagement. For example, a
-                                    // team starting at row 5 with 3 engagements merges rows 5 to 7.
-                                    endMerge = rowIndex + result.CurrentTeam.Engagements.Count - 1;
+                                    // The merge runs down to the team's last row, because rowIndex
+                                    // advances for each engagement, forfeits included. For example, a
+                                    // team starting at row 5 with 3 engagements merges rows 5 to 7, or
+                                    // rows 6 to 7 when its first member is forfeit.
+                                    endMerge = rowIndex + result.CurrentTeam.Engagements.Count - result.CurrentTeam.Engagements.IndexOf(eng) - 1;
                                     Range firstCol = wsBeachAffiche.get_Range("A" + rowIndex, "A" + endMerge);
                                     firstCol.Merge(Type.Missing);
                                     firstCol.Value2 = result.Lane;

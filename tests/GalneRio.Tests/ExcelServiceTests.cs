@@ -167,5 +167,65 @@ namespace GalneRio.Tests
                 Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
             }
         }
+
+        [Fact]
+        public void VideoResultsOfRegularHeatsKeepEachHeatPositionsAndCountries()
+        {
+            string video = Path.Combine(sample.Folder, "Video");
+            foreach (Heat heat in sample.Series.Heats)
+            {
+                heat.HeatResults.ToList().ForEach(hr => hr.Position = hr.Lane);
+            }
+            // Each export with the number of files it writes for the series round.
+            var exports = new List<Tuple<Action, int>>
+            {
+                Tuple.Create<Action, int>(() => sample.Series.Heats.ToList().ForEach(h => ExcelService.GenerateHeatSwimResultHeatFinalVideo(h, sample.Series)), 2),
+                Tuple.Create<Action, int>(() => sample.Series.Heats.ToList().ForEach(h => ExcelService.GenerateHeatBeachResultHeatFinalVideo(h, sample.Series)), 2),
+                Tuple.Create<Action, int>(() => ExcelService.GenerateHeatSwimResult(sample.Series), 1),
+                Tuple.Create<Action, int>(() => ExcelService.GenerateHeatSwimResultVideo(sample.Series), 1),
+            };
+            foreach (Tuple<Action, int> export in exports)
+            {
+                export.Item1();
+                string[] files = Directory.GetFiles(video);
+                Assert.Equal(export.Item2, files.Length);
+                foreach (string file in files)
+                {
+                    using (var workbook = new XLWorkbook(file))
+                    {
+                        // Header on row 5; lane 1 (a French swimmer) first, then lane 2 in second place.
+                        IXLWorksheet ws = workbook.Worksheet("Resultat");
+                        Func<string, int> column = title => ws.Row(5).CellsUsed().Single(c => c.GetString() == title).Address.ColumnNumber;
+                        Assert.Equal("2", ws.Cell(7, column("Position")).GetString());
+                        Assert.Equal("FR", ws.Cell(6, column("Pays")).GetString());
+                        Assert.Equal("FRA", ws.Cell(6, column("CIO")).GetString());
+                    }
+                }
+                Directory.Delete(video, true);
+            }
+        }
+
+        [Fact]
+        public void PoolFinalsResultsInRankOrder()
+        {
+            ExcelService.GenerateHeatSwimResult2(sample.Finals);
+            List<string> cells = Cells("Result-");
+            int first = cells.IndexOf("Martin"), second = cells.IndexOf("Bernard"), third = cells.IndexOf("Thomas");
+            Assert.True(first >= 0 && first < second && second < third);
+        }
+
+        [Fact]
+        public void DisplayBeachSheetsOfATeamWhoseFirstMemberIsForfeit()
+        {
+            // Relay heat: team 200 (Martin, Dubois) on rows 5-6, team 201 (Bernard forfeit, Thomas) on rows 7-8.
+            sample.Swimmers[1].IsForfeit = true;
+            ExcelService.GenerateDisplayBeachSheets(sample.RelayElement.Round, sample.Pool);
+            string file = Directory.GetFiles(Path.Combine(sample.Folder, "Reunion 1", "Admin")).Single();
+            using (var workbook = new XLWorkbook(file))
+            {
+                IEnumerable<string> merged = workbook.Worksheet("Affichage").MergedRanges.Select(r => r.RangeAddress.ToString());
+                Assert.Equal(new[] { "A3:G3", "A5:A6", "B5:B6", "G5:G6" }, merged.OrderBy(a => a));
+            }
+        }
     }
 }
