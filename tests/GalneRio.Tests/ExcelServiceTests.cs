@@ -227,5 +227,18 @@ namespace GalneRio.Tests
                 Assert.Equal(new[] { "A3:G3", "A5:A6", "B5:B6", "G5:G6" }, merged.OrderBy(a => a));
             }
         }
+
+        [Fact]
+        public void ExportsWithNoVideoPathResetTheCursor()
+        {
+            Directory.CreateDirectory(sample.Folder);
+            DataAccessService.Instance.CurrentEvent.VideoPath = "";
+            ExcelService.GenerateHeatSwimResult(sample.Series);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            ExcelService.GenerateHeatSwimResultVideo(sample.Series);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            ExcelService.GenerateHeatSwimResultHeatFinalVideo(sample.Series.Heats.First(), sample.Series);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+        }
     }
 }
