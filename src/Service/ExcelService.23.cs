@@ -130,7 +130,7 @@ namespace GalneRio.Service
 
                                     // A forfeit swimmer gets no cells, but numRow still moves on
                                     // below. This keeps the team block exactly Engagements.Count
-                                    // rows tall, matching the merged span.
+                                    // rows tall, and the merged span ends on its last row.
                                     if (!lic.IsForfeit)
                                     {
                                         sheetProgramme.Cells[numRow, j] = lic.OrderNumber;
@@ -153,15 +153,16 @@ namespace GalneRio.Service
                                         j++;
                                         // Lane, club, result and remarks are written once per
                                         // team, on the first swimmer who is not a forfeit. They
-                                        // are merged down over the whole team block.
+                                        // are merged down to the last row of the team block.
                                         if (isAtFirstLine)
                                         {
-                                            // The span covers every engagement, forfeits included.
-                                            // Example: a team of 3 starting at row 10 gives
-                                            // lastRow 12 and merges A10:A12. A single swimmer
-                                            // gives lastRow equal to numRow, so the merge is one
-                                            // cell.
-                                            int lastRow = numRow + hr.CurrentTeam.Engagements.Count - 1;
+                                            // The span covers this engagement and the ones after
+                                            // it, forfeits included. Example: a team of 3 starting
+                                            // at row 10 gives lastRow 12 and merges A10:A12, or
+                                            // A11:A12 if its first swimmer is a forfeit. A single
+                                            // swimmer gives lastRow equal to numRow, so the merge
+                                            // is one cell.
+                                            int lastRow = numRow + hr.CurrentTeam.Engagements.Count - hr.CurrentTeam.Engagements.IndexOf(egt) - 1;
 
                                             Range mergedCellCol1 = sheetProgramme.Range[string.Format("A{0}", numRow), string.Format("A{0}", lastRow)];
                                             mergedCellCol1.Merge();
@@ -250,7 +251,7 @@ namespace GalneRio.Service
                                         {
                                             // Same span rule as for series: a team of 2 starting
                                             // at row 30 merges rows 30 to 31.
-                                            int lastRow = numRow + hr.CurrentTeam.Engagements.Count - 1;
+                                            int lastRow = numRow + hr.CurrentTeam.Engagements.Count - hr.CurrentTeam.Engagements.IndexOf(egt) - 1;
 
                                             Range mergedCellCol1 = sheetProgramme.Range[string.Format("A{0}", numRow), string.Format("A{0}", lastRow)];
                                             mergedCellCol1.Merge();

@@ -197,11 +197,12 @@ namespace GalneRio.Service
 									        if (firstRowPosition)
 									        {
 										        // The position, club and comment cells span one row
-										        // per engagement of the team, forfeits included,
-										        // because the row index below advances even for a
-										        // forfeited licensee. Example: a team of 3 starting
-										        // at row 10 merges rows 10 to 12.
-										        lastRowPosition = startRowIndex + heatResult.CurrentTeam.Engagements.Count - 1;
+										        // per engagement from this one to the team's last,
+										        // forfeits included, because the row index below
+										        // advances even for a forfeited licensee. Example: a
+										        // team of 3 starting at row 10 merges rows 10 to 12,
+										        // or 11 to 12 if its first licensee is forfeited.
+										        lastRowPosition = startRowIndex + heatResult.CurrentTeam.Engagements.Count - heatResult.CurrentTeam.Engagements.IndexOf(engagement) - 1;
 
                                                 Range positionCell = sheet.Range["A" + startRowIndex, "A" + lastRowPosition];
                                                 positionCell.Merge();
@@ -304,7 +305,7 @@ namespace GalneRio.Service
 
 									        if (firstRowPosition)
 									        {
-										        lastRowPosition = startRowIndex + heatResult.CurrentTeam.Engagements.Count - 1;
+										        lastRowPosition = startRowIndex + heatResult.CurrentTeam.Engagements.Count - heatResult.CurrentTeam.Engagements.IndexOf(engagement) - 1;
 
                                                 Range positionCell = sheet.Range["A" + startRowIndex, "A" + lastRowPosition];
                                                 positionCell.Merge();

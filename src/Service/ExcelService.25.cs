@@ -81,7 +81,7 @@ namespace GalneRio.Service
             workSheets = workBook.Sheets;
             // Adds the "Results" sheet before the current first sheet so it becomes the first tab
             // of the saved workbook.
-            workSheet = workSheets.Add(workBook.Worksheets, Type.Missing, workSheets[1], Type.Missing, Excel.XlSheetType.xlWorksheet) as Excel.Worksheet;
+            workSheet = workSheets.Add(workSheets[1], Type.Missing, Type.Missing, Excel.XlSheetType.xlWorksheet) as Excel.Worksheet;
             
             workSheet.Name = "Results";
             workSheet.PageSetup.CenterHeader = "&24Resultats General";
@@ -230,8 +230,8 @@ namespace GalneRio.Service
         #region "GenerateResultByClub"
 
         /// <summary>
-        /// Prepares a page-set-up sheet and a header array but writes, saves and releases nothing,
-        /// and the wait cursor set here is never reset.
+        /// Prepares a page-set-up sheet and a header array, writes no rows, and saves the workbook
+        /// under the same name as GenerateResultByClub's: the title, then the event name.
         /// </summary>
         public static void GenerateDetailResultByClub(List<View.ResultByClubData> results, string title)
         {
@@ -268,6 +268,18 @@ namespace GalneRio.Service
 
             String[,] header = new String[1, 3] { { "Position", "Nom", "Point" } };
 
+            try
+            {
+                workBook.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+            }
+            finally
+            {
+                workBook.Close();
+                excelApp.Quit();
+                ReleaseComObject(workBook);
+                ReleaseComObject(excelApp);
+                Mouse.OverrideCursor = null;
+            }
         }
 
         /// <summary>

@@ -126,10 +126,11 @@ namespace GalneRio.Service
                                     {
                                         // This is the last row of the team's block. A team of 2
                                         // starting at row 8 gives 9, so the entry number, club and
-                                        // time are merged over A8:A9, F8:F9 and G8:G9. Because
+                                        // time are merged over A8:A9, F8:F9 and G8:G9, or over row
+                                        // 9 alone when its first athlete is a forfeit. Because
                                         // nrow also advances for forfeit athletes, the block
                                         // height is always the engagement count.
-                                        rowLocation = nrow + team.Engagements.Count - 1;
+                                        rowLocation = nrow + team.Engagements.Count - team.Engagements.IndexOf(engagement) - 1;
                                         if (ep.Type == SpecialityType.EauPlate)
                                         {
 
@@ -186,7 +187,7 @@ namespace GalneRio.Service
                     teamsRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     teamsRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
-                    foreach (var title in TITLES)
+                    foreach (var title in TITLES_EAUPLATE)
                     {
                         startWorksheet.Cell(nrow, ncol).Value = title;
                         ncol++;
@@ -210,7 +211,7 @@ namespace GalneRio.Service
                             isFirstLicensed = true;
                             foreach (Engagement engagement in team.Engagements)
                             {
-                                ncol = 2;
+                                ncol = 1;
                                 licensed = engagement.Licensed;
                                 if (!licensed.IsForfeit)
                                 {
@@ -233,7 +234,7 @@ namespace GalneRio.Service
                                     ncol++;
                                     if (isFirstLicensed)
                                     {
-                                        rowLocation = nrow + team.Engagements.Count - 1;
+                                        rowLocation = nrow + team.Engagements.Count - team.Engagements.IndexOf(engagement) - 1;
 
                                         var clubCellRange = startWorksheet.Range("F" + nrow, "F" + rowLocation);
                                         clubCellRange.Merge();
@@ -446,15 +447,15 @@ namespace GalneRio.Service
                                     ncol++;
                                     // Only the first non-forfeit athlete of a team writes the
                                     // merged cells. If the first engagement is a forfeit, the
-                                    // merge starts on the next row but still spans Count rows from
-                                    // there.
+                                    // merge starts on the next row and still ends on the team's
+                                    // last row.
                                     if (isFirstLicensed)
                                     {
                                         // The lane, club and time cells are merged down over every
                                         // engagement row of the team. For example, a team of 3
                                         // whose first row is 20 gives rowLocation 22, so A20:A22,
                                         // E20:E22 and G20:G22 each become one merged cell.
-                                        rowLocation = nrow + heatResult.CurrentTeam.Engagements.Count - 1;
+                                        rowLocation = nrow + heatResult.CurrentTeam.Engagements.Count - heatResult.CurrentTeam.Engagements.IndexOf(engagement) - 1;
                                         // Couloir
                                         if (epreuve.Type == SpecialityType.EauPlate)
                                         {

@@ -120,5 +120,59 @@ namespace GalneRio.Tests
             Assert.StartsWith(Path.Combine(sample.Folder, "Video"),
                               Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "Result-*", SearchOption.AllDirectories).Single());
         }
+
+        /// <summary>
+        /// A team whose first member is a forfeit: its merged cells end on its own last row, so the
+        /// next swimmer's row (Bernard, or Robert in his own team) starts a merge of its own.
+        /// </summary>
+        [Fact]
+        public void TeamBlocksWithAForfeitFirstMemberKeepToTheirRows()
+        {
+            foreach (Team team in new[] { sample.Free50.GetTeamById(100), sample.Beach.GetTeamById(302) })
+            {
+                team.Engagements[0].Licensed.IsForfeit = true;
+                team.AddEngagement(new Engagement { Id = team.Id.Value * 10 + 9, Perf = team.Engagements[0].Perf, Licensed = sample.Swimmers[4], Team = team });
+                team.IsForfeit = false;
+            }
+            ExcelService.GenerateGeneralResults();
+            ExcelService.GenerateGeneralBeachResults();
+            OpenXmlService.GenerateStartList();
+            OpenXmlService.GenerateGeneralProgram(sample.Pool);
+            foreach (var file in new[] { Tuple.Create("Resultat Competition Complete", 3), Tuple.Create("Résultat Compétition cotier", 3),
+                                         Tuple.Create("StartList -", 2), Tuple.Create("ProgrammeGenerale-Reunion 1", 2) })
+            {
+                using (var workbook = new XLWorkbook(Directory.GetFiles(Path.GetDirectoryName(sample.Folder), file.Item1 + "*.xlsx", SearchOption.AllDirectories).Single()))
+                {
+                    IXLWorksheet ws = workbook.Worksheets.First(w => w.CellsUsed().Any());
+                    List<IXLCell> rows = ws.Column(file.Item2).CellsUsed(c => c.GetString() == "Bernard" || c.GetString() == "Robert").ToList();
+                    Assert.NotEmpty(rows);
+                    foreach (IXLCell name in rows)
+                    {
+                        int row = name.Address.RowNumber;
+                        Assert.All(ws.MergedRanges.Where(m => m.RangeAddress.FirstAddress.RowNumber <= row && m.RangeAddress.LastAddress.RowNumber >= row),
+                                   m => Assert.Equal(file.Item1 + row, file.Item1 + m.RangeAddress.FirstAddress.RowNumber));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The beach part of the start list has its six headers over its six columns: number, names,
+        /// birth year, category, club.
+        /// </summary>
+        [Fact]
+        public void BeachStartListColumnsMatchTheirHeaders()
+        {
+            OpenXmlService.GenerateStartList();
+            using (var workbook = new XLWorkbook(Directory.GetFiles(Path.GetDirectoryName(sample.Folder), "StartList -*.xlsx", SearchOption.AllDirectories).Single()))
+            {
+                IXLWorksheet ws = workbook.Worksheet("StartList");
+                int title = ws.Column(1).CellsUsed(c => c.GetString() == sample.Beach.Label).Single().Address.RowNumber;
+                Assert.Equal(new[] { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "" },
+                             Enumerable.Range(1, 7).Select(c => ws.Cell(title + 1, c).GetString()));
+                Assert.Equal(new[] { "2", "Bernard", "Prenom2", "2011", "Cadet", "Belgique", "" },
+                             Enumerable.Range(1, 7).Select(c => ws.Cell(title + 2, c).GetFormattedString()));
+            }
+        }
     }
 }
