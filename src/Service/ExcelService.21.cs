@@ -22,15 +22,15 @@ namespace GalneRio.Service
         #region Display Sheet in Excel
         /// <summary>
         /// Builds the B-final start list of one round as an .xlsx in the event's video folder
-        /// through Excel interop. Nothing is written when the event has no video path, and the
-        /// cursor is then never reset.
+        /// through Excel interop. Nothing is written, and the cursor is left as it was, when the
+        /// event has no video path.
         /// </summary>
         public static void GenerateDisplayBeachFinalBSheetsVideo(Round selectedRound)
         {
-            Mouse.OverrideCursor = Cursors.Wait;
             string excelPath = DataAccessService.Instance.CurrentEvent.VideoPath;
             if (!string.IsNullOrEmpty(excelPath))
             {
+                Mouse.OverrideCursor = Cursors.Wait;
                 // A slash is not allowed in a file name, so it is replaced before the label is
                 // used in one.
                 string labelDiscipline = selectedRound.Epreuve.Label.Replace("/", "-");
@@ -55,156 +55,156 @@ namespace GalneRio.Service
 
                 Excel.Application xlApp = new Excel.Application();
                 Excel.Workbook xlWorkBook = xlApp.Workbooks.Add(System.Reflection.Missing.Value);
-                Excel.Worksheet xlWorkSheet = (Excel.Worksheet)xlWorkBook.Worksheets[1];
-
-
-                //Remplissage du document excel
-                Excel.Sheets sheets = null;
-                int x = 1;
-                int y = 1;
-                int xStart = 0;
-                int xEnd = 0;
-                addSuperHeader(xlWorkBook);
-                addHeaderBordure(xlWorkBook);
-
-                sheets = xlWorkBook.Sheets;
-                // The start list goes on a new sheet inserted after the first, so the default
-                // sheets stay in the workbook.
-                xlWorkSheet = xlWorkBook.Worksheets.Add(System.Reflection.Missing.Value, sheets[1], System.Reflection.Missing.Value, Excel.XlSheetType.xlWorksheet);
-                xlWorkSheet.Name = "Startlist";
-                // "&18" sets the page header font size to 18 points.
-                xlWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
-                xlWorkSheet.PageSetup.FitToPagesWide = 1;
-                // False for FitToPagesTall lets the height run over as many pages as needed while
-                // the width fits one page; Zoom must be false for the fit settings to apply.
-                xlWorkSheet.PageSetup.FitToPagesTall = false;
-                xlWorkSheet.PageSetup.Zoom = false;
-                xlWorkSheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
-
-                x++;
-
-                List<HeatResult> heatResults = new List<HeatResult>();
-                Excel.Range range = null;
-                string range1 = "";
-                string range2 = "";
-
-                int heatCount = selectedRound.Heats.Count;
-
-                Heat heat = selectedRound.Heats.ToList().Find(h => h.IsFinalB);
-                if (heat != null)
-                {
-
-                    heatResults = heat.HeatResults.OrderBy(hr => hr.Position).ToList();
-                    string[,] value2 = {
-                        { "Couloir", 
-                            "Numéro", 
-                            "Nom", 
-                            "Prénom", 
-                            "Pays", 
-                            "Club",
-                            "CIO"
-                        }
-                    };
-                    y = 1;
-                    xlWorkSheet.Cells[x, y] = "Epreuve";
-                    y++;
-                    xlWorkSheet.Cells[x, y] = heat.ParentRound.Epreuve.Label;
-                    x++;
-                    x++;
-                    y = 1;
-                    xlWorkSheet.Cells[x, y] = "Course";
-                    y++;
-                    string title = "STARTLIST - ";
-                    // Always true here because the heat was found by IsFinalB.
-                    if (heat.IsFinalB)
-                    {
-                        title += "B FINAL ";
-                    }
-                    xlWorkSheet.Cells[x, y] = title;
-                    x++;
-
-
-                    range1 = "A" + x;
-                    range2 = "G" + x;
-                    range = xlWorkSheet.Range[range1, range2];
-                    range.Style.Font.Bold = true;
-                    range.Font.Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Interior.Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(220, 245, 245)));
-                    range.Value2 = value2;
-                    // Applying the named style resets font and fill, so the blue font and light
-                    // fill set just above do not survive unless the style defines them; the blue
-                    // borders are set after it for the same reason.
-                    range.Style = "HeaderBordure";
-                    range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                    x++;
-                    // First data row; with the Epreuve row at 2 and Course at 4, the header lands
-                    // on row 5 and the data starts at row 6.
-                    xStart = x;
-                    heatResults.Clear();
-                    // The list sorted by Position above is discarded; rows are written in lane
-                    // order instead.
-                    heatResults = heat.HeatResults.ToList();
-                    heatResults.Sort(Comparer.CompareHeatResultByLane);
-                    foreach (HeatResult heatResult in heatResults)
-                    {
-                        y = 1;
-                        xlWorkSheet.Cells[x, y] = heatResult.Lane;
-                        y++;
-                        xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.OrderNumber;
-                        y++;
-                        xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.LastName;
-                        y++;
-                        xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.FirstName;
-                        y++;
-                        // The country code is looked up by the trimmed club name, so every club
-                        // must be a key of DictCountry and every resulting code a key of
-                        // DictCountryCIO; a missing key throws before the save and the Excel
-                        // process is left running.
-                        string countryCode = DataAccessService.Instance.DictCountry[heatResult.CurrentTeam.ClubName.Trim()];
-                        // Column E (Pays) gets the DictCountryCIO value while column G (CIO) gets
-                        // the looked-up code itself, matching the header order in value2.
-                        xlWorkSheet.Cells[x, y] = DataAccessService.Instance.DictCountryCIO[countryCode].ToString();
-                        y++;
-                        xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.ClubName;
-                        y++;
-                        xlWorkSheet.Cells[x, y] = countryCode;
-                        x++;
-                    }
-                    // x already points past the last written row. With no results xEnd is one less
-                    // than xStart and the black border range covers the header row.
-                    xEnd = x - 1;
-                    range1 = "A" + xStart;
-                    range2 = "G" + xEnd;
-                    range = xlWorkSheet.Range[range1, range2];
-                    range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                    x++;
-                }
-
-                //Style de la page
-                Excel.Range formatRange = xlWorkSheet.Range["A1", "E" + x];
-                formatRange.Cells.Columns.AutoFit();
-                formatRange.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                formatRange.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
-                // A failed save, for example when the file is open elsewhere, is ignored; the
-                // finally block still closes the workbook without saving, quits Excel and releases
-                // the COM objects so no Excel process stays behind.
                 try
                 {
+                    Excel.Worksheet xlWorkSheet = (Excel.Worksheet)xlWorkBook.Worksheets[1];
+
+
+                    //Remplissage du document excel
+                    Excel.Sheets sheets = null;
+                    int x = 1;
+                    int y = 1;
+                    int xStart = 0;
+                    int xEnd = 0;
+                    addSuperHeader(xlWorkBook);
+                    addHeaderBordure(xlWorkBook);
+
+                    sheets = xlWorkBook.Sheets;
+                    // The start list goes on a new sheet inserted after the first, so the default
+                    // sheets stay in the workbook.
+                    xlWorkSheet = xlWorkBook.Worksheets.Add(System.Reflection.Missing.Value, sheets[1], System.Reflection.Missing.Value, Excel.XlSheetType.xlWorksheet);
+                    xlWorkSheet.Name = "Startlist";
+                    // "&18" sets the page header font size to 18 points.
+                    xlWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
+                    xlWorkSheet.PageSetup.FitToPagesWide = 1;
+                    // False for FitToPagesTall lets the height run over as many pages as needed while
+                    // the width fits one page; Zoom must be false for the fit settings to apply.
+                    xlWorkSheet.PageSetup.FitToPagesTall = false;
+                    xlWorkSheet.PageSetup.Zoom = false;
+                    xlWorkSheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
+
+                    x++;
+
+                    List<HeatResult> heatResults = new List<HeatResult>();
+                    Excel.Range range = null;
+                    string range1 = "";
+                    string range2 = "";
+
+                    int heatCount = selectedRound.Heats.Count;
+
+                    Heat heat = selectedRound.Heats.ToList().Find(h => h.IsFinalB);
+                    if (heat != null)
+                    {
+
+                        heatResults = heat.HeatResults.OrderBy(hr => hr.Position).ToList();
+                        string[,] value2 = {
+                            { "Couloir", 
+                                "Numéro", 
+                                "Nom", 
+                                "Prénom", 
+                                "Pays", 
+                                "Club",
+                                "CIO"
+                            }
+                        };
+                        y = 1;
+                        xlWorkSheet.Cells[x, y] = "Epreuve";
+                        y++;
+                        xlWorkSheet.Cells[x, y] = heat.ParentRound.Epreuve.Label;
+                        x++;
+                        x++;
+                        y = 1;
+                        xlWorkSheet.Cells[x, y] = "Course";
+                        y++;
+                        string title = "STARTLIST - ";
+                        // Always true here because the heat was found by IsFinalB.
+                        if (heat.IsFinalB)
+                        {
+                            title += "B FINAL ";
+                        }
+                        xlWorkSheet.Cells[x, y] = title;
+                        x++;
+
+
+                        range1 = "A" + x;
+                        range2 = "G" + x;
+                        range = xlWorkSheet.Range[range1, range2];
+                        range.Style.Font.Bold = true;
+                        range.Font.Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Interior.Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.FromArgb(220, 245, 245)));
+                        range.Value2 = value2;
+                        // Applying the named style resets font and fill, so the blue font and light
+                        // fill set just above do not survive unless the style defines them; the blue
+                        // borders are set after it for the same reason.
+                        range.Style = "HeaderBordure";
+                        range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
+                        x++;
+                        // First data row; with the Epreuve row at 2 and Course at 4, the header lands
+                        // on row 5 and the data starts at row 6.
+                        xStart = x;
+                        heatResults.Clear();
+                        // The list sorted by Position above is discarded; rows are written in lane
+                        // order instead.
+                        heatResults = heat.HeatResults.ToList();
+                        heatResults.Sort(Comparer.CompareHeatResultByLane);
+                        foreach (HeatResult heatResult in heatResults)
+                        {
+                            y = 1;
+                            xlWorkSheet.Cells[x, y] = heatResult.Lane;
+                            y++;
+                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.OrderNumber;
+                            y++;
+                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.LastName;
+                            y++;
+                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.FirstName;
+                            y++;
+                            // The country code is looked up by the trimmed club name, so every club
+                            // must be a key of DictCountry and every resulting code a key of
+                            // DictCountryCIO; a missing key throws before the save, and the finally
+                            // block below still closes Excel.
+                            string countryCode = DataAccessService.Instance.DictCountry[heatResult.CurrentTeam.ClubName.Trim()];
+                            // Column E (Pays) gets the DictCountryCIO value while column G (CIO) gets
+                            // the looked-up code itself, matching the header order in value2.
+                            xlWorkSheet.Cells[x, y] = DataAccessService.Instance.DictCountryCIO[countryCode].ToString();
+                            y++;
+                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.ClubName;
+                            y++;
+                            xlWorkSheet.Cells[x, y] = countryCode;
+                            x++;
+                        }
+                        // x already points past the last written row. With no results xEnd is one less
+                        // than xStart and the black border range covers the header row.
+                        xEnd = x - 1;
+                        range1 = "A" + xStart;
+                        range2 = "G" + xEnd;
+                        range = xlWorkSheet.Range[range1, range2];
+                        range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
+                        x++;
+                    }
+
+                    //Style de la page
+                    Excel.Range formatRange = xlWorkSheet.Range["A1", "E" + x];
+                    formatRange.Cells.Columns.AutoFit();
+                    formatRange.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                    formatRange.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+                    // A failed save, for example when the file is open elsewhere, is thrown on once
+                    // the finally block has closed the workbook without saving, quit Excel and
+                    // released the COM objects so no Excel process stays behind.
                     xlWorkBook.SaveAs(excelFile.FullName, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, Excel.XlSaveAsAccessMode.xlNoChange, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
                 finally
                 {

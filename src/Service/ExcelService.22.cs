@@ -45,177 +45,178 @@ namespace GalneRio.Service
             //definition du programme Excel
             Microsoft.Office.Interop.Excel.Application excelApplication = new Microsoft.Office.Interop.Excel.Application();
             Microsoft.Office.Interop.Excel.Workbook workBook = excelApplication.Workbooks.Add();
-            Microsoft.Office.Interop.Excel.Worksheet workSheetAffichage = workBook.Worksheets.get_Item(1);
-            Microsoft.Office.Interop.Excel.Sheets worksheets = null;
-
-            //position dans la 2eme feuille
-            int off = 1;
-            //position en colonne
-            int counterColumn = 1;
-            int rangeAffichageFirst = 0;
-            int rangeAffichageLast = 0;
-
-            //feuille #2 affichage
-            addSuperHeader(workBook);
-            addHeaderBordure(workBook);
-            worksheets = workBook.Sheets;
-
-            //ajout de la feuille dans le workbook
-            workSheetAffichage = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, worksheets[1], Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
-
-
-            //modification des propriété de la feuille crée
-            workSheetAffichage.Name = "Affichage";
-            // "&18" is a page header code that sets the font size to 18 points before the title
-            // text.
-            workSheetAffichage.PageSetup.CenterHeader = "&18" + fileNameWithoutExtention;
-            workSheetAffichage.PageSetup.FitToPagesWide = 1;
-            // Setting FitToPagesTall to false and Zoom to false makes Excel scale only to one page
-            // wide and let the sheet run over as many pages as needed in height.
-            workSheetAffichage.PageSetup.FitToPagesTall = false;
-            workSheetAffichage.PageSetup.Zoom = false;
-            workSheetAffichage.PageSetup.PaperSize = Microsoft.Office.Interop.Excel.XlPaperSize.xlPaperA4;
-
-            //ligne 1 vide
-            off++;
-
-            //classment dans l'ordre
-            List<Model.HeatResult> orderedResult = new List<Model.HeatResult>();
-
-            //Range definit un domaine que l'on travaille
-            Microsoft.Office.Interop.Excel.Range range = null;
-            Microsoft.Office.Interop.Excel.Range rangeHeader = null;
-            //genenre classique
-            String startRange = "";
-            String endRange = "";
-
-            int nbRows = 0;
-            //ecriture des lingnes dans les feuilles
-            //detail des team dans le raid ou autre
-            foreach (Model.Heat heat in selectedRound.Heats)
+            try
             {
-                // The result of this ordering is discarded, so it has no effect; the rows below
-                // are ordered by the explicit sort on the copied list instead.
-                heat.HeatResults.OrderBy(hr => hr.Position).ToList();
-                string[,] arrayAffichage = new string[,] { { "Position", "Numéro", "Nom", "Prénom", "Club" } };
+                Microsoft.Office.Interop.Excel.Worksheet workSheetAffichage = workBook.Worksheets.get_Item(1);
+                Microsoft.Office.Interop.Excel.Sheets worksheets = null;
 
-                counterColumn = 1;
-                //ligne 2vide
+                //position dans la 2eme feuille
+                int off = 1;
+                //position en colonne
+                int counterColumn = 1;
+                int rangeAffichageFirst = 0;
+                int rangeAffichageLast = 0;
+
+                //feuille #2 affichage
+                addSuperHeader(workBook);
+                addHeaderBordure(workBook);
+                worksheets = workBook.Sheets;
+
+                //ajout de la feuille dans le workbook
+                workSheetAffichage = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Worksheets.Add(Type.Missing, worksheets[1], Type.Missing, Microsoft.Office.Interop.Excel.XlSheetType.xlWorksheet);
+
+
+                //modification des propriété de la feuille crée
+                workSheetAffichage.Name = "Affichage";
+                // "&18" is a page header code that sets the font size to 18 points before the title
+                // text.
+                workSheetAffichage.PageSetup.CenterHeader = "&18" + fileNameWithoutExtention;
+                workSheetAffichage.PageSetup.FitToPagesWide = 1;
+                // Setting FitToPagesTall to false and Zoom to false makes Excel scale only to one page
+                // wide and let the sheet run over as many pages as needed in height.
+                workSheetAffichage.PageSetup.FitToPagesTall = false;
+                workSheetAffichage.PageSetup.Zoom = false;
+                workSheetAffichage.PageSetup.PaperSize = Microsoft.Office.Interop.Excel.XlPaperSize.xlPaperA4;
+
+                //ligne 1 vide
                 off++;
-                rangeHeader = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + off, "E" + off);
 
-                // The heat title is merged across the five columns A to E so it spans the whole
-                // table.
-                rangeHeader.Merge(Type.Missing);
+                //classment dans l'ordre
+                List<Model.HeatResult> orderedResult = new List<Model.HeatResult>();
 
-                rangeHeader.Value2 = heat.Label;
-                rangeHeader.Style = "HeaderBordure";
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                //Range definit un domaine que l'on travaille
+                Microsoft.Office.Interop.Excel.Range range = null;
+                Microsoft.Office.Interop.Excel.Range rangeHeader = null;
+                //genenre classique
+                String startRange = "";
+                String endRange = "";
 
-                //ligne 3 vide
-                off++;
-
-                startRange = "A" + off;
-                endRange = "E" + off;
-
-
-                range = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range(startRange, endRange);
-                range.Style.Font.Bold = true;
-                // Excel colours are BGR integers, so 16711680 (0xFF0000) is blue text, not red.
-                range.Font.Color = 16711680;
-                range.Interior.Color = 16119260;
-
-                range.Value2 = arrayAffichage;
-
-
-                rangeHeader.Style = "HeaderBordure";
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-
-                //bordure
-                rangeAffichageFirst = off;
-
-
-                off++;
-                orderedResult.Clear();
-                orderedResult = heat.HeatResults.ToList();
-                // Rows are listed in start order, by each competitor's order number, not by heat
-                // position, so the secretariat sheet matches the start list.
-                orderedResult.Sort(GalneRio.Helpers.Comparer.CompareHeatResultByFirstOrderNumber);
-                foreach (Model.HeatResult rh in orderedResult)
+                int nbRows = 0;
+                //ecriture des lingnes dans les feuilles
+                //detail des team dans le raid ou autre
+                foreach (Model.Heat heat in selectedRound.Heats)
                 {
+                    // The result of this ordering is discarded, so it has no effect; the rows below
+                    // are ordered by the explicit sort on the copied list instead.
+                    heat.HeatResults.OrderBy(hr => hr.Position).ToList();
+                    string[,] arrayAffichage = new string[,] { { "Position", "Numéro", "Nom", "Prénom", "Club" } };
 
                     counterColumn = 1;
+                    //ligne 2vide
+                    off++;
+                    rangeHeader = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + off, "E" + off);
 
-                    // Column A is the placing column left for the secretariat to fill in by hand;
-                    // the run of spaces gives AutoFit something to widen the column for, so it
-                    // stays wide enough to write in.
-                    workSheetAffichage.Cells[off, counterColumn] = "                                 ";
-                    workSheetAffichage.Cells[off, counterColumn].Style.Font.Size = 16;
-                    workSheetAffichage.Cells[off, counterColumn].Style.Font.Bold = false;
+                    // The heat title is merged across the five columns A to E so it spans the whole
+                    // table.
+                    rangeHeader.Merge(Type.Missing);
+
+                    rangeHeader.Value2 = heat.Label;
+                    rangeHeader.Style = "HeaderBordure";
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeHeader.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+
+                    //ligne 3 vide
+                    off++;
+
+                    startRange = "A" + off;
+                    endRange = "E" + off;
 
 
-                    counterColumn++;
-                    workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.OrderNumber;
-                    counterColumn++;
-                    workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.LastName;
-                    counterColumn++;
-                    workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.FirstName;
-                    counterColumn++;
-                    workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.ClubName;
-                    counterColumn++;
+                    range = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range(startRange, endRange);
+                    range.Style.Font.Bold = true;
+                    // Excel colours are BGR integers, so 16711680 (0xFF0000) is blue text, not red.
+                    range.Font.Color = 16711680;
+                    range.Interior.Color = 16119260;
 
+                    range.Value2 = arrayAffichage;
+
+
+                    rangeHeader.Style = "HeaderBordure";
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    range.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+
+                    //bordure
+                    rangeAffichageFirst = off;
+
+
+                    off++;
+                    orderedResult.Clear();
+                    orderedResult = heat.HeatResults.ToList();
+                    // Rows are listed in start order, by each competitor's order number, not by heat
+                    // position, so the secretariat sheet matches the start list.
+                    orderedResult.Sort(GalneRio.Helpers.Comparer.CompareHeatResultByFirstOrderNumber);
+                    foreach (Model.HeatResult rh in orderedResult)
+                    {
+
+                        counterColumn = 1;
+
+                        // Column A is the placing column left for the secretariat to fill in by hand;
+                        // the run of spaces gives AutoFit something to widen the column for, so it
+                        // stays wide enough to write in.
+                        workSheetAffichage.Cells[off, counterColumn] = "                                 ";
+                        workSheetAffichage.Cells[off, counterColumn].Style.Font.Size = 16;
+                        workSheetAffichage.Cells[off, counterColumn].Style.Font.Bold = false;
+
+
+                        counterColumn++;
+                        workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.OrderNumber;
+                        counterColumn++;
+                        workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.LastName;
+                        counterColumn++;
+                        workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.FirstName;
+                        counterColumn++;
+                        workSheetAffichage.Cells[off, counterColumn] = rh.CurrentTeam.ClubName;
+                        counterColumn++;
+
+                        off++;
+                    }
+
+                    // off already points one past the last competitor row, so this outlined block
+                    // includes one empty row under the heat, giving room for an extra entry.
+                    rangeAffichageLast = off;
+                    Microsoft.Office.Interop.Excel.Range rangeAffichage = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + rangeAffichageFirst, "E" + rangeAffichageLast);
+
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                    rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+
+                    // Skips one more row so consecutive heat blocks are separated by a blank line.
                     off++;
                 }
 
-                // off already points one past the last competitor row, so this outlined block
-                // includes one empty row under the heat, giving room for an extra entry.
-                rangeAffichageLast = off;
-                Microsoft.Office.Interop.Excel.Range rangeAffichage = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + rangeAffichageFirst, "E" + rangeAffichageLast);
+                //derniere ligne
+                nbRows = off;
 
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
-                rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
+                // The full range starts at A1 and ends at the row after the last block, so centring
+                // and AutoFit cover every heat.
+                Microsoft.Office.Interop.Excel.Range fullRange = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A1", "E" + nbRows);
 
-                // Skips one more row so consecutive heat blocks are separated by a blank line.
-                off++;
-            }
+                //taille adaptée au contenu
+                fullRange.Cells.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
+                fullRange.Cells.VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
+                fullRange.Cells.Columns.AutoFit();
 
-            //derniere ligne
-            nbRows = off;
-
-            // The full range starts at A1 and ends at the row after the last block, so centring
-            // and AutoFit cover every heat.
-            Microsoft.Office.Interop.Excel.Range fullRange = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A1", "E" + nbRows);
-
-            //taille adaptée au contenu
-            fullRange.Cells.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
-            fullRange.Cells.VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
-            fullRange.Cells.Columns.AutoFit();
-
-            //gestio nde la sauvegarde
-            try
-            {
-                // Any save error is swallowed, so the method always returns normally; the cursor
-                // is restored either way.
+                //gestio nde la sauvegarde
+                // Any error, in the save or while filling the sheet, is thrown on once the finally
+                // block has closed Excel; the cursor is restored either way.
                 workBook.SaveAs(file.FullName, System.Type.Missing, System.Type.Missing, System.Type.Missing,
                     System.Type.Missing, System.Type.Missing, Microsoft.Office.Interop.Excel.XlSaveAsAccessMode.xlNoChange,
                     System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

@@ -21,7 +21,7 @@ namespace GalneRio.Service
         /// <summary>
         /// Writes one workbook with every Series round of every event, one block per round, then
         /// the club standings below them on the same sheet. Any existing file of the same name is
-        /// overwritten through SaveAs, and errors during the save are swallowed.
+        /// overwritten through SaveAs, and an error while filling or saving is thrown on.
         /// </summary>
         public static void GenerateGeneralResultMaster()
         {
@@ -52,164 +52,165 @@ namespace GalneRio.Service
             // Because no argument is sent in this example, Add creates a new workbook.
             Excel.Workbook workBook = excelApp.Workbooks.Add();
 
-            // This reference is replaced below by the sheet added before the first one, so nothing
-            // is written to this first worksheet.
-            Excel.Worksheet workSheet = workBook.Worksheets[1] as Excel.Worksheet;
-
-
-            Excel.Sheets workSheets = null;
-
-            // Row cursor shared by all blocks, 1-based as Excel rows are.
-            int cursorLineInReport = 1;
-
-            /***************
-             * 
-             * Super Headeer with Name of Competition
-             * 
-             * ************/
-            addSuperHeader(workBook);
-
-
-            /***************
-             * 
-             * Header with column .
-             * 
-             * ************/
-
-            addHeaderBordure(workBook);
-
-            workSheets = workBook.Sheets;
-            // Adds the "Results" sheet before the current first sheet so it becomes the first tab
-            // of the saved workbook.
-            workSheet = workSheets.Add(workSheets[1], Type.Missing, Type.Missing, Excel.XlSheetType.xlWorksheet) as Excel.Worksheet;
-            
-            workSheet.Name = "Results";
-            workSheet.PageSetup.CenterHeader = "&24Resultats General";
-            workSheet.PageSetup.FitToPagesWide = 1;
-            workSheet.PageSetup.FitToPagesTall = false;
-            workSheet.PageSetup.Zoom = false;
-            workSheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
-
-            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
-            Excel.Range excelcells = null;
-
-            Excel.Range header = null;
-            List<Result> results = new List<Result>();
-            string[,] beachHeader = new string[1, 9] { { "Position", "Numéro", "Nom", "Prénom", "Année", "Cat", "Club", "Point", "Commentaire" } };
-            string[,] poolSwimHeader = new string[1, 10] { { "Position", "Numéro", "Nom", "Prénom", "Année", "Cat", "Club", "Perf", "Point", "Commentaire" } };
-            foreach (Epreuve ev in epreuves)
-            {
-                // Only Series rounds get a block; other round types are left out of the general
-                // sheet.
-                foreach(Round round in ev.Rounds.ToList().FindAll(r=>r.RoundType==RoundType.Series))
-                {
-
-                    results = ResultService.ComputeResults(round);
-                    string categoryName = "";
-                    if (round.Category != null)
-                    {
-                        categoryName = round.Category.Name;
-                    }
-                    // Pool events use ten columns (A to J) because they have an extra "Perf"
-                    // column, while beach events use nine (A to I). For any other type, excelcells
-                    // keeps the value of the previous round or stays null, so Merge is called on
-                    // the wrong range or fails.
-                    if (ev.Type == SpecialityType.EauPlate)
-                    {
-                        excelcells = workSheet["A" + cursorLineInReport, "J" + cursorLineInReport];
-                    }
-                    else if (ev.Type == SpecialityType.Cotier)
-                    {
-                        excelcells = workSheet["A" + cursorLineInReport, "I" + cursorLineInReport];
-                    }
-
-                    excelcells.Merge(Type.Missing);
-                    excelcells.Value2 = ev.Label + " " + categoryName;
-                    excelcells.Style = "HeaderBordure";
-                    excelcells.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    excelcells.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    excelcells.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    excelcells.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    excelcells.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    excelcells.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    cursorLineInReport++;
-                
-                    // Results are sorted by position before writing, so the rows come out in
-                    // ranking order whatever order ComputeResults returned.
-                    results.Sort(Comparer.CompareResultByPosition);
-                    if (ev.Type == SpecialityType.EauPlate)
-                    {
-                        header = workSheet["A" + cursorLineInReport, "J" + cursorLineInReport];
-                        header.Value2 = poolSwimHeader;
-                        header.Style = "HeaderBordure";
-                        cursorLineInReport++;
-                        // The writers receive the first data row and ev.Number.Value. Number is a
-                        // nullable value and must be set here, or Value throws.
-                        WriteGeneralSwimResults(workSheet, results, cursorLineInReport, ev.Number.Value);
-                    }
-                    else if (ev.Type == SpecialityType.Cotier)
-                    {
-                        header = workSheet["A" + cursorLineInReport, "I" + cursorLineInReport];
-                        header.Value2 = beachHeader;
-                        header.Style = "HeaderBordure";
-                        cursorLineInReport++;
-                        WriteGeneralBeachResults(workSheet, results, cursorLineInReport, ev.Number.Value);
-
-
-                    }
-
-                    header.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    header.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    header.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    header.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    header.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    header.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                    // Skips the rows the writer just filled, which are results.Count times
-                    // ev.Number rows. For example, 8 results with Number 2 skip 16 rows, and then
-                    // 2 more rows leave blank space before the next block.
-                    cursorLineInReport = cursorLineInReport + results.Count()*ev.Number.Value;
-                    cursorLineInReport = cursorLineInReport+2;
-                
-                }
-            }
-            // Columns are always centred and auto-fitted up to column J, which also covers the
-            // nine-column beach blocks.
-            Excel.Range all = workSheet["A1", "J" + cursorLineInReport];
-            all.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-            all.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
-            all.Cells.Columns.AutoFit();
-
-            // Write Club result
-
-            excelcells = workSheet["A" + cursorLineInReport, "C" + cursorLineInReport];
-
-            excelcells.Merge(Type.Missing);
-            excelcells.Value2 = "General Club";
-            excelcells.Style = "HeaderBordure";
-            excelcells.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            excelcells.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            excelcells.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            excelcells.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            excelcells.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            excelcells.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-            cursorLineInReport++;
-
-            
-            
-            // The club standings are written under the event blocks on the same "Results" sheet,
-            // not on a separate sheet.
-            WriteClubResultMasters(workSheet, cursorLineInReport);
-
             try
             {
+                // This reference is replaced below by the sheet added before the first one, so nothing
+                // is written to this first worksheet.
+                Excel.Worksheet workSheet = workBook.Worksheets[1] as Excel.Worksheet;
+
+
+                Excel.Sheets workSheets = null;
+
+                // Row cursor shared by all blocks, 1-based as Excel rows are.
+                int cursorLineInReport = 1;
+
+                /***************
+                 * 
+                 * Super Headeer with Name of Competition
+                 * 
+                 * ************/
+                addSuperHeader(workBook);
+
+
+                /***************
+                 * 
+                 * Header with column .
+                 * 
+                 * ************/
+
+                addHeaderBordure(workBook);
+
+                workSheets = workBook.Sheets;
+                // Adds the "Results" sheet before the current first sheet so it becomes the first tab
+                // of the saved workbook.
+                workSheet = workSheets.Add(workSheets[1], Type.Missing, Type.Missing, Excel.XlSheetType.xlWorksheet) as Excel.Worksheet;
+            
+                workSheet.Name = "Results";
+                workSheet.PageSetup.CenterHeader = "&24Resultats General";
+                workSheet.PageSetup.FitToPagesWide = 1;
+                workSheet.PageSetup.FitToPagesTall = false;
+                workSheet.PageSetup.Zoom = false;
+                workSheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
+
+                List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
+                Excel.Range excelcells = null;
+
+                Excel.Range header = null;
+                List<Result> results = new List<Result>();
+                string[,] beachHeader = new string[1, 9] { { "Position", "Numéro", "Nom", "Prénom", "Année", "Cat", "Club", "Point", "Commentaire" } };
+                string[,] poolSwimHeader = new string[1, 10] { { "Position", "Numéro", "Nom", "Prénom", "Année", "Cat", "Club", "Perf", "Point", "Commentaire" } };
+                foreach (Epreuve ev in epreuves)
+                {
+                    // Only Series rounds get a block; other round types are left out of the general
+                    // sheet.
+                    foreach(Round round in ev.Rounds.ToList().FindAll(r=>r.RoundType==RoundType.Series))
+                    {
+
+                        results = ResultService.ComputeResults(round);
+                        string categoryName = "";
+                        if (round.Category != null)
+                        {
+                            categoryName = round.Category.Name;
+                        }
+                        // Pool events use ten columns (A to J) because they have an extra "Perf"
+                        // column, while beach events use nine (A to I). For any other type, excelcells
+                        // keeps the value of the previous round or stays null, so Merge is called on
+                        // the wrong range or fails.
+                        if (ev.Type == SpecialityType.EauPlate)
+                        {
+                            excelcells = workSheet["A" + cursorLineInReport, "J" + cursorLineInReport];
+                        }
+                        else if (ev.Type == SpecialityType.Cotier)
+                        {
+                            excelcells = workSheet["A" + cursorLineInReport, "I" + cursorLineInReport];
+                        }
+
+                        excelcells.Merge(Type.Missing);
+                        excelcells.Value2 = ev.Label + " " + categoryName;
+                        excelcells.Style = "HeaderBordure";
+                        excelcells.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        excelcells.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        excelcells.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        excelcells.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        excelcells.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        excelcells.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        cursorLineInReport++;
+                
+                        // Results are sorted by position before writing, so the rows come out in
+                        // ranking order whatever order ComputeResults returned.
+                        results.Sort(Comparer.CompareResultByPosition);
+                        if (ev.Type == SpecialityType.EauPlate)
+                        {
+                            header = workSheet["A" + cursorLineInReport, "J" + cursorLineInReport];
+                            header.Value2 = poolSwimHeader;
+                            header.Style = "HeaderBordure";
+                            cursorLineInReport++;
+                            // The writers receive the first data row and ev.Number.Value. Number is a
+                            // nullable value and must be set here, or Value throws.
+                            WriteGeneralSwimResults(workSheet, results, cursorLineInReport, ev.Number.Value);
+                        }
+                        else if (ev.Type == SpecialityType.Cotier)
+                        {
+                            header = workSheet["A" + cursorLineInReport, "I" + cursorLineInReport];
+                            header.Value2 = beachHeader;
+                            header.Style = "HeaderBordure";
+                            cursorLineInReport++;
+                            WriteGeneralBeachResults(workSheet, results, cursorLineInReport, ev.Number.Value);
+
+
+                        }
+
+                        header.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        header.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        header.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        header.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        header.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        header.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        // Skips the rows the writer just filled, which are results.Count times
+                        // ev.Number rows. For example, 8 results with Number 2 skip 16 rows, and then
+                        // 2 more rows leave blank space before the next block.
+                        cursorLineInReport = cursorLineInReport + results.Count()*ev.Number.Value;
+                        cursorLineInReport = cursorLineInReport+2;
+                
+                    }
+                }
+                // Columns are always centred and auto-fitted up to column J, which also covers the
+                // nine-column beach blocks.
+                Excel.Range all = workSheet["A1", "J" + cursorLineInReport];
+                all.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+                all.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+                all.Cells.Columns.AutoFit();
+
+                // Write Club result
+
+                excelcells = workSheet["A" + cursorLineInReport, "C" + cursorLineInReport];
+
+                excelcells.Merge(Type.Missing);
+                excelcells.Value2 = "General Club";
+                excelcells.Style = "HeaderBordure";
+                excelcells.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                excelcells.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                excelcells.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                excelcells.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                excelcells.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                excelcells.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                cursorLineInReport++;
+
+            
+            
+                // The club standings are written under the event blocks on the same "Results" sheet,
+                // not on a separate sheet.
+                WriteClubResultMasters(workSheet, cursorLineInReport);
+
                 // Calling SaveAs on an existing file name may raise an Excel prompt or an
-                // exception. Any exception is swallowed here, so a failed save produces no file
-                // and gives no sign of failure.
+                // exception. Any exception, here or while filling the sheet, goes on to the
+                // caller once the finally block has closed Excel.
                 workBook.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -388,6 +389,7 @@ namespace GalneRio.Service
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

@@ -104,11 +104,12 @@ namespace GalneRio.Service
 			ws.Cells.Columns.AutoFit();
 			try
 			{
-				// Any save error is swallowed.
+				// Any save error is thrown on once the finally block has closed Excel.
 				wb.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			finally
 			{
@@ -146,134 +147,135 @@ namespace GalneRio.Service
 
 			Microsoft.Office.Interop.Excel.Application wapp = new Microsoft.Office.Interop.Excel.Application();
 			Workbook wb = wapp.Workbooks.Add(Type.Missing);
-			Worksheet ws = (Worksheet)wb.Worksheets[1];
-			Sheets wss = null;
-			Int32 rowIndex = 1;
-			Int32 colIndex = 1;
-
-			addSuperHeader(wb);
-			addHeaderBordure(wb);
-
-			wss = wb.Sheets;
-			ws = (Worksheet)wb.Worksheets.Add(Type.Missing, wss[1], Type.Missing, XlSheetType.xlWorksheet);
-			ws.Name = "LicensedbyClub";
-
-			ws.PageSetup.CenterHeader = "&18Licensed by Club " + DataAccessService.Instance.CurrentEvent.Name;
-			ws.PageSetup.RightFooter = "&P / &N";
-			ws.PageSetup.BottomMargin = 60;
-			ws.PageSetup.TopMargin = 35;
-			ws.PageSetup.LeftMargin = 0.64;
-			ws.PageSetup.RightMargin = 0.64;
-			ws.PageSetup.FooterMargin = 0.76;
-			ws.PageSetup.HeaderMargin = 0.76;
-			ws.PageSetup.FitToPagesWide = 1;
-			ws.PageSetup.FitToPagesTall = false;
-			ws.PageSetup.Zoom = false;
-			ws.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-
-			String[,] header = { { "Numéro", "Nom", "Prénom", "Date naiss.", "Genre" } };
-
-			// On récupère la liste des licenciésqu'on converti en liste (tableau)
-			// Puis on les tri par clubs
-			List<Licensed> listLicensed = DataAccessService.Instance.Licenseds.OrderBy(l => l.Club.Id).ToList();
-			Dictionary<Club, List<Licensed>> dico = new Dictionary<Club, List<Licensed>>();
-
-			foreach (Licensed licensed in listLicensed)
-			{
-				// On ne prend pas en compte les officiels
-				if (!licensed.IsOfficial)
-				{
-					// Si la clé (le club) n'est pas encore dans le dictionnaire
-					// On l'ajoute et on crée la liste (tableau) des licenciés qui lui serons associés
-					if (!dico.ContainsKey(licensed.Club))
-					{
-						List<Licensed> listLicensedByClub = new List<Licensed>();
-						listLicensedByClub.Add(licensed);
-						dico.Add(licensed.Club, listLicensedByClub);
-					}
-					else // Sinon on ajoute juste le joueur à la liste
-					{
-						dico[licensed.Club].Add(licensed);
-					}
-				}
-			}
-
-			int indexDebutEcritureClub = 1;
-
-			// Pour chaque clubs
-			foreach (KeyValuePair<Club, List<Licensed>> pair in dico)
-			{
-				// On ajoute le nom du club
-				indexDebutEcritureClub = rowIndex;
-				Range cell = ((_Worksheet)ws).get_Range("A" + rowIndex, "E" + rowIndex);
-				cell.Merge(Type.Missing);
-				cell.Style = "HeaderBordure";
-				cell.Value2 = pair.Key.Name;
-				rowIndex = rowIndex + 1;
-
-				String rangeDebut = "A" + rowIndex;
-				String rangeFin = "E" + rowIndex;
-
-				// On ajoute ensuite le header du tableau
-				// On l'entoure de bleu
-				Range cellHeader = ((_Worksheet)ws).get_Range(rangeDebut, rangeFin);
-				cellHeader.Style = "HeaderBordure";
-
-				cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-				cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-				cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-				cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-				cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-				cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-				cellHeader.Value2 = header;
-				rowIndex++;
-
-				foreach (Licensed licensed in pair.Value)
-				{
-					colIndex = 1;
-					ws.Cells[rowIndex, colIndex] = licensed.OrderNumber;
-					colIndex++;
-					ws.Cells[rowIndex, colIndex] = licensed.LastName;
-					colIndex++;
-					ws.Cells[rowIndex, colIndex] = licensed.FirstName;
-					colIndex++;
-					// Dates are written as day/month/year text.
-					ws.Cells[rowIndex, colIndex] = licensed.BirthDate.ToString("dd/MM/yyyy");
-					colIndex++;
-					// Any gender other than Femme is labelled "Messieurs".
-					String gender = "Messieurs";
-					if (licensed.Gender == Gender.Femme)
-					{
-						gender = "Dames";
-					}
-					ws.Cells[rowIndex, colIndex] = gender;
-					colIndex++;
-					rowIndex++;
-				}
-
-				// Tout un tableau est entouré de noir
-				cell = ((_Worksheet)ws).get_Range("A" + indexDebutEcritureClub, "E" + (rowIndex - 1));
-				cell.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-				cell.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-				cell.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-				cell.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-				cell.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-				cell.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-
-				// On saute une ligne pour le prochain tableau
-				rowIndex = rowIndex + 1;
-			}
-
-			ws.Cells.Columns.AutoFit();
 			try
 			{
-				// Any save error is swallowed. The finally block still closes Excel and restores
-				// the cursor.
+				Worksheet ws = (Worksheet)wb.Worksheets[1];
+				Sheets wss = null;
+				Int32 rowIndex = 1;
+				Int32 colIndex = 1;
+
+				addSuperHeader(wb);
+				addHeaderBordure(wb);
+
+				wss = wb.Sheets;
+				ws = (Worksheet)wb.Worksheets.Add(Type.Missing, wss[1], Type.Missing, XlSheetType.xlWorksheet);
+				ws.Name = "LicensedbyClub";
+
+				ws.PageSetup.CenterHeader = "&18Licensed by Club " + DataAccessService.Instance.CurrentEvent.Name;
+				ws.PageSetup.RightFooter = "&P / &N";
+				ws.PageSetup.BottomMargin = 60;
+				ws.PageSetup.TopMargin = 35;
+				ws.PageSetup.LeftMargin = 0.64;
+				ws.PageSetup.RightMargin = 0.64;
+				ws.PageSetup.FooterMargin = 0.76;
+				ws.PageSetup.HeaderMargin = 0.76;
+				ws.PageSetup.FitToPagesWide = 1;
+				ws.PageSetup.FitToPagesTall = false;
+				ws.PageSetup.Zoom = false;
+				ws.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+
+				String[,] header = { { "Numéro", "Nom", "Prénom", "Date naiss.", "Genre" } };
+
+				// On récupère la liste des licenciésqu'on converti en liste (tableau)
+				// Puis on les tri par clubs
+				List<Licensed> listLicensed = DataAccessService.Instance.Licenseds.OrderBy(l => l.Club.Id).ToList();
+				Dictionary<Club, List<Licensed>> dico = new Dictionary<Club, List<Licensed>>();
+
+				foreach (Licensed licensed in listLicensed)
+				{
+					// On ne prend pas en compte les officiels
+					if (!licensed.IsOfficial)
+					{
+						// Si la clé (le club) n'est pas encore dans le dictionnaire
+						// On l'ajoute et on crée la liste (tableau) des licenciés qui lui serons associés
+						if (!dico.ContainsKey(licensed.Club))
+						{
+							List<Licensed> listLicensedByClub = new List<Licensed>();
+							listLicensedByClub.Add(licensed);
+							dico.Add(licensed.Club, listLicensedByClub);
+						}
+						else // Sinon on ajoute juste le joueur à la liste
+						{
+							dico[licensed.Club].Add(licensed);
+						}
+					}
+				}
+
+				int indexDebutEcritureClub = 1;
+
+				// Pour chaque clubs
+				foreach (KeyValuePair<Club, List<Licensed>> pair in dico)
+				{
+					// On ajoute le nom du club
+					indexDebutEcritureClub = rowIndex;
+					Range cell = ((_Worksheet)ws).get_Range("A" + rowIndex, "E" + rowIndex);
+					cell.Merge(Type.Missing);
+					cell.Style = "HeaderBordure";
+					cell.Value2 = pair.Key.Name;
+					rowIndex = rowIndex + 1;
+
+					String rangeDebut = "A" + rowIndex;
+					String rangeFin = "E" + rowIndex;
+
+					// On ajoute ensuite le header du tableau
+					// On l'entoure de bleu
+					Range cellHeader = ((_Worksheet)ws).get_Range(rangeDebut, rangeFin);
+					cellHeader.Style = "HeaderBordure";
+
+					cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+					cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+					cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+					cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+					cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+					cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+					cellHeader.Value2 = header;
+					rowIndex++;
+
+					foreach (Licensed licensed in pair.Value)
+					{
+						colIndex = 1;
+						ws.Cells[rowIndex, colIndex] = licensed.OrderNumber;
+						colIndex++;
+						ws.Cells[rowIndex, colIndex] = licensed.LastName;
+						colIndex++;
+						ws.Cells[rowIndex, colIndex] = licensed.FirstName;
+						colIndex++;
+						// Dates are written as day/month/year text.
+						ws.Cells[rowIndex, colIndex] = licensed.BirthDate.ToString("dd/MM/yyyy");
+						colIndex++;
+						// Any gender other than Femme is labelled "Messieurs".
+						String gender = "Messieurs";
+						if (licensed.Gender == Gender.Femme)
+						{
+							gender = "Dames";
+						}
+						ws.Cells[rowIndex, colIndex] = gender;
+						colIndex++;
+						rowIndex++;
+					}
+
+					// Tout un tableau est entouré de noir
+					cell = ((_Worksheet)ws).get_Range("A" + indexDebutEcritureClub, "E" + (rowIndex - 1));
+					cell.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+					cell.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+					cell.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+					cell.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+					cell.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+					cell.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+
+					// On saute une ligne pour le prochain tableau
+					rowIndex = rowIndex + 1;
+				}
+
+				ws.Cells.Columns.AutoFit();
+				// Any error, in the save or while filling the sheet, is thrown on once the finally
+				// block has closed Excel and restored the cursor.
 				wb.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			finally
 			{
@@ -315,134 +317,135 @@ namespace GalneRio.Service
 
 			Microsoft.Office.Interop.Excel.Application wapp = new Microsoft.Office.Interop.Excel.Application();
 			Workbook wb = wapp.Workbooks.Add(Type.Missing);
-			Worksheet ws = (Worksheet)wb.Worksheets[1];
-			Int32 rowIndex = 1;
-			Int32 colIndex = 1;
-
-			// This export writes straight into the workbook's first sheet instead of adding a
-			// named one. It sets no margins and no page-number footer.
-			ws.PageSetup.CenterHeader = "&18Résultat par licencié";
-			ws.PageSetup.FitToPagesWide = 1;
-			ws.PageSetup.FitToPagesTall = false;
-			ws.PageSetup.Zoom = false;
-			ws.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
-
-			String[,] header = { { "Position", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Point" } };
-
-			addSuperHeader(wb);
-			addHeaderBordure(wb);
-
-			// On ajoute les licenciés dans les bons dictionnaires
-			foreach (KeyValuePair<Licensed, int> pair in dicoLicenseds)
-			{
-				// Only Femme and Homme are placed in a table. Any other gender value is left out
-				// of the result file, unlike the club list, where it prints as "Messieurs".
-				if (pair.Key.Gender == Gender.Femme)
-				{
-					if (!dicoLicensedFemale.ContainsKey(pair.Key))
-					{
-						dicoLicensedFemale.Add(pair.Key, pair.Value);
-					}
-				}
-				else if (pair.Key.Gender == Gender.Homme)
-				{
-					if (!dicoLicensedMale.ContainsKey(pair.Key))
-					{
-						dicoLicensedMale.Add(pair.Key, pair.Value);
-					}
-				}
-			}
-
-			Range cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
-			cellHeader.Style = "HeaderBordure";
-			cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-			cellHeader.Value2 = header;
-			rowIndex = rowIndex + 1;
-
-			// On tri de façon décroissante les licenciés
-			// pour ensuite les inscrires dans le fichier
-			int position = 1;
-			// Ties in points keep their enumeration order and still get consecutive positions.
-			// Points 12, 12, 9 give positions 1, 2, 3, not 1, 1, 3.
-			foreach (KeyValuePair<Licensed, int> pair in dicoLicensedFemale.OrderByDescending(pair => pair.Value))
-			{
-				ws.Cells[rowIndex, colIndex] = position;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.LastName;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.FirstName;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.BirthDate.ToString("dd/MM/yyyy");
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.Category.Name;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.Club.Name;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Value;
-				colIndex = colIndex + 1;
-				rowIndex++;
-				// The reset comes after the row is written, so the next row starts again at column
-				// A.
-				colIndex = 1;
-				position = position + 1;
-			}
-
-			// Two increments leave two empty rows between the tables. If the women fill rows 2 to
-			// 4, rowIndex is 5 here and the men's header lands on row 7.
-			rowIndex = rowIndex + 1;
-			rowIndex = rowIndex + 1;
-
-			cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
-			cellHeader.Style = "HeaderBordure";
-			cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-			cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-
-			cellHeader.Value2 = header;
-			rowIndex = rowIndex + 1;
-
-			position = 1;
-			// colIndex is 1 at this point because the women's loop resets it at the end of each
-			// row. With no women it still holds its initial value of 1.
-			foreach (KeyValuePair<Licensed, int> pair in dicoLicensedMale.OrderByDescending(pair => pair.Value))
-			{
-				ws.Cells[rowIndex, colIndex] = position;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.LastName;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.FirstName;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.BirthDate.ToString("dd/MM/yyyy");
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.Category.Name;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Key.Club.Name;
-				colIndex = colIndex + 1;
-				ws.Cells[rowIndex, colIndex] = pair.Value;
-				colIndex = colIndex + 1;
-				rowIndex++;
-				colIndex = 1;
-				position = position + 1;
-			}
-
-			ws.Cells.Columns.AutoFit();
 			try
 			{
-				// Any save error is swallowed. The finally block still closes Excel and restores
-				// the cursor.
+				Worksheet ws = (Worksheet)wb.Worksheets[1];
+				Int32 rowIndex = 1;
+				Int32 colIndex = 1;
+
+				// This export writes straight into the workbook's first sheet instead of adding a
+				// named one. It sets no margins and no page-number footer.
+				ws.PageSetup.CenterHeader = "&18Résultat par licencié";
+				ws.PageSetup.FitToPagesWide = 1;
+				ws.PageSetup.FitToPagesTall = false;
+				ws.PageSetup.Zoom = false;
+				ws.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+
+				String[,] header = { { "Position", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Point" } };
+
+				addSuperHeader(wb);
+				addHeaderBordure(wb);
+
+				// On ajoute les licenciés dans les bons dictionnaires
+				foreach (KeyValuePair<Licensed, int> pair in dicoLicenseds)
+				{
+					// Only Femme and Homme are placed in a table. Any other gender value is left out
+					// of the result file, unlike the club list, where it prints as "Messieurs".
+					if (pair.Key.Gender == Gender.Femme)
+					{
+						if (!dicoLicensedFemale.ContainsKey(pair.Key))
+						{
+							dicoLicensedFemale.Add(pair.Key, pair.Value);
+						}
+					}
+					else if (pair.Key.Gender == Gender.Homme)
+					{
+						if (!dicoLicensedMale.ContainsKey(pair.Key))
+						{
+							dicoLicensedMale.Add(pair.Key, pair.Value);
+						}
+					}
+				}
+
+				Range cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
+				cellHeader.Style = "HeaderBordure";
+				cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+				cellHeader.Value2 = header;
+				rowIndex = rowIndex + 1;
+
+				// On tri de façon décroissante les licenciés
+				// pour ensuite les inscrires dans le fichier
+				int position = 1;
+				// Ties in points keep their enumeration order and still get consecutive positions.
+				// Points 12, 12, 9 give positions 1, 2, 3, not 1, 1, 3.
+				foreach (KeyValuePair<Licensed, int> pair in dicoLicensedFemale.OrderByDescending(pair => pair.Value))
+				{
+					ws.Cells[rowIndex, colIndex] = position;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.LastName;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.FirstName;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.BirthDate.ToString("dd/MM/yyyy");
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.Category.Name;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.Club.Name;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Value;
+					colIndex = colIndex + 1;
+					rowIndex++;
+					// The reset comes after the row is written, so the next row starts again at column
+					// A.
+					colIndex = 1;
+					position = position + 1;
+				}
+
+				// Two increments leave two empty rows between the tables. If the women fill rows 2 to
+				// 4, rowIndex is 5 here and the men's header lands on row 7.
+				rowIndex = rowIndex + 1;
+				rowIndex = rowIndex + 1;
+
+				cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
+				cellHeader.Style = "HeaderBordure";
+				cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+				cellHeader.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+
+				cellHeader.Value2 = header;
+				rowIndex = rowIndex + 1;
+
+				position = 1;
+				// colIndex is 1 at this point because the women's loop resets it at the end of each
+				// row. With no women it still holds its initial value of 1.
+				foreach (KeyValuePair<Licensed, int> pair in dicoLicensedMale.OrderByDescending(pair => pair.Value))
+				{
+					ws.Cells[rowIndex, colIndex] = position;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.LastName;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.FirstName;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.BirthDate.ToString("dd/MM/yyyy");
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.Category.Name;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Key.Club.Name;
+					colIndex = colIndex + 1;
+					ws.Cells[rowIndex, colIndex] = pair.Value;
+					colIndex = colIndex + 1;
+					rowIndex++;
+					colIndex = 1;
+					position = position + 1;
+				}
+
+				ws.Cells.Columns.AutoFit();
+				// Any error, in the save or while filling the sheet, is thrown on once the finally
+				// block has closed Excel and restored the cursor.
 				wb.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 			finally
 			{

@@ -122,6 +122,74 @@ namespace GalneRio.Tests
         }
 
         /// <summary>
+        /// Group D's exports throw when their file cannot be written (a folder stands at its path),
+        /// with Excel closed and the wait cursor reset; the detail by club export saves a file.
+        /// </summary>
+        [Fact]
+        public void GroupDExportsReportAFailedSave()
+        {
+            string video = Path.Combine(sample.Folder, "Video"), data = sample.Folder, name = DataAccessService.Instance.CurrentEvent.Name;
+            string finals = sample.Finals.Epreuve.Label.Replace('/', '-') + "-" + sample.Finals.Label + ".xlsx";
+            Round beachRound = sample.BeachElement.Round;
+            var clubs = new List<View.ResultByClubData> { new View.ResultByClubData { Position = 1, Club = "France", Point = 3 } };
+            var exports = new Dictionary<string, Action>
+            {
+                { Path.Combine(video, "Startlist-" + finals), () => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals) },
+                { Path.Combine(video, "Startlist A Final-" + finals), () => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals) },
+                { Path.Combine(video, "Startlist B Final-" + finals), () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals) },
+                { Path.Combine(data, sample.Coast.Label, "Admin", "Secretariat -" + beachRound.Epreuve.Label.Replace("/", "-") + "-" + beachRound.Label + ".xlsx"),
+                  () => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast) },
+                { Path.Combine(data, "Resultat Competition Complete.xlsx"), ExcelService.GenerateGeneralResults },
+                { Path.Combine(data, "Résultat Compétition cotier.xlsx"), ExcelService.GenerateGeneralBeachResults },
+                { Path.Combine(data, "ResultatsGenerale.xlsx"), ExcelService.GenerateGeneralResultMaster },
+                { Path.Combine(data, "Clubs -" + name + ".xlsx"), () => ExcelService.GenerateResultByClub(clubs, "Clubs") },
+                { Path.Combine(data, "Detail -" + name + ".xlsx"), () => ExcelService.GenerateDetailResultByClub(clubs, "Detail") },
+                { Path.Combine(data, "Club List " + name + ".xlsx"), ExcelService.GenerateClubList },
+                { Path.Combine(data, "Licensed by Club " + name + ".xlsx"), ExcelService.GenerateLicensedByClubList },
+                { Path.Combine(data, "Resultat par licencie - " + name + ".xlsx"), ExcelService.GenerateResultLicensed },
+            };
+            foreach (KeyValuePair<string, Action> export in exports)
+            {
+                Directory.CreateDirectory(export.Key);
+                Assert.ThrowsAny<Exception>(export.Value);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+
+            ExcelService.GenerateDetailResultByClub(clubs, "Detail 2");
+            Assert.True(File.Exists(Path.Combine(data, "Detail 2 -" + name + ".xlsx")));
+        }
+
+        /// <summary>
+        /// An export that fails while filling its sheet (a club with no country, a swimmer with no
+        /// club) throws with Excel closed and the wait cursor reset; with no video path the B final
+        /// start list writes nothing and leaves no wait cursor either.
+        /// </summary>
+        [Fact]
+        public void GroupDExportsCleanUpWhenTheyStopEarly()
+        {
+            sample.ClubB.Name = "Rennes Sauvetage";
+            sample.Swimmers[2].Club = null;
+            Round beachRound = sample.BeachElement.Round;
+            foreach (Action export in new Action[]
+            {
+                () => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals),
+                () => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals),
+                () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals),
+                () => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast),
+                ExcelService.GenerateGeneralResults, ExcelService.GenerateGeneralBeachResults, ExcelService.GenerateGeneralResultMaster,
+                ExcelService.GenerateLicensedByClubList, ExcelService.GenerateResultLicensed
+            })
+            {
+                Assert.ThrowsAny<Exception>(export);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+            }
+
+            DataAccessService.Instance.CurrentEvent.VideoPath = "";
+            ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals);
+            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+        }
+
+        /// <summary>
         /// A team whose first member is a forfeit: its merged cells end on its own last row, so the
         /// next swimmer's row (Bernard, or Robert in his own team) starts a merge of its own.
         /// </summary>
