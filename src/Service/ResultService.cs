@@ -208,10 +208,9 @@ namespace GalneRio.Service
                 {
                     ramainingHeats = ComputeSwimResultByTime(seriesRound);
                     ramainingHeats.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
-                    // The series list is sorted by time, so removing the first eight drops the
-                    // swimmers who went on to the A final and are already ranked there; the B
-                    // finalists, ranked there too, are then removed by team.
-                    ramainingHeats.RemoveRange(0, Math.Min(8, ramainingHeats.Count)); //Remove 8 First because of final
+                    // The swimmers of the A and B finals are already ranked there, so they are
+                    // removed from the series list by team; the others follow with their series
+                    // places.
                     ramainingHeats.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
                     listResults.AddRange(ramainingHeats);
                 }

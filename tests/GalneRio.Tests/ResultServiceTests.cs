@@ -40,12 +40,10 @@ namespace GalneRio.Tests
         [Fact]
         public void FinalBPlacedAfterFinalA()
         {
-            // Fewer than eight in the series: no series swimmer follows the finalists.
+            // The series swimmers in no final follow the finalists with their series places.
             List<Result> results = ResultService.ComputeResults(sample.Finals);
-            Assert.Equal(3, results.Count);
-            Assert.Equal(1, Of(results, 100).Position);
-            Assert.Equal(2, Of(results, 101).Position);
-            Assert.Equal(3, Of(results, 103).Position);
+            Assert.Equal(6, results.Count);
+            Assert.Equal(new[] { 1, 2, 3, 4 }, new[] { 100, 101, 103, 104 }.Select(id => Of(results, id).Position));
             Assert.Equal(16, Of(results, 103).Point);
 
             // Nine timed in the series, the ninth in the B final: the series list after the
