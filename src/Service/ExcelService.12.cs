@@ -409,17 +409,17 @@ namespace GalneRio.Service
                             col += 1;
                             oSheet.Cells[line, col] = hr.CurrentTeam.FirstName;
                             col += 1;
-                            // As in the other video exports, "Pays" gets the CIO code of the club's
-                            // country and "CIO" the country code; a club missing from the country
-                            // file leaves both empty.
-                            string country, cio;
-                            DataAccessService.Instance.DictCountry.TryGetValue(hr.CurrentTeam.ClubName.Trim(), out country);
-                            DataAccessService.Instance.DictCountryCIO.TryGetValue(country ?? "", out cio);
-                            oSheet.Cells[line, col] = cio;
+                            // As in the other video exports, "Pays" gets the club's country and
+                            // "CIO" its CIO code; a club missing from the country file leaves both
+                            // empty.
+                            string cio, country;
+                            DataAccessService.Instance.DictCountry.TryGetValue(hr.CurrentTeam.ClubName.Trim(), out cio);
+                            DataAccessService.Instance.DictCountryCIO.TryGetValue(cio ?? "", out country);
+                            oSheet.Cells[line, col] = country;
                             col += 1;
                             oSheet.Cells[line, col] = hr.CurrentTeam.ClubName;
                             col += 1;
-                            oSheet.Cells[line, col] = country;
+                            oSheet.Cells[line, col] = cio;
 
                             col += 1;
                             line += 1;

@@ -136,11 +136,11 @@ namespace GalneRio.Service {
                             worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.FirstName;
                             row++;
 
-                            // Country is looked up by the trimmed club name, then its CIO entry; an
+                            // The CIO code is looked up by the trimmed club name, then its country; an
                             // unknown key in either dictionary throws, and the finally block still
                             // closes Excel.
                             string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                            worksheet.Cells[startRow, row] = countrysimple;
+                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
                             row++;
 
                             worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.ClubName;
@@ -152,7 +152,7 @@ namespace GalneRio.Service {
                             worksheet.Cells[startRow, row].NumberFormat = "mm:ss,00";
                             row++;
 
-                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
+                            worksheet.Cells[startRow, row] = countrysimple;
                             row++;
                             startRow++;
                         }

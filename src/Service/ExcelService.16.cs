@@ -177,7 +177,7 @@ namespace GalneRio.Service
                             // abbreviation that has no entry. That stops the export before the save;
                             // the finally block below still cleans up.
                             String countryAbbreviation = DataAccessService.Instance.DictCountry[clubTrim];
-                            oSheet.Cells[row, col] = countryAbbreviation;
+                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation].ToString();
                             col++;
                             oSheet.Cells[row, col] = hr.CurrentTeam.ClubName;
                             col++;
@@ -186,7 +186,7 @@ namespace GalneRio.Service
                             // separator.
                             oSheet.Cells[row, col].NumberFormat = "mm:ss,00";
                             col++;
-                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation].ToString();
+                            oSheet.Cells[row, col] = countryAbbreviation;
                             col++;
                             row++;
                         }

@@ -209,7 +209,7 @@ namespace GalneRio.Service
                         // country is not in either dictionary, the lookup throws KeyNotFoundException
                         // before anything is saved.
                         string abrCountry = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        worksheetResultat.Cells[currentLine, colonne] = abrCountry;
+                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
                         colonne++;
 
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.ClubName;
@@ -220,7 +220,7 @@ namespace GalneRio.Service
                         worksheetResultat.Cells[currentLine, colonne].NumberFormat = "mm:ss,00";
                         colonne++;
 
-                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
+                        worksheetResultat.Cells[currentLine, colonne] = abrCountry;
                         colonne++;
 
                         currentLine++;

@@ -183,20 +183,20 @@ namespace GalneRio.Service
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
 
                         currentColumnIndex++;
-                        // The club name is trimmed and looked up to get a country, and that country is
-                        // looked up to get its CIO code; either lookup throws if its key is absent,
+                        // The club name is trimmed and looked up to get its CIO code, and that code is
+                        // looked up to get its country; either lookup throws if its key is absent,
                         // which ends the export before the save, and the finally block still cleans up.
                         string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        // The fifth column ("Pays") gets the country, while its CIO code goes in the
+                        // The fifth column ("Pays") gets the country, while the CIO code goes in the
                         // seventh column ("CIO") below.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
 
 
                         currentColumnIndex++;
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
 
                         currentRowIndex++;
                     }

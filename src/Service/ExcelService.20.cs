@@ -162,7 +162,7 @@ namespace GalneRio.Service
                         colonne++; currentSheet.Cells[ligne, colonne] = hr.CurrentTeam.LastName;
                         colonne++; currentSheet.Cells[ligne, colonne] = hr.CurrentTeam.FirstName;
                         colonne++;
-                        // The trimmed club name is the key to the country code. A club absent from
+                        // The trimmed club name is the key to the CIO code. A club absent from
                         // DictCountry, or a code absent from DictCountryCIO, throws and stops the
                         // export before anything is saved.
                         String Cio = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];

@@ -163,7 +163,7 @@ namespace GalneRio.Service
                             y++;
                             xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.FirstName;
                             y++;
-                            // The country code is looked up by the trimmed club name, so every club
+                            // The CIO code is looked up by the trimmed club name, so every club
                             // must be a key of DictCountry and every resulting code a key of
                             // DictCountryCIO; a missing key throws before the save, and the finally
                             // block below still closes Excel.

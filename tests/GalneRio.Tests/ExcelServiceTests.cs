@@ -349,7 +349,7 @@ namespace GalneRio.Tests
             {
                 Func<string, IXLRow> row = name => workbook.Worksheet("Resultat").RowsUsed().Single(r => r.Cell(3).GetString() == name);
                 // Pays, Club, CIO
-                Assert.Equal(new[] { "BEL", "Belgique", "BE" }, new[] { 5, 6, 7 }.Select(c => row("Thomas").Cell(c).GetString()));
+                Assert.Equal(new[] { "BE", "Belgique", "BEL" }, new[] { 5, 6, 7 }.Select(c => row("Thomas").Cell(c).GetString()));
                 Assert.Equal("DQ", row("Bernard").Cell(1).GetString());
                 Assert.Equal("Forfeit", row("Dubois").Cell(1).GetString());
             }
