@@ -34,6 +34,7 @@ namespace GalneRio.Service
             FileInfo info = new FileInfo(directory + "\\" + fileName);
 
             Excel.Application excelApp = new Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             Excel._Workbook WB = (Excel._Workbook)excelApp.Workbooks.Add(Ext.Value);
             try

@@ -31,6 +31,7 @@ namespace GalneRio.Service
 
             //Start Excel and get Application object.
             var xlApp = new Microsoft.Office.Interop.Excel.Application();
+            xlApp.DisplayAlerts = false;
 
             // Creation d'un nouveau  classeur Excel
             var wbk = xlApp.Workbooks.Add();

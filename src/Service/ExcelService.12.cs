@@ -61,6 +61,7 @@ namespace GalneRio.Service
 
             // Start Excel and get Application object.
             Excel.Application oXL = new Excel.Application();
+            oXL.DisplayAlerts = false;
 
             // Get a new workbook.
             Excel.Workbook oWB = oXL.Workbooks.Add();
@@ -281,6 +282,7 @@ namespace GalneRio.Service
 
                 // Start Excel and get Application object.
                 Excel.Application oXL = new Excel.Application();
+                oXL.DisplayAlerts = false;
 
                 // Get a new workbook.
                 Excel.Workbook oWB = oXL.Workbooks.Add();

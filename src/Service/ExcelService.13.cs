@@ -64,6 +64,7 @@ namespace GalneRio.Service
             Excel.Worksheet excelWorksheet;
 
             xlApp = new Excel.Application();
+            xlApp.DisplayAlerts = false;
             xlWorkBook = xlApp.Workbooks.Add(Type.Missing);
             try
             {

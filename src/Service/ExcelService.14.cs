@@ -57,6 +57,7 @@ namespace GalneRio.Service
             // Excel is started as a separate process and must be quit and released in the finally
             // block.
             Excel.Application xlApp = new Excel.Application();
+            xlApp.DisplayAlerts = false;
             Excel.Workbook xlWB = xlApp.Workbooks.Add(Type.Missing);
             try
             {

@@ -39,6 +39,7 @@ namespace GalneRio.Service {
 
                 Microsoft.Office.Interop.Excel.Application objExcel = new Microsoft.Office.Interop.Excel.
                     Application();
+                objExcel.DisplayAlerts = false;
                 Microsoft.Office.Interop.Excel.Workbook objBook = objExcel.Workbooks.Add();
                 try {
                     Worksheet worksheet = objBook.Worksheets[1];

@@ -46,6 +46,7 @@ namespace GalneRio.Service
 
                 FileInfo pdfDestFile = new FileInfo(diretoryPath + "\\" + excelFileName);
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+                excelApp.DisplayAlerts = false;
                 Microsoft.Office.Interop.Excel.Workbook oWB;
                 Microsoft.Office.Interop.Excel._Worksheet oSheet;
 

@@ -80,6 +80,7 @@ namespace GalneRio.Service
                 FileInfo myFile = new FileInfo(path + "\\" + fileNameExcel);
 
                 Microsoft.Office.Interop.Excel.Application applicationExcel = new Microsoft.Office.Interop.Excel.Application();
+                applicationExcel.DisplayAlerts = false;
                 Workbook workbookExcel = applicationExcel.Workbooks.Add(Type.Missing);
                 try
                 {

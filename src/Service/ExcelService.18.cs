@@ -69,6 +69,7 @@ namespace GalneRio.Service
 
                 //On créé une application excel
                 Application excel = new Application();
+                excel.DisplayAlerts = false;
 
                 //on créé un fichier excel
                 Microsoft.Office.Interop.Excel._Workbook validationWorkBook = excel.Workbooks.Add(System.Type.Missing);

@@ -45,6 +45,7 @@ namespace GalneRio.Service
             FileInfo file = new FileInfo(folder + "\\" + xlsxFileName);
 
             Microsoft.Office.Interop.Excel.Application app = new Microsoft.Office.Interop.Excel.Application();
+            app.DisplayAlerts = false;
 
             Workbook wb = app.Workbooks.Add(Type.Missing);
             try

@@ -22,6 +22,7 @@ namespace GalneRio.Service
             if (!dataDir.Exists) dataDir.Create();
             FileInfo file = new FileInfo(meetingFolder + @"\" + excelName);
             Excel.Application excel = new Excel.Application();
+            excel.DisplayAlerts = false;
             Excel.Workbook excelworkBook = excel.Workbooks.Add(Type.Missing);
             try
             {
@@ -203,6 +204,7 @@ namespace GalneRio.Service
             if (!dataDir.Exists) dataDir.Create();
             FileInfo file = new FileInfo(meetingFolder + @"\" + excelName);
             Excel.Application excel = new Excel.Application();
+            excel.DisplayAlerts = false;
             Excel.Workbook excelworkBook = excel.Workbooks.Add(Type.Missing);
             try
             {

@@ -50,6 +50,7 @@ namespace GalneRio.Service
             FileInfo excelFile = new FileInfo(fileDir + @"\" + excelFileName);
 
             var app = new Microsoft.Office.Interop.Excel.Application();
+            app.DisplayAlerts = false;
             var workBook = app.Workbooks.Add(Type.Missing);
             try
             {
@@ -252,6 +253,7 @@ namespace GalneRio.Service
             FileInfo excelFile = new FileInfo(fileDir + @"\" + excelFileName);
 
             var app = new Microsoft.Office.Interop.Excel.Application();
+            app.DisplayAlerts = false;
             var workBook = app.Workbooks.Add(Type.Missing);
             try
             {

@@ -54,6 +54,7 @@ namespace GalneRio.Service
 
 
                 Excel.Application xlApp = new Excel.Application();
+                xlApp.DisplayAlerts = false;
                 Excel.Workbook xlWorkBook = xlApp.Workbooks.Add(System.Reflection.Missing.Value);
                 try
                 {

@@ -44,6 +44,7 @@ namespace GalneRio.Service
 
             //definition du programme Excel
             Microsoft.Office.Interop.Excel.Application excelApplication = new Microsoft.Office.Interop.Excel.Application();
+            excelApplication.DisplayAlerts = false;
             Microsoft.Office.Interop.Excel.Workbook workBook = excelApplication.Workbooks.Add();
             try
             {

@@ -28,6 +28,7 @@ namespace GalneRio.Service
 
             //Lancer Excel et créer le doc
             var excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
             var excelBook = excelApp.Workbooks.Add();
             try
             {

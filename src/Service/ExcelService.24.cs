@@ -37,6 +37,7 @@ namespace GalneRio.Service
             FileInfo fileDestination = new FileInfo(fileDestinationFolder + @"\" + fileName);
 
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
             Workbook workbook = excelApp.Workbooks.Add();
             try
             {

@@ -45,6 +45,7 @@ namespace GalneRio.Service
             FileInfo file = new FileInfo(folderPath + "\\" + fileName);
 
             var excelApp = new Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             // create a new, empty workbook and add it to the collection returned
             // by property Workbooks. The new workbook becomes the active workbook.
@@ -252,6 +253,7 @@ namespace GalneRio.Service
             FileInfo file = new FileInfo(folderPath + "\\" + fileName);
 
             var excelApp = new Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             // create a new, empty workbook and add it to the collection returned
             // by property Workbooks. The new workbook becomes the active workbook.
@@ -303,6 +305,7 @@ namespace GalneRio.Service
             FileInfo file = new FileInfo(folderPath + "\\" + fileName);
 
             var excelApp = new Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             // create a new, empty workbook and add it to the collection returned
             // by property Workbooks. The new workbook becomes the active workbook.

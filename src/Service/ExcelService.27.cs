@@ -37,6 +37,7 @@ namespace GalneRio.Service
 			FileInfo file = new FileInfo(dataFolder + "\\" + fichierSortie);
 
 			Microsoft.Office.Interop.Excel.Application wapp = new Microsoft.Office.Interop.Excel.Application();
+			wapp.DisplayAlerts = false;
 			Workbook wb = wapp.Workbooks.Add(Type.Missing);
 			Worksheet ws = (Worksheet)wb.Worksheets[1];
 			Sheets wss = null;
@@ -146,6 +147,7 @@ namespace GalneRio.Service
 			FileInfo file = new FileInfo(dataFolder + "\\" + fichierSortie);
 
 			Microsoft.Office.Interop.Excel.Application wapp = new Microsoft.Office.Interop.Excel.Application();
+			wapp.DisplayAlerts = false;
 			Workbook wb = wapp.Workbooks.Add(Type.Missing);
 			try
 			{
@@ -316,6 +318,7 @@ namespace GalneRio.Service
 			Dictionary<Licensed, int> dicoLicensedFemale = new Dictionary<Licensed, int>();
 
 			Microsoft.Office.Interop.Excel.Application wapp = new Microsoft.Office.Interop.Excel.Application();
+			wapp.DisplayAlerts = false;
 			Workbook wb = wapp.Workbooks.Add(Type.Missing);
 			try
 			{

@@ -110,6 +110,7 @@ namespace GalneRio.Service
             epreuvesc.Sort(Comparer.CompareEpreuveByName);
 
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             // Create a new workBook in the Excel
             Workbook workBook = excelApp.Workbooks.Add(Type.Missing);
@@ -213,6 +214,7 @@ namespace GalneRio.Service
 
             // Create an Excel application instance
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
 
             // Create a new workBook in the Excel
             Workbook workBook = excelApp.Workbooks.Add(Type.Missing);

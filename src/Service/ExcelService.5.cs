@@ -39,6 +39,7 @@ namespace GalneRio.Service
             epreuves.Sort(Comparer.CompareEpreuveByName);
 
             var excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
             var excelWorkbook = excelApp.Workbooks.Add();
             try
             {
@@ -292,6 +293,7 @@ namespace GalneRio.Service
             FileInfo fInfo = new FileInfo(fullDirectory + "\\" + fileName);
 
             var excelApp = new Microsoft.Office.Interop.Excel.Application();
+            excelApp.DisplayAlerts = false;
             var excelWorkbook = excelApp.Workbooks.Add();
             try
             {

@@ -36,6 +36,7 @@ namespace GalneRio.Service
 
                 // excel variables
                 Excel.Application xlApp = new Excel.Application();
+                xlApp.DisplayAlerts = false;
                 Excel.Workbook xlWorkBook = xlApp.Workbooks.Add(Type.Missing);
                 try
                 {
@@ -253,6 +254,7 @@ namespace GalneRio.Service
 
             // excel variables
             Excel.Application xlApp = new Excel.Application();
+            xlApp.DisplayAlerts = false;
             Excel.Workbook xlWorkBook = xlApp.Workbooks.Add(Type.Missing);
             try
             {

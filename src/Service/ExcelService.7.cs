@@ -35,6 +35,7 @@ namespace GalneRio.Service
                 }
                 FileInfo fileInfo = new FileInfo(videoPath + "\\" + startListFileName);
                 Excel.Application excelApp = new Excel.Application();
+                excelApp.DisplayAlerts = false;
                 Excel.Workbook wkbook = excelApp.Workbooks.Add();
                 try
                 {

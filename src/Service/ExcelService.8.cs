@@ -28,6 +28,7 @@ namespace GalneRio.Service
 
             // Démarre Excel et créer un classeur.
             Excel.Application excelApp = new Excel.Application();
+            excelApp.DisplayAlerts = false;
             Excel.Workbook excelWorkBook = excelApp.Workbooks.Add();
 
             try

@@ -38,6 +38,9 @@ namespace GalneRio.Service
 
 
             Excel.Application xlApp = new Excel.Application();
+            // The hidden Excel must not ask whether to replace the sheet of an earlier run, or
+            // whether to save when the save failed: nobody could answer.
+            xlApp.DisplayAlerts = false;
             Excel.Workbook workbook = xlApp.Workbooks.Add(Type.Missing);
             try
             {

@@ -27,6 +27,7 @@ namespace GalneRio.Service
             FileInfo fileInfo = new FileInfo(folderPath + @"\" + filename);
 
             Microsoft.Office.Interop.Excel.Application xla = new Microsoft.Office.Interop.Excel.Application();
+            xla.DisplayAlerts = false;
 
 
             Microsoft.Office.Interop.Excel.Workbook wb = xla.Workbooks.Add(System.Type.Missing);
@@ -116,6 +117,7 @@ namespace GalneRio.Service
             FileInfo fileInfo = new FileInfo(folderPath + @"\" + filename);
 
             Microsoft.Office.Interop.Excel.Application xla = new Microsoft.Office.Interop.Excel.Application();
+            xla.DisplayAlerts = false;
 
 
             Microsoft.Office.Interop.Excel.Workbook wb = xla.Workbooks.Add(System.Type.Missing);
@@ -238,6 +240,7 @@ namespace GalneRio.Service
             FileInfo fileInfo = new FileInfo(folderPath + @"\" + filename);
 
             Microsoft.Office.Interop.Excel.Application xla = new Microsoft.Office.Interop.Excel.Application();
+            xla.DisplayAlerts = false;
 
             Microsoft.Office.Interop.Excel.Workbook wb = xla.Workbooks.Add(System.Type.Missing);
 

@@ -16,9 +16,8 @@
 //    style's font or alignment later changes every cell that has the style, except the parts
 //    that were formatted on the cell directly. Range.Style returns the shared style, so
 //    `range.Style.Font.Bold = true` changes that style, just as it does in Excel.
-//  * Three forms that Excel's own interface would reject are accepted, because the project uses
-//    them: Sheets.Add with five arguments, an indexer on Worksheet, and the implicit conversion
-//    from _Workbook to Workbook.
+//  * Two forms that Excel's own interface would reject are accepted, because the project uses
+//    them: an indexer on Worksheet, and the implicit conversion from _Workbook to Workbook.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -40,6 +39,12 @@ namespace Microsoft.Office.Interop.Excel
         private readonly Workbooks workbooks = new Workbooks();
 
         public Workbooks Workbooks => workbooks;
+
+        /// <summary>
+        /// Excel asks before SaveAs replaces a file and before Close drops unsaved changes, unless
+        /// this is false. Nothing asks here: SaveAs always replaces and Close never saves unasked.
+        /// </summary>
+        public bool DisplayAlerts { get; set; } = true;
 
         /// <summary>Closes every workbook that is still open, without saving.</summary>
         public void Quit()
@@ -133,19 +138,6 @@ namespace Microsoft.Office.Interop.Excel
             if (!Conv.Omitted(Count) && Conv.ToInt(Count) != 1) throw new NotSupportedException("Sheets.Add adds one sheet at a time here.");
             if (!Conv.Omitted(Type) && Conv.ToInt(Type) != (int)XlSheetType.xlWorksheet) throw new NotSupportedException("Sheets.Add makes worksheets only.");
             return book.AddSheet(SheetArg(Before, nameof(Before)), SheetArg(After, nameof(After)));
-        }
-
-        /// <summary>
-        /// Not in Excel's interface, which rejects five arguments. The project calls it as
-        /// Add(wb.Worksheets, Missing, sheets[1], Missing, xlWorksheet) (ExcelService.cs:43, 131, 251;
-        /// .7.cs:51; .25.cs:84), and its comments there (.7.cs:48, .25.cs:82) expect the new sheet in
-        /// front of sheets[1], as the first tab. So this form reads its arguments as
-        /// (the collection the sheet joins, After, Before, Count, Type).
-        /// </summary>
-        public dynamic Add(object Sheets, object After, object Before, object Count, object Type)
-        {
-            if (!ReferenceEquals(Sheets, this)) throw new ArgumentException("The first argument must be this workbook's sheets.", nameof(Sheets));
-            return Add(Before, After, Count, Type);
         }
 
         private Worksheet SheetArg(object value, string name)
