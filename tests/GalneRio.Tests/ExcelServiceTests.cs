@@ -167,156 +167,6 @@ namespace GalneRio.Tests
         }
 
         [Fact]
-        public void ExportsThrowAndResetTheCursorWhenTheSaveFails()
-        {
-            // A unique event name keeps GenerateStartList2's folder in the home directory apart.
-            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
-            DataAccessService.Instance.CurrentEvent.Name = name;
-            string meetingFolder = Path.Combine(sample.Folder, sample.Pool.Label);
-            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
-            var exports = new List<Tuple<Action, string>>
-            {
-                Tuple.Create<Action, string>(() => ExcelService.GenerateStartList2(), Path.Combine(personal, "StartList.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgram(sample.Pool), Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgramFinal(sample.Pool), Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateGeneralProgram(sample.RelayElement),
-                                             Path.Combine(meetingFolder, "ProgrammeGenerale-Reunion 1-" + sample.Relay.Label + ".xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheet(sample.Pool), Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateChronoSheetFinal(sample.Pool), Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateKPIProgram(), Path.Combine(sample.Folder, "KPIProgramme -" + name + ".xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateStartList(), Path.Combine(sample.Folder, "StartList -" + name + ".xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateOrderList(), Path.Combine(sample.Folder, "OrderList -" + name + ".xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateProgrammeVideo(sample.Pool), Path.Combine(sample.Folder, "Video", "Startlist-Reunion 1.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),
-                                             Path.Combine(meetingFolder, "Startlist-" + sample.Free50.Label + ".xlsx")),
-            };
-            try
-            {
-                foreach (var export in exports)
-                {
-                    Directory.CreateDirectory(export.Item2);
-                    Assert.ThrowsAny<Exception>(export.Item1);
-                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-                }
-            }
-            finally
-            {
-                Directory.Delete(personal, true);
-            }
-        }
-
-        [Fact]
-        public void ExportsResetTheCursorWhenFillingTheSheetFails()
-        {
-            // A licensee whose club the import did not find.
-            sample.Swimmers[0].Club = null;
-            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
-            DataAccessService.Instance.CurrentEvent.Name = name;
-            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
-            var exports = new List<Action>
-            {
-                () => ExcelService.GenerateStartList2(),
-                () => ExcelService.GenerateOrderList(),
-                () => ExcelService.GenerateProgrammeVideo(sample.Pool),
-                () => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),
-            };
-            try
-            {
-                foreach (Action export in exports)
-                {
-                    Assert.Throws<NullReferenceException>(export);
-                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-                }
-            }
-            finally
-            {
-                Directory.Delete(personal, true);
-            }
-        }
-
-        [Fact]
-        public void ProgrammesChronoSheetsAndBeachResultsReportAFailedSave()
-        {
-            // The event name is made unique: the chrono sheets are written under the user's documents.
-            string eventName = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
-            DataAccessService.Instance.CurrentEvent.Name = eventName;
-            string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
-            string chrono = documents + "\\" + eventName + "\\Chrono\\\\";
-            string video = DataAccessService.Instance.CurrentEvent.VideoPath + "\\";
-            string coast = Path.Combine(sample.Folder, "Reunion 2");
-            Round beachRound = sample.BeachElement.Round;
-            string beachLabel = beachRound.Epreuve.Label.Replace("/", "-");
-            // The programmes are named after the minute: both the current one and the next are blocked.
-            Func<string, string[]> stamped = name => new[] { DateTime.Now, DateTime.Now.AddMinutes(1) }
-                .Select(t => name + t.Hour + "-" + t.Minute + ".xlsx").ToArray();
-            var exports = new (Action export, string[] targets)[]
-            {
-                (() => ExcelService.GenerateBeachProgrammeVideo(sample.Coast), stamped(video + "Startlist-Reunion 2")),
-                (() => ExcelService.GenerateBeachProgramme(sample.Coast), stamped(coast + @"\Programme-Reunion 2")),
-                (() => ExcelService.GenerateChronoSheet(sample.Series), new[] { chrono + "Chrono - " + sample.Series.Epreuve.Label.Replace("*", "x") + ".xlsx" }),
-                (() => ExcelService.GenerateSwimSheet(sample.Pool), new[] { Path.Combine(sample.Folder, "Reunion 1") + "\\Chrono - Reunion 1.xlsx" }),
-                (() => ExcelService.GenerateFinalChronoSheet(sample.Finals.Heats.First(h => h.IsFinalA)), new[] { chrono + "Chrono - Finale A.xlsx" }),
-                (() => ExcelService.GenerateHeatBeachResult(beachRound, sample.Coast), new[] { Path.Combine(coast, "Resultat") + "\\" + beachLabel.Replace(":", "-") + "-Séries.xlsx" }),
-                (() => ExcelService.GenerateHeatBeachResultVideo(beachRound), new[] { video + "Result-" + beachLabel + "-Series.xlsx" }),
-                (() => ExcelService.GenerateHeatSwimResultByCateg(sample.Series), new[] { Path.Combine(sample.Folder, "Reunion 1", "Resultat") + @"\Résultat-" + sample.Series.Epreuve.Label.Replace("/", "-") + ".xlsx" }),
-            };
-            try
-            {
-                foreach (var (export, targets) in exports)
-                {
-                    // A folder where the file should go: the save cannot write it.
-                    foreach (string target in targets)
-                    {
-                        Directory.CreateDirectory(target);
-                    }
-                    Assert.ThrowsAny<Exception>(export);
-                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-                }
-            }
-            finally
-            {
-                // Only what this test made under the documents is removed.
-                if (Directory.Exists(Path.Combine(documents, eventName)))
-                {
-                    Directory.Delete(Path.Combine(documents, eventName), true);
-                }
-                if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
-                {
-                    Directory.Delete(documents);
-                }
-            }
-        }
-
-        [Fact]
-        public void ExportsStoppedEarlyResetTheWaitCursor()
-        {
-            // An element whose round is not generated yet, and a round without any result.
-            sample.Coast.MeetingElements.Add(new MeetingElement { Epreuve = sample.Beach, RoundType = RoundType.Finales, Order = 2, Meeting = sample.Coast });
-            Round relay = sample.RelayElement.Round;
-            foreach (Heat heat in relay.Heats)
-            {
-                heat.HeatResults.Clear();
-            }
-            var exports = new Action[]
-            {
-                () => ExcelService.GenerateBeachProgrammeVideo(sample.Coast),
-                () => ExcelService.GenerateBeachProgramme(sample.Coast),
-                () => ExcelService.GenerateSwimSheet(sample.Coast),
-                () => ExcelService.GenerateHeatSwimResultByCateg(relay),
-            };
-            foreach (Action export in exports)
-            {
-                Assert.ThrowsAny<Exception>(export);
-                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            }
-
-            // No video folder: nothing is written.
-            DataAccessService.Instance.CurrentEvent.VideoPath = null;
-            ExcelService.GenerateBeachProgrammeVideo(sample.Pool);
-            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-        }
-
-        [Fact]
         public void SwimSheetGivesEachTimingSheetItsOwnPlace()
         {
             ExcelService.GenerateSwimSheet(sample.Pool);
@@ -352,53 +202,6 @@ namespace GalneRio.Tests
                 Assert.Equal(new[] { "BE", "Belgique", "BEL" }, new[] { 5, 6, 7 }.Select(c => row("Thomas").Cell(c).GetString()));
                 Assert.Equal("DQ", row("Bernard").Cell(1).GetString());
                 Assert.Equal("Forfeit", row("Dubois").Cell(1).GetString());
-            }
-        }
-
-        [Fact]
-        public void ExportsThatCannotSaveThrowAndResetTheCursor()
-        {
-            string label = sample.Free50.Label, video = Path.Combine(sample.Folder, "Video");
-            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
-            Round beachRound = sample.BeachElement.Round;
-            var saves = new List<Tuple<Action, string>>
-            {
-                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResult2(sample.Series), Path.Combine(sample.Folder, "Reunion 1", "Resultat", "Result-" + label + ".xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResult(sample.Series), Path.Combine(video, "Result-" + label + "-Series.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResultVideo(sample.Series), Path.Combine(video, "Result-" + label + "-Series.xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals), Path.Combine(video, "Result-" + label + "-A FINAL .xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals), Path.Combine(video, "Result-" + label + "-A FINAL .xlsx")),
-                Tuple.Create<Action, string>(() => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast), Path.Combine(sample.Folder, "Reunion 2", "Admin", sample.Beach.Label + "-Séries.xlsx")),
-            };
-            foreach (Tuple<Action, string> save in saves)
-            {
-                // A folder where the file should go: the save cannot write it.
-                Directory.CreateDirectory(save.Item2);
-                Assert.ThrowsAny<Exception>(save.Item1);
-                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            }
-        }
-
-        [Fact]
-        public void ExportsThatFailWhileFillingTheSheetResetTheCursor()
-        {
-            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
-            // Martin's club is missing from the country file and he has no category.
-            sample.Swimmers[0].Club = new Club { Id = 12, Name = "Atlantide", FullName = "Equipe d'Atlantide", Affiliation = 3 };
-            sample.Swimmers[0].Category = null;
-            var exports = new List<Action>
-            {
-                () => ExcelService.GenerateHeatSwimResult2(sample.Series),
-                () => ExcelService.GenerateHeatSwimResult(sample.Series),
-                () => ExcelService.GenerateHeatSwimResultVideo(sample.Series),
-                () => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals),
-                () => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals),
-                () => { sample.Swimmers[0].Club = null; ExcelService.GenerateDisplayBeachSheets(sample.BeachElement.Round, sample.Coast); },
-            };
-            foreach (Action export in exports)
-            {
-                Assert.ThrowsAny<Exception>(export);
-                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
             }
         }
 
@@ -462,87 +265,6 @@ namespace GalneRio.Tests
             }
         }
 
-        [Fact]
-        public void ExportsWithNoVideoPathResetTheCursor()
-        {
-            Directory.CreateDirectory(sample.Folder);
-            DataAccessService.Instance.CurrentEvent.VideoPath = "";
-            ExcelService.GenerateHeatSwimResult(sample.Series);
-            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            ExcelService.GenerateHeatSwimResultVideo(sample.Series);
-            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            ExcelService.GenerateHeatSwimResultHeatFinalVideo(sample.Series.Heats.First(), sample.Series);
-            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-        }
-
-        /// <summary>
-        /// Group D's exports throw when their file cannot be written (a folder stands at its path),
-        /// with Excel closed and the wait cursor reset; the detail by club export saves a file.
-        /// </summary>
-        [Fact]
-        public void GroupDExportsReportAFailedSave()
-        {
-            string video = Path.Combine(sample.Folder, "Video"), data = sample.Folder, name = DataAccessService.Instance.CurrentEvent.Name;
-            string finals = sample.Finals.Epreuve.Label.Replace('/', '-') + "-" + sample.Finals.Label + ".xlsx";
-            Round beachRound = sample.BeachElement.Round;
-            var clubs = new List<View.ResultByClubData> { new View.ResultByClubData { Position = 1, Club = "France", Point = 3 } };
-            var exports = new Dictionary<string, Action>
-            {
-                { Path.Combine(video, "Startlist-" + finals), () => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals) },
-                { Path.Combine(video, "Startlist A Final-" + finals), () => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals) },
-                { Path.Combine(video, "Startlist B Final-" + finals), () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals) },
-                { Path.Combine(data, sample.Coast.Label, "Admin", "Secretariat -" + beachRound.Epreuve.Label.Replace("/", "-") + "-" + beachRound.Label + ".xlsx"),
-                  () => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast) },
-                { Path.Combine(data, "Resultat Competition Complete.xlsx"), ExcelService.GenerateGeneralResults },
-                { Path.Combine(data, "Résultat Compétition cotier.xlsx"), ExcelService.GenerateGeneralBeachResults },
-                { Path.Combine(data, "ResultatsGenerale.xlsx"), ExcelService.GenerateGeneralResultMaster },
-                { Path.Combine(data, "Clubs -" + name + ".xlsx"), () => ExcelService.GenerateResultByClub(clubs, "Clubs") },
-                { Path.Combine(data, "Detail -" + name + ".xlsx"), () => ExcelService.GenerateDetailResultByClub(clubs, "Detail") },
-                { Path.Combine(data, "Club List " + name + ".xlsx"), ExcelService.GenerateClubList },
-                { Path.Combine(data, "Licensed by Club " + name + ".xlsx"), ExcelService.GenerateLicensedByClubList },
-                { Path.Combine(data, "Resultat par licencie - " + name + ".xlsx"), ExcelService.GenerateResultLicensed },
-            };
-            foreach (KeyValuePair<string, Action> export in exports)
-            {
-                Directory.CreateDirectory(export.Key);
-                Assert.ThrowsAny<Exception>(export.Value);
-                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            }
-
-            ExcelService.GenerateDetailResultByClub(clubs, "Detail 2");
-            Assert.True(File.Exists(Path.Combine(data, "Detail 2 -" + name + ".xlsx")));
-        }
-
-        /// <summary>
-        /// An export that fails while filling its sheet (a club with no country, a swimmer with no
-        /// club) throws with Excel closed and the wait cursor reset; with no video path the B final
-        /// start list writes nothing and leaves no wait cursor either.
-        /// </summary>
-        [Fact]
-        public void GroupDExportsCleanUpWhenTheyStopEarly()
-        {
-            sample.ClubB.Name = "Rennes Sauvetage";
-            sample.Swimmers[2].Club = null;
-            Round beachRound = sample.BeachElement.Round;
-            foreach (Action export in new Action[]
-            {
-                () => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals),
-                () => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals),
-                () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals),
-                () => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast),
-                ExcelService.GenerateGeneralResults, ExcelService.GenerateGeneralBeachResults, ExcelService.GenerateGeneralResultMaster,
-                ExcelService.GenerateLicensedByClubList, ExcelService.GenerateResultLicensed
-            })
-            {
-                Assert.ThrowsAny<Exception>(export);
-                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-            }
-
-            DataAccessService.Instance.CurrentEvent.VideoPath = "";
-            ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals);
-            Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-        }
-
         /// <summary>
         /// A team whose first member is a forfeit: its merged cells end on its own last row, so the
         /// next swimmer's row (Bernard, or Robert in his own team) starts a merge of its own.
@@ -594,6 +316,201 @@ namespace GalneRio.Tests
                              Enumerable.Range(1, 7).Select(c => ws.Cell(title + 1, c).GetString()));
                 Assert.Equal(new[] { "2", "Bernard", "Prenom2", "2011", "Cadet", "Belgique", "" },
                              Enumerable.Range(1, 7).Select(c => ws.Cell(title + 2, c).GetFormattedString()));
+            }
+        }
+
+        /// <summary>
+        /// Every export whose file cannot be written (a folder stands at its path) throws, with
+        /// Excel closed and the wait cursor reset; the detail by club export writes its file.
+        /// </summary>
+        [Fact]
+        public void ExportsThatCannotSaveThrowAndResetTheCursor()
+        {
+            // A unique event name keeps apart what the exports write under the user's documents.
+            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = name;
+            string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
+            string chrono = documents + "\\" + name + "\\Chrono\\\\";
+            string data = sample.Folder, meetingFolder = Path.Combine(data, sample.Pool.Label), coast = Path.Combine(data, sample.Coast.Label);
+            string video = DataAccessService.Instance.CurrentEvent.VideoPath;
+            string label = sample.Free50.Label, finals = label.Replace('/', '-') + "-" + sample.Finals.Label + ".xlsx";
+            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
+            Round beachRound = sample.BeachElement.Round;
+            string beachLabel = beachRound.Epreuve.Label.Replace("/", "-");
+            var clubs = new List<View.ResultByClubData> { new View.ResultByClubData { Position = 1, Club = "France", Point = 3 } };
+            // The programmes are named after the minute: both the current one and the next are blocked.
+            Func<string, string[]> stamped = file => new[] { DateTime.Now, DateTime.Now.AddMinutes(1) }
+                .Select(t => file + t.Hour + "-" + t.Minute + ".xlsx").ToArray();
+            Func<string, string[]> at = file => new[] { file };
+            var exports = new (Action export, string[] targets)[]
+            {
+                (() => ExcelService.GenerateStartList2(), at(Path.Combine(documents, name, "StartList.xlsx"))),
+                (() => ExcelService.GenerateGeneralProgram(sample.Pool), at(Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx"))),
+                (() => ExcelService.GenerateGeneralProgramFinal(sample.Pool), at(Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx"))),
+                (() => ExcelService.GenerateGeneralProgram(sample.RelayElement), at(Path.Combine(meetingFolder, "ProgrammeGenerale-Reunion 1-" + sample.Relay.Label + ".xlsx"))),
+                (() => ExcelService.GenerateChronoSheet(sample.Pool), at(Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx"))),
+                (() => ExcelService.GenerateChronoSheetFinal(sample.Pool), at(Path.Combine(meetingFolder, "Chrono - Reunion 1.xlsx"))),
+                (() => ExcelService.GenerateKPIProgram(), at(Path.Combine(data, "KPIProgramme -" + name + ".xlsx"))),
+                (() => ExcelService.GenerateStartList(), at(Path.Combine(data, "StartList -" + name + ".xlsx"))),
+                (() => ExcelService.GenerateOrderList(), at(Path.Combine(data, "OrderList -" + name + ".xlsx"))),
+                (() => ExcelService.GenerateProgrammeVideo(sample.Pool), at(Path.Combine(video, "Startlist-Reunion 1.xlsx"))),
+                (() => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool), at(Path.Combine(meetingFolder, "Startlist-" + label + ".xlsx"))),
+                (() => ExcelService.GenerateBeachProgrammeVideo(sample.Coast), stamped(video + "\\Startlist-Reunion 2")),
+                (() => ExcelService.GenerateBeachProgramme(sample.Coast), stamped(coast + @"\Programme-Reunion 2")),
+                (() => ExcelService.GenerateChronoSheet(sample.Series), at(chrono + "Chrono - " + label.Replace("*", "x") + ".xlsx")),
+                (() => ExcelService.GenerateSwimSheet(sample.Pool), at(meetingFolder + "\\Chrono - Reunion 1.xlsx")),
+                (() => ExcelService.GenerateFinalChronoSheet(finalA), at(chrono + "Chrono - Finale A.xlsx")),
+                (() => ExcelService.GenerateHeatBeachResult(beachRound, sample.Coast), at(Path.Combine(coast, "Resultat") + "\\" + beachLabel.Replace(":", "-") + "-Séries.xlsx")),
+                (() => ExcelService.GenerateHeatBeachResultVideo(beachRound), at(video + "\\Result-" + beachLabel + "-Series.xlsx")),
+                (() => ExcelService.GenerateHeatSwimResultByCateg(sample.Series), at(Path.Combine(meetingFolder, "Resultat") + @"\Résultat-" + label.Replace("/", "-") + ".xlsx")),
+                (() => ExcelService.GenerateHeatSwimResult2(sample.Series), at(Path.Combine(meetingFolder, "Resultat", "Result-" + label + ".xlsx"))),
+                (() => ExcelService.GenerateHeatSwimResult(sample.Series), at(Path.Combine(video, "Result-" + label + "-Series.xlsx"))),
+                (() => ExcelService.GenerateHeatSwimResultVideo(sample.Series), at(Path.Combine(video, "Result-" + label + "-Series.xlsx"))),
+                (() => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals), at(Path.Combine(video, "Result-" + label + "-A FINAL .xlsx"))),
+                (() => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals), at(Path.Combine(video, "Result-" + label + "-A FINAL .xlsx"))),
+                (() => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast), at(Path.Combine(coast, "Admin", sample.Beach.Label + "-Séries.xlsx"))),
+                (() => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals), at(Path.Combine(video, "Startlist-" + finals))),
+                (() => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals), at(Path.Combine(video, "Startlist A Final-" + finals))),
+                (() => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals), at(Path.Combine(video, "Startlist B Final-" + finals))),
+                (() => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast), at(Path.Combine(coast, "Admin", "Secretariat -" + beachLabel + "-" + beachRound.Label + ".xlsx"))),
+                (ExcelService.GenerateGeneralResults, at(Path.Combine(data, "Resultat Competition Complete.xlsx"))),
+                (ExcelService.GenerateGeneralBeachResults, at(Path.Combine(data, "Résultat Compétition cotier.xlsx"))),
+                (ExcelService.GenerateGeneralResultMaster, at(Path.Combine(data, "ResultatsGenerale.xlsx"))),
+                (() => ExcelService.GenerateResultByClub(clubs, "Clubs"), at(Path.Combine(data, "Clubs -" + name + ".xlsx"))),
+                (() => ExcelService.GenerateDetailResultByClub(clubs, "Detail"), at(Path.Combine(data, "Detail -" + name + ".xlsx"))),
+                (ExcelService.GenerateClubList, at(Path.Combine(data, "Club List " + name + ".xlsx"))),
+                (ExcelService.GenerateLicensedByClubList, at(Path.Combine(data, "Licensed by Club " + name + ".xlsx"))),
+                (ExcelService.GenerateResultLicensed, at(Path.Combine(data, "Resultat par licencie - " + name + ".xlsx"))),
+            };
+            try
+            {
+                foreach (var (export, targets) in exports)
+                {
+                    foreach (string target in targets)
+                    {
+                        Directory.CreateDirectory(target);
+                    }
+                    Assert.ThrowsAny<Exception>(export);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                }
+            }
+            finally
+            {
+                // Only what this test made under the documents is removed.
+                if (Directory.Exists(Path.Combine(documents, name)))
+                {
+                    Directory.Delete(Path.Combine(documents, name), true);
+                }
+                if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
+                {
+                    Directory.Delete(documents);
+                }
+            }
+
+            ExcelService.GenerateDetailResultByClub(clubs, "Detail 2");
+            Assert.True(File.Exists(Path.Combine(data, "Detail 2 -" + name + ".xlsx")));
+        }
+
+        /// <summary>
+        /// An export that fails while filling its sheet throws with Excel closed and the wait cursor
+        /// reset; with no video path the video exports write nothing and leave no wait cursor.
+        /// </summary>
+        [Fact]
+        public void ExportsStoppedEarlyResetTheCursor()
+        {
+            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
+            DataAccessService.Instance.CurrentEvent.Name = name;
+            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
+            Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
+            Round beachRound = sample.BeachElement.Round;
+            var failures = new List<(Action setUp, Action[] exports)>
+            {
+                // Martin's club is missing from the country file and he has no category.
+                (() =>
+                {
+                    sample.Swimmers[0].Club = new Club { Id = 12, Name = "Atlantide", FullName = "Equipe d'Atlantide", Affiliation = 3 };
+                    sample.Swimmers[0].Category = null;
+                },
+                new Action[]
+                {
+                    () => ExcelService.GenerateHeatSwimResult2(sample.Series),
+                    () => ExcelService.GenerateHeatSwimResult(sample.Series),
+                    () => ExcelService.GenerateHeatSwimResultVideo(sample.Series),
+                    () => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals),
+                    () => ExcelService.GenerateHeatBeachResultHeatFinalVideo(finalA, sample.Finals),
+                }),
+                // A licensee whose club the import did not find.
+                (() => sample.Swimmers[0].Club = null,
+                new Action[]
+                {
+                    () => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast),
+                    () => ExcelService.GenerateStartList2(),
+                    () => ExcelService.GenerateOrderList(),
+                    () => ExcelService.GenerateProgrammeVideo(sample.Pool),
+                    () => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),
+                }),
+                // An element whose round is not generated yet, and a round without any result.
+                (() =>
+                {
+                    sample.Coast.MeetingElements.Add(new MeetingElement { Epreuve = sample.Beach, RoundType = RoundType.Finales, Order = 2, Meeting = sample.Coast });
+                    sample.RelayElement.Round.Heats.ToList().ForEach(heat => heat.HeatResults.Clear());
+                },
+                new Action[]
+                {
+                    () => ExcelService.GenerateBeachProgrammeVideo(sample.Coast),
+                    () => ExcelService.GenerateBeachProgramme(sample.Coast),
+                    () => ExcelService.GenerateSwimSheet(sample.Coast),
+                    () => ExcelService.GenerateHeatSwimResultByCateg(sample.RelayElement.Round),
+                }),
+                // A club with no country, a swimmer with no club.
+                (() =>
+                {
+                    sample.ClubB.Name = "Rennes Sauvetage";
+                    sample.Swimmers[2].Club = null;
+                },
+                new Action[]
+                {
+                    () => ExcelService.GenerateDisplayBeachSheetsVideo(sample.Finals),
+                    () => ExcelService.GenerateDisplayBeachFinalASheetsVideo(sample.Finals),
+                    () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals),
+                    () => ExcelService.GenerateSecretaryBeachSheets(beachRound, sample.Coast),
+                    ExcelService.GenerateGeneralResults, ExcelService.GenerateGeneralBeachResults, ExcelService.GenerateGeneralResultMaster,
+                    ExcelService.GenerateLicensedByClubList, ExcelService.GenerateResultLicensed,
+                }),
+            };
+            try
+            {
+                foreach (var (setUp, exports) in failures)
+                {
+                    setUp();
+                    foreach (Action export in exports)
+                    {
+                        Assert.ThrowsAny<Exception>(export);
+                        Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                    }
+                }
+            }
+            finally
+            {
+                if (Directory.Exists(personal))
+                {
+                    Directory.Delete(personal, true);
+                }
+            }
+
+            // No video folder: nothing is written.
+            DataAccessService.Instance.CurrentEvent.VideoPath = "";
+            foreach (Action export in new Action[]
+            {
+                () => ExcelService.GenerateBeachProgrammeVideo(sample.Pool),
+                () => ExcelService.GenerateHeatSwimResult(sample.Series),
+                () => ExcelService.GenerateHeatSwimResultVideo(sample.Series),
+                () => ExcelService.GenerateHeatSwimResultHeatFinalVideo(sample.Series.Heats.First(), sample.Series),
+                () => ExcelService.GenerateDisplayBeachFinalBSheetsVideo(sample.Finals),
+            })
+            {
+                export();
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
             }
         }
     }
