@@ -194,8 +194,9 @@ namespace GalneRio.Service
                         }
                         else if (heatFinal.IsFinalB)
                         {
-                            //on converti la position en relative
-                            position = hr.Position - 8;
+                            // A B-final place is typed counted from the B final's own first place, as
+                            // ResultService reads it, so it is already relative.
+                            position = hr.Position;
                         }
 
 

@@ -167,9 +167,9 @@ namespace GalneRio.Service
                         }
                         else if (heatFinal.IsFinalB)
                         {
-                            // B-final places are shifted down by 8 so the B final counts from its own
-                            // first place, e.g. an overall Position of 9 is written as 1 and 12 as 4.
-                            position = hr.Position - 8;
+                            // A B-final place is typed counted from the B final's own first place, as
+                            // ResultService reads it, so it is already relative.
+                            position = hr.Position;
                         }
 
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;

@@ -16,9 +16,8 @@ namespace GalneRio.Service
     {
         /// <summary>
         /// Places 1 to 8 of the series go to the A final, 9 to 16 to the B final: ResultService
-        /// ranks the series swimmers of no final behind the finals, ExcelService.17 turns a B-final
-        /// place back into a relative one with Position - 8, and ExcelService.13 marks places 1-8
-        /// "FA" and 9-16 "FB".
+        /// ranks the series swimmers of no final behind the finals, and ExcelService.13 marks places
+        /// 1-8 "FA" and 9-16 "FB".
         /// </summary>
         public const int FinalSize = 8;
 

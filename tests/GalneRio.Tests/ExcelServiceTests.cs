@@ -206,7 +206,7 @@ namespace GalneRio.Tests
         }
 
         [Fact]
-        public void VideoResultsOfRegularHeatsKeepEachHeatPositionsAndCountries()
+        public void VideoResultsOfEachHeatKeepItsPositionsAndCountries()
         {
             string video = Path.Combine(sample.Folder, "Video");
             foreach (Heat heat in sample.Series.Heats)
@@ -237,6 +237,19 @@ namespace GalneRio.Tests
                         Assert.Equal("FR", ws.Cell(6, column("Pays")).GetString());
                         Assert.Equal("FRA", ws.Cell(6, column("CIO")).GetString());
                     }
+                }
+                Directory.Delete(video, true);
+            }
+
+            // A B-final place is typed counted from the B final's first place, and written so.
+            Heat finalB = sample.Finals.Heats.Single(h => h.IsFinalB);
+            foreach (Action<Heat, Round> export in new Action<Heat, Round>[] { ExcelService.GenerateHeatSwimResultHeatFinalVideo, ExcelService.GenerateHeatBeachResultHeatFinalVideo })
+            {
+                export(finalB, sample.Finals);
+                using (var workbook = new XLWorkbook(Directory.GetFiles(video).Single()))
+                {
+                    IXLWorksheet ws = workbook.Worksheet("Resultat");
+                    Assert.Equal("1", ws.Cell(6, ws.Row(5).CellsUsed().Single(c => c.GetString() == "Position").Address.ColumnNumber).GetString());
                 }
                 Directory.Delete(video, true);
             }
