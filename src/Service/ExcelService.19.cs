@@ -40,8 +40,8 @@ namespace GalneRio.Service
             DirectoryInfo dir = new DirectoryInfo(folder);
             if (!dir.Exists)
                 dir.Create();
-            // An existing file of the same name is passed to SaveAs with xlNoChange. The outcome
-            // then depends on Excel's overwrite handling, and any error reaches the caller.
+            // An existing file of the same name is passed to SaveAs with xlNoChange and, with
+            // Excel's alerts off, replaced; any error reaches the caller.
             FileInfo file = new FileInfo(folder + "\\" + xlsxFileName);
 
             Microsoft.Office.Interop.Excel.Application app = new Microsoft.Office.Interop.Excel.Application();

@@ -32,8 +32,8 @@ namespace GalneRio.Service
             {
                 destinationFolder.Create();
             }
-            // Any existing file of this name is overwritten, and Excel may prompt before replacing
-            // it.
+            // Any existing file of this name is overwritten; with Excel's alerts off nothing asks
+            // first.
             FileInfo fileDestination = new FileInfo(fileDestinationFolder + @"\" + fileName);
 
             Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();

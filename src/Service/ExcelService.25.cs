@@ -203,9 +203,9 @@ namespace GalneRio.Service
                 // not on a separate sheet.
                 WriteClubResultMasters(workSheet, cursorLineInReport);
 
-                // Calling SaveAs on an existing file name may raise an Excel prompt or an
-                // exception. Any exception, here or while filling the sheet, goes on to the
-                // caller once the finally block has closed Excel.
+                // SaveAs replaces a file of the same name without asking, Excel's alerts being off.
+                // Any exception, here or while filling the sheet, goes on to the caller once the
+                // finally block has closed Excel.
                 workBook.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
             }
