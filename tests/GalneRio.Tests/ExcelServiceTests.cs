@@ -21,6 +21,18 @@ namespace GalneRio.Tests
         public void Dispose()
         {
             Directory.Delete(Path.GetDirectoryName(sample.Folder), true);
+            // Some exports write under the user's documents, in a folder named after the event:
+            // the tests that run them give the event the sample folder's unique name.
+            string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
+            string own = Path.Combine(documents, Path.GetFileName(Path.GetDirectoryName(sample.Folder)));
+            if (Directory.Exists(own))
+            {
+                Directory.Delete(own, true);
+            }
+            if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
+            {
+                Directory.Delete(documents);
+            }
         }
 
         /// <summary>
@@ -339,7 +351,7 @@ namespace GalneRio.Tests
         [Fact]
         public void ExportsThatCannotSaveThrowAndResetTheCursor()
         {
-            // A unique event name keeps apart what the exports write under the user's documents.
+            // The event takes the sample folder's unique name, for what is written under the documents.
             string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
             DataAccessService.Instance.CurrentEvent.Name = name;
             string documents = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio");
@@ -395,29 +407,14 @@ namespace GalneRio.Tests
                 (ExcelService.GenerateLicensedByClubList, at(Path.Combine(data, "Licensed by Club " + name + ".xlsx"))),
                 (ExcelService.GenerateResultLicensed, at(Path.Combine(data, "Resultat par licencie - " + name + ".xlsx"))),
             };
-            try
+            foreach (var (export, targets) in exports)
             {
-                foreach (var (export, targets) in exports)
+                foreach (string target in targets)
                 {
-                    foreach (string target in targets)
-                    {
-                        Directory.CreateDirectory(target);
-                    }
-                    Assert.ThrowsAny<Exception>(export);
-                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
+                    Directory.CreateDirectory(target);
                 }
-            }
-            finally
-            {
-                // Only what this test made under the documents is removed.
-                if (Directory.Exists(Path.Combine(documents, name)))
-                {
-                    Directory.Delete(Path.Combine(documents, name), true);
-                }
-                if (Directory.Exists(documents) && !Directory.EnumerateFileSystemEntries(documents).Any())
-                {
-                    Directory.Delete(documents);
-                }
+                Assert.ThrowsAny<Exception>(export);
+                Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
             }
 
             ExcelService.GenerateDetailResultByClub(clubs, "Detail 2");
@@ -431,9 +428,7 @@ namespace GalneRio.Tests
         [Fact]
         public void ExportsStoppedEarlyResetTheCursor()
         {
-            string name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
-            DataAccessService.Instance.CurrentEvent.Name = name;
-            string personal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "GalneRio", name);
+            DataAccessService.Instance.CurrentEvent.Name = Path.GetFileName(Path.GetDirectoryName(sample.Folder));
             Heat finalA = sample.Finals.Heats.First(h => h.IsFinalA);
             Round beachRound = sample.BeachElement.Round;
             var failures = new List<(Action setUp, Action[] exports)>
@@ -491,23 +486,13 @@ namespace GalneRio.Tests
                     ExcelService.GenerateLicensedByClubList, ExcelService.GenerateResultLicensed,
                 }),
             };
-            try
+            foreach (var (setUp, exports) in failures)
             {
-                foreach (var (setUp, exports) in failures)
+                setUp();
+                foreach (Action export in exports)
                 {
-                    setUp();
-                    foreach (Action export in exports)
-                    {
-                        Assert.ThrowsAny<Exception>(export);
-                        Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
-                    }
-                }
-            }
-            finally
-            {
-                if (Directory.Exists(personal))
-                {
-                    Directory.Delete(personal, true);
+                    Assert.ThrowsAny<Exception>(export);
+                    Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
                 }
             }
 
