@@ -452,6 +452,7 @@ namespace GalneRio.Tests
                 new Action[]
                 {
                     () => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast),
+                    () => ExcelService.GenerateFinalChronoSheet(finalA),
                     () => ExcelService.GenerateStartList2(),
                     () => ExcelService.GenerateOrderList(),
                     () => ExcelService.GenerateProgrammeVideo(sample.Pool),
