@@ -160,17 +160,9 @@ namespace GalneRio.Service
                     foreach (HeatResult hr in heatResults)
                     {
                         currentColumnIndex = 1;
+                        // The place is written as typed in every heat: a B-final place is counted
+                        // from the B final's own first place, as ResultService reads it.
                         int position = hr.Position;
-                        if (heatFinal.IsFinalA)
-                        {
-                            position = hr.Position;
-                        }
-                        else if (heatFinal.IsFinalB)
-                        {
-                            // A B-final place is typed counted from the B final's own first place, as
-                            // ResultService reads it, so it is already relative.
-                            position = hr.Position;
-                        }
 
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;
 
