@@ -232,8 +232,8 @@ namespace GalneRio.Service
         #region "GenerateResultByClub"
 
         /// <summary>
-        /// Prepares a page-set-up sheet and a header array, writes no rows, and saves the workbook
-        /// under the same name as GenerateResultByClub's: the title, then the event name.
+        /// Writes the header and one row per result (position, club, points) in the order the caller
+        /// passes them, and saves the workbook under "Détail", the title, then the event name.
         /// </summary>
         public static void GenerateDetailResultByClub(List<View.ResultByClubData> results, string title)
         {
@@ -241,8 +241,8 @@ namespace GalneRio.Service
 
             String folderPath = XMIDataAccessService.Instance.DataFolder;
             // The file name is built from the title and the current event name, so each different
-            // title gets its own file for the event.
-            String fileName = title + " -" + DataAccessService.Instance.CurrentEvent.Name + ".xlsx";
+            // title gets its own file for the event; "Détail" keeps it apart from GenerateResultByClub's.
+            String fileName = "Détail " + title + " -" + DataAccessService.Instance.CurrentEvent.Name + ".xlsx";
             DirectoryInfo folder = new DirectoryInfo(folderPath);
 
             if (!folder.Exists)
@@ -273,6 +273,16 @@ namespace GalneRio.Service
 
             try
             {
+                workSheet["A1", "C1"].Value2 = header;
+                int cursorLineInReport = 2;
+                foreach (View.ResultByClubData result in results)
+                {
+                    workSheet.Cells[cursorLineInReport, 1] = result.Position;
+                    workSheet.Cells[cursorLineInReport, 2] = result.Club;
+                    workSheet.Cells[cursorLineInReport, 3] = result.Point;
+                    cursorLineInReport++;
+                }
+
                 workBook.SaveAs(file.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             }
             finally

@@ -122,6 +122,22 @@ namespace GalneRio.Tests
             Assert.Contains("Belgique", cells);
         }
 
+        /// <summary>
+        /// The club ranking and its detail, given the same title, each write the table to a file of
+        /// their own.
+        /// </summary>
+        [Fact]
+        public void ClubRankingAndItsDetailWriteTheirOwnFiles()
+        {
+            var clubs = new List<View.ResultByClubData> { new View.ResultByClubData { Position = 1, Club = "France", Point = 3 } };
+            ExcelService.GenerateResultByClub(clubs, "Clubs");
+            ExcelService.GenerateDetailResultByClub(clubs, "Clubs");
+            foreach (string fileNameStart in new[] { "Clubs", "Détail Clubs" })
+            {
+                Assert.Equal(new[] { "Position", "Nom", "Point", "1", "France", "3" }, Cells(fileNameStart));
+            }
+        }
+
         [Fact]
         public void VideoResults()
         {
@@ -402,7 +418,7 @@ namespace GalneRio.Tests
                 (ExcelService.GenerateGeneralBeachResults, at(Path.Combine(data, "Résultat Compétition cotier.xlsx"))),
                 (ExcelService.GenerateGeneralResultMaster, at(Path.Combine(data, "ResultatsGenerale.xlsx"))),
                 (() => ExcelService.GenerateResultByClub(clubs, "Clubs"), at(Path.Combine(data, "Clubs -" + name + ".xlsx"))),
-                (() => ExcelService.GenerateDetailResultByClub(clubs, "Detail"), at(Path.Combine(data, "Detail -" + name + ".xlsx"))),
+                (() => ExcelService.GenerateDetailResultByClub(clubs, "Detail"), at(Path.Combine(data, "Détail Detail -" + name + ".xlsx"))),
                 (ExcelService.GenerateClubList, at(Path.Combine(data, "Club List " + name + ".xlsx"))),
                 (ExcelService.GenerateLicensedByClubList, at(Path.Combine(data, "Licensed by Club " + name + ".xlsx"))),
                 (ExcelService.GenerateResultLicensed, at(Path.Combine(data, "Resultat par licencie - " + name + ".xlsx"))),
@@ -416,9 +432,6 @@ namespace GalneRio.Tests
                 Assert.ThrowsAny<Exception>(export);
                 Assert.Null(System.Windows.Input.Mouse.OverrideCursor);
             }
-
-            ExcelService.GenerateDetailResultByClub(clubs, "Detail 2");
-            Assert.True(File.Exists(Path.Combine(data, "Detail 2 -" + name + ".xlsx")));
         }
 
         /// <summary>
