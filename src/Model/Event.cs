@@ -41,7 +41,7 @@ namespace GalneRio.Model
 		/// <summary>
 		/// This is the lane count per heat, defaulting to 5. The constructor calls it nbLane.
 		/// </summary>
-		private int _nbLines = 5;
+		private int _nbLanes = 5;
 		/// <summary>
 		/// This value has no constructor parameter, so it is set only through the property.
 		/// </summary>
@@ -61,10 +61,10 @@ namespace GalneRio.Model
 		}
 		public int NbLines
 		{
-			get { return _nbLines; }
+			get { return _nbLanes; }
 			set
 			{
-				_nbLines = value;
+				_nbLanes = value;
 			}
 		}
 		public bool IsRoundByTime
