@@ -146,11 +146,11 @@ namespace GalneRio.Model
 			}
 
 			// The label is built from the name parts after the first '-'.
-			string[] test = this.Name.Split('-');
+			string[] nameParts = this.Name.Split('-');
 			string nom = "";
-			for (int i = 1; i < test.Count(); i++)
+			for (int i = 1; i < nameParts.Count(); i++)
 			{
-				nom += " " + test[i];
+				nom += " " + nameParts[i];
 			}
 			nom = nom.Trim();
 			this.Label += " " + nom;
