@@ -252,7 +252,7 @@ namespace GalneRio.Model
 					// The category is compared by reference, unlike the Id comparison in
 					// GetAvailableTeamsByCategoryAndEngagements. A different Category object with
 					// the same Id does not match.
-					if (!teams.Contains(t) && eng != null && !t.IsForfeit && !eng.Licensed.IsForfeit && t.IsHead && (object)eng.Licensed.Category == (object)cat)
+					if (!teams.Contains(t) && eng != null && !t.IsForfeit && !eng.Licensed.IsForfeit && t.IsHead && eng.Licensed.Category == cat)
 					{
 						teams.Add(t);
 					}
