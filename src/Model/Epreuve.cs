@@ -280,7 +280,7 @@ namespace GalneRio.Model
 			}
 			return teams;
 		}
-		public ObservableCollection<Team> GetAvailableTeamsbyCategory(Category cat)
+		public ObservableCollection<Team> GetAvailableTeamsByCategory(Category cat)
 		{
 			ObservableCollection<Team> teams = new ObservableCollection<Team>();
 			ObservableCollection<Team> availTeams = this.GetAvailableTeamsByEngagements();

@@ -160,7 +160,7 @@ namespace GalneRio.Tests
                 relay.AddEngagement(new Engagement { Licensed = new Licensed { BirthDate = new DateTime(year, 1, 1) }, Team = relay });
             }
             epreuve.AddTeam(relay);
-            Assert.Same(relay, epreuve.GetAvailableTeamsbyCategory(new Category { MinBirth = 2010, MaxBirth = 2011 }).Single());
+            Assert.Same(relay, epreuve.GetAvailableTeamsByCategory(new Category { MinBirth = 2010, MaxBirth = 2011 }).Single());
         }
 
         [Fact]
