@@ -54,13 +54,13 @@ namespace GalneRio.Model
                 GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in GetRelatedLicenseds())
+                foreach (Licensed lic in GetRelatedLicenseds())
                 {
                     if (i != 0)
                     {
                         res += "\n";
                     }
-                    res += plA.LastName;
+                    res += lic.LastName;
                     i++;
                 }
                 return res;
@@ -74,13 +74,13 @@ namespace GalneRio.Model
                 GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in GetRelatedLicenseds())
+                foreach (Licensed lic in GetRelatedLicenseds())
                 {
                     if (i != 0)
                     {
                         res += "\n";
                     }
-                    res += plA.FirstName;
+                    res += lic.FirstName;
                     i++;
                 }
                 return res;
@@ -100,14 +100,14 @@ namespace GalneRio.Model
                 GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in GetRelatedLicenseds())
+                foreach (Licensed lic in GetRelatedLicenseds())
                 {
                     if (i != 0)
                     {
                         res += "\n";
                     }
                     // Only the birth year is shown. For example, 2004-05-12 gives "2004".
-                    res += plA.BirthDate.ToString("yyyy");
+                    res += lic.BirthDate.ToString("yyyy");
                     i++;
                 }
                 return res;
@@ -118,16 +118,16 @@ namespace GalneRio.Model
         {
             get
             {
-                ObservableCollection<Licensed> plAs = GetRelatedLicenseds();
+                ObservableCollection<Licensed> licenseds = GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in plAs)
+                foreach (Licensed lic in licenseds)
                 {
                     if (i != 0)
                     {
                         res += "\n";
                     }
-                    res += plA.Category.Name;
+                    res += lic.Category.Name;
                     i++;
                 }
                 return res;
@@ -141,13 +141,13 @@ namespace GalneRio.Model
                 GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in GetRelatedLicenseds())
+                foreach (Licensed lic in GetRelatedLicenseds())
                 {
                     if (i != 0)
                     {
                         res += "\n";
                     }
-                    res += plA.OrderNumber;
+                    res += lic.OrderNumber;
                     i++;
                 }
                 return res;
@@ -158,11 +158,11 @@ namespace GalneRio.Model
         {
             get
             {
-                ObservableCollection<Licensed> plAs = GetRelatedLicenseds();
+                ObservableCollection<Licensed> licenseds = GetRelatedLicenseds();
                 var res = "FRA";
                 // Only the first athlete's nationality code decides the result. Any code other
                 // than 279 gives "OTH".
-                if (plAs[0].Nationality != 279) { res = "OTH"; }
+                if (licenseds[0].Nationality != 279) { res = "OTH"; }
                 return res;
             }
         }
@@ -171,10 +171,10 @@ namespace GalneRio.Model
         {
             get
             {
-                ObservableCollection<Licensed> plAs = GetRelatedLicenseds();
+                ObservableCollection<Licensed> licenseds = GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
-                foreach (Licensed plA in plAs)
+                foreach (Licensed lic in licenseds)
                 {
                     if (i != 0)
                     {
@@ -183,7 +183,7 @@ namespace GalneRio.Model
                     // Entries are comma-separated. A licensed athlete gives its number, and a
                     // guest gives "inv|" followed by last and first name, for example
                     // "inv|DUPONT|Marie".
-                    res += plA.Type == "licencie" ? plA.Number : "inv|" + plA.LastName + "|" + plA.FirstName;
+                    res += lic.Type == "licencie" ? lic.Number : "inv|" + lic.LastName + "|" + lic.FirstName;
                     i++;
                 }
                 return res;
