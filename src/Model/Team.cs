@@ -51,7 +51,6 @@ namespace GalneRio.Model
         {
             get
             {
-                GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
                 foreach (Licensed lic in GetRelatedLicenseds())
@@ -71,7 +70,6 @@ namespace GalneRio.Model
         {
             get
             {
-                GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
                 foreach (Licensed lic in GetRelatedLicenseds())
@@ -97,7 +95,6 @@ namespace GalneRio.Model
         {
             get
             {
-                GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
                 foreach (Licensed lic in GetRelatedLicenseds())
@@ -138,7 +135,6 @@ namespace GalneRio.Model
         {
             get
             {
-                GetRelatedLicenseds();
                 string res = "";
                 var i = 0;
                 foreach (Licensed lic in GetRelatedLicenseds())
