@@ -133,10 +133,9 @@ namespace GalneRio.Model
 
         public Heat()
         {
-            List<HeatResult> temp = new List<HeatResult>();
             // The backing collection is created here so HeatResults is never null for
             // AddHeatResult or ToXmi.
-            HeatResults = new SortableObservableCollection<HeatResult>(temp);
+            HeatResults = new SortableObservableCollection<HeatResult>(new List<HeatResult>());
             
         }
 
