@@ -159,14 +159,14 @@ namespace GalneRio.Model
 
         public XElement ToXmi()
         {
-            XElement hr = new XElement("HeatResults");
+            XElement heatResults = new XElement("HeatResults");
 
             // Results are written in lane order because HeatResults sorts before returning them.
             foreach (HeatResult item in HeatResults)
             {
                 // Null entries are skipped so one empty slot does not break the save.
                 if (item != null)
-                    hr.Add(item.ToXmi());
+                    heatResults.Add(item.ToXmi());
             }
 
             // A null Label makes the XAttribute constructor throw, so Label must be set before
@@ -177,7 +177,7 @@ namespace GalneRio.Model
                                         new XAttribute("Label", Label),
                                         new XAttribute("IsFinalB", IsFinalB),
                                         new XAttribute("IsFinalA", IsFinalA), 
-                                        hr);
+                                        heatResults);
         }
     }
 }
