@@ -152,7 +152,7 @@ namespace GalneRio.Model
         {
             var heats = new XElement("Heats");
             string categorie;
-            XAttribute attribute;
+            XAttribute categoryAttribute;
 
             foreach (Heat x in Heats)
             {
@@ -168,12 +168,12 @@ namespace GalneRio.Model
             {
                 categorie = Category.Id.ToString();
             }
-            string me = "";
+            string meetingElementId = "";
             if (MeetingElement != null)
             {
-                me = MeetingElement.Id.ToString();
+                meetingElementId = MeetingElement.Id.ToString();
             }
-            attribute = new XAttribute("Category", categorie);
+            categoryAttribute = new XAttribute("Category", categorie);
             // Attribute names here form the saved XML format, so renaming them changes what is
             // written.
             return new XElement("Round"
@@ -183,8 +183,8 @@ namespace GalneRio.Model
                                 , new XAttribute("IsFinished", IsFinished)
                                 , new XAttribute("RoundType", RoundType)
                                 , new XAttribute("Label", Label)
-                                , new XAttribute("MeetingElement", me)
-                                , attribute
+                                , new XAttribute("MeetingElement", meetingElementId)
+                                , categoryAttribute
                                 , heats);
 
         }
