@@ -28,9 +28,8 @@ namespace GalneRio.Helpers
 
             // Values are matched by type, in any order. Values of other types, including unset
             // ones, are skipped, which leaves that property null.
-            foreach (var objVal in values)
+            foreach (var val in values)
             {
-                var val = objVal;
                 if (val is Epreuve)
                     res.SelectedEpreuve = (Epreuve)val;
                 else if (val is Category)
