@@ -16,12 +16,12 @@ namespace GalneRio.Helpers
             // Flat-water meetings always use the all-categories tree. Every other item, including
             // non-Meeting items, follows the current event's ranking flags.
             var meet = item as Meeting;
-            var isWaterPlate = false;
+            var isFlatWater = false;
             if (meet != null)
                 if (meet.SpecialityType == SpecialityType.EauPlate)
-                    isWaterPlate = true;
+                    isFlatWater = true;
 
-            if (!isWaterPlate)
+            if (!isFlatWater)
             {
                 // Either individual or relay ranking by category is enough to switch to the
                 // per-category layout.
