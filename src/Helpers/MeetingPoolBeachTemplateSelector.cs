@@ -18,10 +18,10 @@ namespace GalneRio.Helpers
             {
                 // The item must be a Heat. Any other non-null item makes the cast give null and
                 // throws on ParentRound.
-                var r = (item as Heat).ParentRound;
-                if (r != null)
+                var round = (item as Heat).ParentRound;
+                if (round != null)
                 {
-                    var epreuve = r.Epreuve;
+                    var epreuve = round.Epreuve;
                     if (epreuve.Type == SpecialityType.EauPlate)
                     {
                         // A flat-water event whose name contains "SERC" uses the beach layout.
