@@ -1,7 +1,7 @@
 // CompetitionServer: a stand-in for the swimming federation's competition web service
 // ("CMS_soap_competitionService", SOAP 1.1 rpc/encoded) that GalneRio calls through the generated proxy
 // in src/WSIService. Nobody can reach the real server from here. This program was written for this
-// project from the proxy's calls (src/WSIService/WSIService1.cs, WSIService.cs) and from the way
+// project from the proxy's calls (src/WSIService/CMS_soap_competitionService.cs, WSIService.cs) and from the way
 // src/Service/WSIDataAccessService.cs reads the answers. It is not the federation's server and it
 // contains none of that server's code.
 //
@@ -34,7 +34,7 @@ namespace CompetitionServer
     internal static class Wire
     {
         // Binding namespace, the rpc Request/ResponseNamespace and the SoapType namespace of every Soap*
-        // class except SoapEvent (WSIService1.cs).
+        // class except SoapEvent (CMS_soap_competitionService.cs).
         public const string ServiceNs = "https://www.webservice.example/soap/soapServer.php";
         // SoapEvent's own SoapTypeAttribute namespace (WSIService.cs).
         public const string EventNs = "https://www.lifesaving-federation.example/soap/soapServer.php";
