@@ -305,12 +305,12 @@ namespace GalneRio.Model
 		/// </summary>
 		public XElement ToXmi()
 		{
-			string cat = "";
+			string categoryIds = "";
 			foreach (Category c in this.Categories)
 			{
-				cat += c.Id + " ";
+				categoryIds += c.Id + " ";
 			}
-			cat = cat.TrimEnd();
+			categoryIds = categoryIds.TrimEnd();
 			XElement epreuveXMI =
 				new XElement("Epreuve",
 					new XAttribute("Id", Id),
@@ -320,7 +320,7 @@ namespace GalneRio.Model
 					new XAttribute("Number", Number),
 					new XAttribute("Type", (int)Type),
 					new XAttribute("Unit", Unit),
-					new XAttribute("Categories", cat)
+					new XAttribute("Categories", categoryIds)
 				);
 			XElement teamsXmi = new XElement("Teams");
 			foreach (Team t in this.Teams)
