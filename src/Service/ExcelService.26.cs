@@ -212,13 +212,13 @@ namespace GalneRio.Service
             }
 
         /// <summary>
-        /// Writes the club ranking computed by ResultService.ComputeClubResult2. The header row
+        /// Writes the club ranking computed by ResultService.ComputeClubResult. The header row
         /// goes at startRow and one row per club follows it. The sheet is set up to print on A4,
         /// one page wide.
         /// </summary>
         private static void WriteClubResults(Excel.Worksheet sheet, int startRow)
             {
-                Dictionary<Model.Club, int> result = ResultService.ComputeClubResult2();
+                Dictionary<Model.Club, int> result = ResultService.ComputeClubResult();
 
                 // In Excel header codes, &24 sets the font size to 24 for the header text.
                 sheet.PageSetup.CenterHeader = "&24Results by Club";

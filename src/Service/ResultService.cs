@@ -678,7 +678,7 @@ namespace GalneRio.Service
         /// Totals club points over all epreuves; for each club only its first three results per
         /// round, in position order, are counted.
         /// </summary>
-        public static Dictionary<Club, int> ComputeClubResult2()
+        public static Dictionary<Club, int> ComputeClubResult()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
             List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();

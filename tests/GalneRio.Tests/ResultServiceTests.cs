@@ -96,7 +96,7 @@ namespace GalneRio.Tests
         {
             DataAccessService.Instance.CurrentEvent.IsRankedByCategories = true;
             DataAccessService.Instance.Epreuves.Remove(sample.Beach);
-            Dictionary<Club, int> points = ResultService.ComputeClubResult2();
+            Dictionary<Club, int> points = ResultService.ComputeClubResult();
             // Across all categories: 20 + 14 and 18 + 16; by category: Cadet 20 + 16 and 18,
             // Minime 20.
             Assert.Equal(34 + 36, points[sample.ClubA]);
