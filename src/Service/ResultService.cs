@@ -681,12 +681,12 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResult()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             bool categRanked = DataAccessService.Instance.CurrentEvent.IsRankedByCategories;
             bool globalRanked = DataAccessService.Instance.CurrentEvent.IsRankedAllCategories;
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -927,10 +927,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultBeach()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -1015,10 +1015,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultPool()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -1100,10 +1100,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultMaster()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -1248,7 +1248,7 @@ namespace GalneRio.Service
         public static Dictionary<Licensed, int> ComputeLicensedResult()
         {
             Dictionary<Licensed, int> result = new Dictionary<Licensed, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             RoundType rType = RoundType.Series;
             if (DataAccessService.Instance.CurrentEvent.IsRoundByFinal)
@@ -1256,7 +1256,7 @@ namespace GalneRio.Service
                 rType = RoundType.Finales;
             }
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 List<Round> rLst = epreuve.Rounds.ToList().FindAll(r => r.RoundType == rType && r.Epreuve.Number == 1);
 
