@@ -203,16 +203,16 @@ namespace GalneRio.Service
                                         .Where(c => c.me.Epreuve.Id == round.Epreuve.Id && c.me.RoundType == RoundType.Series)
                                         .Select(c => c.me.Round).FirstOrDefault();
 
-                List<Result> ramainingHeats = new List<Result>();
+                List<Result> remainingResults = new List<Result>();
                 if (round.Epreuve.Number == 1)
                 {
-                    ramainingHeats = ComputeSwimResultByTime(seriesRound);
-                    ramainingHeats.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
+                    remainingResults = ComputeSwimResultByTime(seriesRound);
+                    remainingResults.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
                     // The swimmers of the A and B finals are already ranked there, so they are
                     // removed from the series list by team; the others follow with their series
                     // places.
-                    ramainingHeats.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
-                    listResults.AddRange(ramainingHeats);
+                    remainingResults.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
+                    listResults.AddRange(remainingResults);
                 }
             }
             return listResults;
@@ -588,15 +588,15 @@ namespace GalneRio.Service
                     // first series round of the same epreuve, kept only for the category of the
                     // first A-final result; amHeat must then be non-null and hold at least one
                     // result.
-                    List<Result> ramainingHeats = ComputeResults(
+                    List<Result> remainingResults = ComputeResults(
                         round.Epreuve.Rounds.ToList().FindAll(r => r.RoundType == RoundType.Series).First()
                         ).FindAll(rh => rh.HeatResult.CurrentTeam.Category.Id == amHeat.HeatResults.First().CurrentTeam.Category.Id);
                     // Removes as many leading series results as the A final holds, on the
                     // assumption that the series results of this category are ordered with the A
                     // finalists first; fewer series results than A finalists makes RemoveRange
                     // throw.
-                    ramainingHeats.RemoveRange(0, amHeat.HeatResults.Count); //Remove the first ones because of A final
-                    listResults.AddRange(ramainingHeats);
+                    remainingResults.RemoveRange(0, amHeat.HeatResults.Count); //Remove the first ones because of A final
+                    listResults.AddRange(remainingResults);
                 }
 
                 if (amHeat != null)
