@@ -89,7 +89,7 @@ namespace GalneRio.Service
                 Heat a = round.Heats.ToList().Find(h => h.IsFinalA);
                 // Dereferenced before the null check below, so a finals round must always contain
                 // an A final.
-                int hbmCount = a.HeatResults.Count;
+                int amCount = a.HeatResults.Count;
                 
                 if (b != null)
                 {
@@ -105,7 +105,7 @@ namespace GalneRio.Service
                         {
                             // B-final places are shifted past the A final, so with 8 swimmers in
                             // A, first in B becomes place 9.
-                            r.Position = hr.Position + hbmCount;
+                            r.Position = hr.Position + amCount;
                             if (r.Position <= 16)
                             {
                                 r.Point = DataAccessService.Instance.PointByPlace[r.Position - 1];
@@ -116,7 +116,7 @@ namespace GalneRio.Service
                         // point, overriding the place-based points above.
                         if (hr.IsDisqualified)
                         {
-                            r.Position = hr.Position + hbmCount;
+                            r.Position = hr.Position + amCount;
                             r.Point = 1;
                         }
                         // Checked last so a forfeit always scores zero even if it is also
@@ -150,14 +150,14 @@ namespace GalneRio.Service
                         // if the final has at most 8 entries, 1 if at most 16, and 0 above that.
                         if (hr.IsDisqualified)
                         {
-                            if (hbmCount <= 8)
+                            if (amCount <= 8)
                             {
-                                r.Position = hbmCount;
+                                r.Position = amCount;
                                 r.Point = 10;
                             }
-                            else if (hbmCount <= 16)
+                            else if (amCount <= 16)
                             {
-                                r.Position = hbmCount;
+                                r.Position = amCount;
                                 r.Point = 1;
                             }
                             else
