@@ -85,15 +85,15 @@ namespace GalneRio.Service
             }
             else
             {
-                Heat b = round.Heats.ToList().Find(h => h.IsFinalB);
-                Heat a = round.Heats.ToList().Find(h => h.IsFinalA);
+                Heat bmHeat = round.Heats.ToList().Find(h => h.IsFinalB);
+                Heat amHeat = round.Heats.ToList().Find(h => h.IsFinalA);
                 // Dereferenced before the null check below, so a finals round must always contain
                 // an A final.
-                int amCount = a.HeatResults.Count;
+                int amCount = amHeat.HeatResults.Count;
                 
-                if (b != null)
+                if (bmHeat != null)
                 {
-                    foreach (HeatResult hr in b.HeatResults)
+                    foreach (HeatResult hr in bmHeat.HeatResults)
                     {
                         Result r = new Result()
                         {
@@ -128,9 +128,9 @@ namespace GalneRio.Service
                         listResult.Add(r);
                     }
                 }
-                if (a != null)
+                if (amHeat != null)
                 {
-                    foreach (HeatResult hr in a.HeatResults)
+                    foreach (HeatResult hr in amHeat.HeatResults)
                     {
                         Result r = new Result()
                         {
