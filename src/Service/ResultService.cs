@@ -22,7 +22,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeResults(Round round)
         {
             List<Result> computedResults = new List<Result>();
-            Event currentEvent = DataAccessService.Instance.CurrentEvent;
             Epreuve epreuve = round.Epreuve;
             // Only pool events that are not SERC are ranked by time; beach events and SERC are
             // ranked by finishing position.
@@ -183,7 +182,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResults(Round round)
         {
             List<Result> listResults = new List<Result>();
-            Epreuve epreuveSerc = round.Epreuve;
             Event evt = DataAccessService.Instance.CurrentEvent;
             
             // Series and team finals are ranked purely by time across all heats; individual
@@ -502,7 +500,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResultByTimeAndCategFinal(Round round)
         {
             List<Result> listResults = new List<Result>();
-            List<HeatResult> allHeats = new List<HeatResult>();
             // Each heat is filed under the category of its first result, so a heat is assumed to
             // contain a single category; empty heats are skipped.
             Dictionary<Category, List<Heat>> dictResultByCateg = new Dictionary<Category, List<Heat>>();
@@ -655,7 +652,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResultByTimeAndCateg(Round round)
         {
             List<Result> listResults = new List<Result>();
-            List<HeatResult> allHeatsOrderedByTime = new List<HeatResult>();
 
             if (round.RoundType == RoundType.Series)
             {
@@ -776,13 +772,11 @@ namespace GalneRio.Service
         
         private static void computeClubResultAllCat(Round round, Dictionary<Club, int> dictClubPoint)
         {
-            Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             // A pool round is ranked here across all categories, even in an event ranked by
             // category, where ComputeResults would rank it by category.
             List<Result> allResults = round.Epreuve.Type == SpecialityType.EauPlate ? ComputeSwimResults(round) : ComputeResults(round);
             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
             foreach (Result r in allResults)
             {
                 Club currentClub = r.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -855,8 +849,6 @@ namespace GalneRio.Service
                     sw.WriteLine(s);
                 }
             }
-
-            List<ClubResultCategory> results = new List<ClubResultCategory>();
 
             Dictionary<Club, Dictionary<Category, List<Result>>> clubResults =
                 new Dictionary<Club, Dictionary<Category, List<Result>>>();
@@ -956,7 +948,6 @@ namespace GalneRio.Service
                             List<Result> allResults = ComputeResults(r);
                             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                             foreach (Result res in allResults)
                             {
                                 Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1043,7 +1034,6 @@ namespace GalneRio.Service
                             List<Result> allResults = ComputeResults(r);
                             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                             foreach (Result res in allResults)
                             {
                                 Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1185,7 +1175,6 @@ namespace GalneRio.Service
                                 allResults = ComputeResults(r);
                                 allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                                 Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                                Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                                 foreach (Result res in allResults)
                                 {
                                     Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1249,7 +1238,6 @@ namespace GalneRio.Service
         {
             Dictionary<Licensed, int> result = new Dictionary<Licensed, int>();
             List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
-            Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             RoundType rType = RoundType.Series;
             if (DataAccessService.Instance.CurrentEvent.IsRoundByFinal)
             {
