@@ -818,17 +818,17 @@ namespace GalneRio.Service
             List<Result> allResults = ComputeResults(round);
             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
 
-            List<string> clstr = new List<string>();
+            List<string> detailLines = new List<string>();
             foreach (Result r in allResults)
             {
-                string strR = r.Position + ";" +
+                string line = r.Position + ";" +
                               r.Point + ";" +
                               r.HeatResult.CurrentTeam.LastName + ";" +
                               r.HeatResult.CurrentTeam.FirstName + ";" +
                               r.HeatResult.CurrentTeam.ClubName + ";" +
                               r.HeatResult.CurrentTeam.Category.Name + ";" +
                               r.HeatResult.Heat.ParentRound.Epreuve.Name;
-                clstr.Add(strR);
+                detailLines.Add(line);
             }
 
             string path = XMIDataAccessService.Instance.DataFolder;
@@ -844,7 +844,7 @@ namespace GalneRio.Service
             // to the same file.
             using (StreamWriter sw = File.AppendText( new FileInfo(path + "\\" + fileName).FullName))
             {
-                foreach (string s in clstr)
+                foreach (string s in detailLines)
                 {
                     sw.WriteLine(s);
                 }
