@@ -886,7 +886,7 @@ namespace GalneRio.Service
 
             foreach (KeyValuePair<Club, Dictionary<Category, List<Result>>> keyValue in clubResults)
             {
-                int mapPoint = 0;
+                int clubPoints = 0;
                 foreach (KeyValuePair<Category, List<Result>> listByCat in keyValue.Value)
                 {
                     int count = 0;
@@ -894,7 +894,7 @@ namespace GalneRio.Service
                     {
                         if (count < 3)
                         {
-                            mapPoint = mapPoint + r.Point;
+                            clubPoints = clubPoints + r.Point;
                             count++;
                         }
                     }
@@ -902,11 +902,11 @@ namespace GalneRio.Service
 
                 if (!dictClubPoint.ContainsKey(keyValue.Key))
                 {
-                    dictClubPoint.Add(keyValue.Key, mapPoint);
+                    dictClubPoint.Add(keyValue.Key, clubPoints);
                 }
                 else
                 {
-                    dictClubPoint[keyValue.Key] += mapPoint;
+                    dictClubPoint[keyValue.Key] += clubPoints;
                 }
             }
 
