@@ -116,7 +116,7 @@ namespace GalneRio.Service
                 // signed-in session before any result is sent.
                 GetConnectedClubId();
 
-                Dictionary<Club, int> inviteCountOrderingDict = new Dictionary<Club, int>();
+                Dictionary<Club, int> relayCountByClub = new Dictionary<Club, int>();
 
 
                 foreach (Result result in results)
@@ -175,20 +175,20 @@ namespace GalneRio.Service
                         // list, so the first relay of a club is labelled "Name 1", the second
                         // "Name 2", and so on. Reordering results changes which team gets which
                         // label.
-                        if (!inviteCountOrderingDict.ContainsKey(licensed.Club))
+                        if (!relayCountByClub.ContainsKey(licensed.Club))
                         {
-                            inviteCountOrderingDict.Add(licensed.Club, 1);
+                            relayCountByClub.Add(licensed.Club, 1);
                         }
                         else
                         {
-                            inviteCountOrderingDict[licensed.Club] += 1;
+                            relayCountByClub[licensed.Club] += 1;
                         }
                         int teamnb = 1;
                         if (result.HeatResult.Heat.ParentRound.RoundType == RoundType.Finales)
                         {
                             teamnb = 2;
                         }
-                        String relayCompositionLabel = licensed.Club.Name + " " + inviteCountOrderingDict[licensed.Club];
+                        String relayCompositionLabel = licensed.Club.Name + " " + relayCountByClub[licensed.Club];
                         String perfTime = "00'00\"00";
                         if (result.Position != 0)
                         {
