@@ -128,12 +128,12 @@ namespace GalneRio.Service
                     if (epreuve.Number == 1)
                     {
 						Licensed licensed = result.HeatResult.CurrentTeam.Engagements.First().Licensed;
-                        int teamnb = 1;
-                        // teamnb is 2 for results from a final round and 1 for every other round
-                        // type.
+                        int roundTypeCode = 1;
+                        // roundTypeCode is 2 for results from a final round and 1 for every other
+                        // round type.
                         if (result.HeatResult.Heat.ParentRound.RoundType == RoundType.Finales)
                         {
-                            teamnb = 2;
+                            roundTypeCode = 2;
                         }
 
                         // A result with position 0 is sent with this zero time instead of the
@@ -165,7 +165,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          licensed.Club.Name,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, finalResult);
+                                                         roundTypeCode, finalResult);
                     }
                     else
                     {
@@ -183,10 +183,10 @@ namespace GalneRio.Service
                         {
                             relayCountByClub[licensed.Club] += 1;
                         }
-                        int teamnb = 1;
+                        int roundTypeCode = 1;
                         if (result.HeatResult.Heat.ParentRound.RoundType == RoundType.Finales)
                         {
-                            teamnb = 2;
+                            roundTypeCode = 2;
                         }
                         String relayCompositionLabel = licensed.Club.Name + " " + relayCountByClub[licensed.Club];
                         String perfTime = "00'00\"00";
@@ -205,7 +205,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          relayCompositionLabel,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, finalResult);
+                                                         roundTypeCode, finalResult);
                     }
                 }
 
