@@ -471,22 +471,22 @@ namespace GalneRio.Service
                             Gender gender = (Gender)Enum.Parse(typeof(Gender), sexe);
                             // Guests have no number, so an existing guest is matched on type,
                             // names, gender and birth date, all after HTML decoding.
-                            Licensed tmp = DataService.Licenseds.ToList().Find(lic => lic.Type == "invite" && lic.FirstName == WebUtility.HtmlDecode(engagementSoap.prenom) &&
+                            Licensed existingGuest = DataService.Licenseds.ToList().Find(lic => lic.Type == "invite" && lic.FirstName == WebUtility.HtmlDecode(engagementSoap.prenom) &&
                                                 lic.LastName == WebUtility.HtmlDecode(engagementSoap.nom) && lic.Gender == gender &&
                                                 lic.BirthDate == DateTime.ParseExact(WebUtility.HtmlDecode(engagementSoap.dateNaissance.TrimEnd()), "dd/MM/yyyy", CultureInfo.InvariantCulture));
-                            if (tmp == null)
+                            if (existingGuest == null)
                             {
                                 // Guest clubs are matched by their decoded name, the name a new
                                 // club is stored under.
                                 Club club = DataService.Clubs.ToList().Find(c => string.Compare(c.Name, WebUtility.HtmlDecode(engagementSoap.clubInviteName)) == 0);
                                 // Max throws on an empty club list, so clubs must be loaded before
                                 // guests are processed.
-                                int clubId = DataService.Clubs.ToList().Max(c => c.Id.Value);
+                                int maxClubId = DataService.Clubs.ToList().Max(c => c.Id.Value);
                                 if (club == null)
                                 {
                                     club = new Club() 
                                     {
-                                        Id = clubId + 1,
+                                        Id = maxClubId + 1,
                                         Name =  WebUtility.HtmlDecode(engagementSoap.clubInviteName),
                                         FullName =  WebUtility.HtmlDecode(engagementSoap.clubInviteName),
                                         Affiliation = 0
@@ -495,10 +495,10 @@ namespace GalneRio.Service
                                 }
                                 // A guest number is the count of existing guests plus one, for
                                 // example the fourth guest gets "4".
-                                int cound = (DataService.Licenseds.ToList().FindAll(lic => lic.Type == "invite")).Count;
+                                int guestCount = (DataService.Licenseds.ToList().FindAll(lic => lic.Type == "invite")).Count;
                                 licensed = new Licensed()
                                 {
-                                    Number =  (cound+1).ToString(),
+                                    Number =  (guestCount+1).ToString(),
                                     Club = club,
                                     FirstName =  WebUtility.HtmlDecode(engagementSoap.prenom),
                                     LastName = WebUtility.HtmlDecode(engagementSoap.nom),
@@ -510,7 +510,7 @@ namespace GalneRio.Service
                             }
                             else
                             {
-                                licensed = tmp;
+                                licensed = existingGuest;
                             }
                         }
                         if (licensed != null)
