@@ -552,8 +552,7 @@ namespace GalneRio.Service
                         if (!string.IsNullOrEmpty(perf))
                         {
                             System.Console.WriteLine(perf);
-                            DateTime time = DateUtil.ParseStringToTimeWithSpecialCharacter(perf);
-                            engagement.Perf = time;
+                            engagement.Perf = DateUtil.ParseStringToTimeWithSpecialCharacter(perf);
                         }
                         team.AddEngagement(engagement);
                         System.Console.WriteLine("fin engagement");
