@@ -41,7 +41,7 @@ namespace GalneRio.Service
             startWorksheet.PageSetup.Margins.Header = 0.4;
 
             string[] TITLES = new string[] { "", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Temps" };
-            string[] TITLES_EAUPLATE = new string[] { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" };
+            string[] TITLES_COTIER = new string[] { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" };
 
             var nrow = 1;
             var ncol = 1;
@@ -187,7 +187,7 @@ namespace GalneRio.Service
                     teamsRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     teamsRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
-                    foreach (var title in TITLES_EAUPLATE)
+                    foreach (var title in TITLES_COTIER)
                     {
                         startWorksheet.Cell(nrow, ncol).Value = title;
                         ncol++;
