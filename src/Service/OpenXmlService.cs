@@ -68,10 +68,10 @@ namespace GalneRio.Service
                     p.Value = ep.Label;
                     p.Style.Font.Bold = true;
                     p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
-                    var pavoRange = startWorksheet.Range("A" + nrow + ":G" + nrow);
-                    pavoRange.Merge();
-                    pavoRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-                    pavoRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    var titleRange = startWorksheet.Range("A" + nrow + ":G" + nrow);
+                    titleRange.Merge();
+                    titleRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    titleRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
 
                     foreach (var title in TITLES)
@@ -182,10 +182,10 @@ namespace GalneRio.Service
                     p.Style.Font.Bold = true;
                     p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                     
-                    var teamsRange = startWorksheet.Range("A" + nrow + ":F" + nrow);
-                    teamsRange.Merge();
-                    teamsRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-                    teamsRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    var titleRange = startWorksheet.Range("A" + nrow + ":F" + nrow);
+                    titleRange.Merge();
+                    titleRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    titleRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
                     foreach (var title in TITLES_COTIER)
                     {
