@@ -52,7 +52,7 @@ namespace GalneRio.Service
             var isFirstLicensed = false;
             Licensed licensed = null;
             var rowLocation = 1;
-            var numPerf = 0;
+            var entryNumber = 0;
 
 
             var finaStrRange = "";
@@ -62,7 +62,7 @@ namespace GalneRio.Service
                 if (ep.Teams.Count > 0)
                 {
                     ncol = 1;
-                    numPerf = 1;
+                    entryNumber = 1;
 
                     var p =  startWorksheet.Cell(nrow, ncol);
                     p.Value = ep.Label;
@@ -134,9 +134,9 @@ namespace GalneRio.Service
                                         if (ep.Type == SpecialityType.EauPlate)
                                         {
 
-                                            var numPerfCellRange = startWorksheet.Range("A" + nrow, "A" + rowLocation);
-                                            numPerfCellRange.Merge();
-                                            numPerfCellRange.Value = numPerf;
+                                            var entryNumberCellRange = startWorksheet.Range("A" + nrow, "A" + rowLocation);
+                                            entryNumberCellRange.Merge();
+                                            entryNumberCellRange.Value = entryNumber;
                                         }
 
                                         var clubCellRange = startWorksheet.Range("F" + nrow, "F" + rowLocation);
@@ -158,7 +158,7 @@ namespace GalneRio.Service
                         }
                         // The entry number increases for forfeit teams too, so numbers follow each
                         // team's position in the sorted list and can have gaps.
-                        numPerf++;
+                        entryNumber++;
                     }
                     // nrow already points past the last team row, so one is subtracted to close
                     // the range on the last written row.
@@ -176,7 +176,7 @@ namespace GalneRio.Service
                 if (ep.Teams.Count > 0)
                 {
                     ncol = 1;
-                    numPerf = 1;
+                    entryNumber = 1;
                     var p = startWorksheet.Cell(nrow, ncol);
                     p.Value = ep.Label;
                     p.Style.Font.Bold = true;
@@ -246,7 +246,7 @@ namespace GalneRio.Service
                                 nrow++;
                             }
                         }
-                        numPerf++;
+                        entryNumber++;
                     }
                     finaStrRange = finaStrRange + (nrow-1);
                     var range1 = startWorksheet.Range(finaStrRange);
