@@ -45,9 +45,9 @@ namespace GalneRio.Service
 
             var nrow = 1;
             var ncol = 1;
-            var pes = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.EauPlate);
+            var eauPlates = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.EauPlate);
             var cotiers = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.Cotier);
-            pes.Sort(Comparer.CompareEpreuveByName);
+            eauPlates.Sort(Comparer.CompareEpreuveByName);
             cotiers.Sort(Comparer.CompareEpreuveByName);
             var isFirstLicensed = false;
             Licensed licensed = null;
@@ -56,7 +56,7 @@ namespace GalneRio.Service
 
 
             var finaStrRange = "";
-            foreach (Epreuve ep in pes)
+            foreach (Epreuve ep in eauPlates)
             {
                 // Events with no teams produce nothing at all, not even a title.
                 if (ep.Teams.Count > 0)
