@@ -55,7 +55,7 @@ namespace GalneRio.Service
             var entryNumber = 0;
 
 
-            var finaStrRange = "";
+            var tableAddress = "";
             foreach (Epreuve ep in eauPlates)
             {
                 // Events with no teams produce nothing at all, not even a title.
@@ -92,7 +92,7 @@ namespace GalneRio.Service
                     // The border range is built in two halves. The start row is known here, and
                     // the end row is added after the teams are written. For example, "A5:G"
                     // becomes "A5:G14" when the last written row is 14.
-                    finaStrRange = "A"+nrow+":G";
+                    tableAddress = "A"+nrow+":G";
                     foreach (Team team in teamsList)
                     {
                         if (!team.IsForfeit)
@@ -162,10 +162,10 @@ namespace GalneRio.Service
                     }
                     // nrow already points past the last team row, so one is subtracted to close
                     // the range on the last written row.
-                    finaStrRange = finaStrRange + (nrow-1);
-                    var range1 = startWorksheet.Range(finaStrRange);
-                    range1.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-                    range1.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    tableAddress = tableAddress + (nrow-1);
+                    var tableRange = startWorksheet.Range(tableAddress);
+                    tableRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    tableRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     // Leaves one blank row between events.
                     nrow++;
                 }
@@ -202,7 +202,7 @@ namespace GalneRio.Service
                     // Beach teams are ordered by club name and then by last name, rather than by
                     // time.
                     var teamsList = ep.Teams.ToList().Select(team => team).OrderBy(team => team.Club.Name).ThenBy(team => team.LastName);
-                    finaStrRange = "A" + nrow + ":F";
+                    tableAddress = "A" + nrow + ":F";
                     foreach (Team team in teamsList.ToList())
                     {
                         if (!team.IsForfeit)
@@ -248,10 +248,10 @@ namespace GalneRio.Service
                         }
                         entryNumber++;
                     }
-                    finaStrRange = finaStrRange + (nrow-1);
-                    var range1 = startWorksheet.Range(finaStrRange);
-                    range1.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-                    range1.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    tableAddress = tableAddress + (nrow-1);
+                    var tableRange = startWorksheet.Range(tableAddress);
+                    tableRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    tableRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
                 }
             }
