@@ -502,26 +502,26 @@ namespace GalneRio.Service
             List<Result> listResults = new List<Result>();
             // Each heat is filed under the category of its first result, so a heat is assumed to
             // contain a single category; empty heats are skipped.
-            Dictionary<Category, List<Heat>> dictResultByCateg = new Dictionary<Category, List<Heat>>();
+            Dictionary<Category, List<Heat>> dictHeatByCateg = new Dictionary<Category, List<Heat>>();
             foreach (Heat h in round.Heats)
             {
                 if (h.HeatResults.Count > 0)
                 {
                     HeatResult hr = h.HeatResults.FirstOrDefault();
-                    if (dictResultByCateg.ContainsKey(hr.CurrentTeam.Category))
+                    if (dictHeatByCateg.ContainsKey(hr.CurrentTeam.Category))
                     {
-                        dictResultByCateg[hr.CurrentTeam.Category].Add(h);
+                        dictHeatByCateg[hr.CurrentTeam.Category].Add(h);
                     }
                     else
                     {
                         List<Heat> l = new List<Heat>();
                         l.Add(h);
-                        dictResultByCateg.Add(hr.CurrentTeam.Category, l);
+                        dictHeatByCateg.Add(hr.CurrentTeam.Category, l);
                     }
                 }
             }
 
-            foreach (KeyValuePair<Category, List<Heat>> keyValue in dictResultByCateg)
+            foreach (KeyValuePair<Category, List<Heat>> keyValue in dictHeatByCateg)
             {
                 Heat bmHeat = keyValue.Value.Find(h => h.IsFinalB);
                 Heat amHeat = keyValue.Value.Find(h => h.IsFinalA);
