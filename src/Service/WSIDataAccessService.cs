@@ -433,7 +433,7 @@ namespace GalneRio.Service
                 Epreuve epreuve = DataService.GetEpreuve(epreuveId);
                 // Engagement ids count on from the highest id already held, so they are unique
                 // in the event.
-                int countEngagement = DataService.NextEngagementId();
+                int engagementId = DataService.NextEngagementId();
                 foreach (SoapEquipe soapEquipe in soapEquipes)
                 {
                     team = new Team();
@@ -525,12 +525,12 @@ namespace GalneRio.Service
                         }
                         engagement = new Engagement()
                                      {
-                                         Id = countEngagement,
+                                         Id = engagementId,
                                          Licensed = licensed,
                                          Team = team
                                      };
                         System.Console.WriteLine("currentengagement " + engagement.Id);
-                        countEngagement++;
+                        engagementId++;
                         
                         // The engagement is attached to the licensed before the null check on
                         // licensed; an engagement type other than "licencie" or "invite" leaves
