@@ -64,10 +64,10 @@ namespace GalneRio.Service
                     ncol = 1;
                     entryNumber = 1;
 
-                    var p =  startWorksheet.Cell(nrow, ncol);
-                    p.Value = ep.Label;
-                    p.Style.Font.Bold = true;
-                    p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    var titleCell =  startWorksheet.Cell(nrow, ncol);
+                    titleCell.Value = ep.Label;
+                    titleCell.Style.Font.Bold = true;
+                    titleCell.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                     var titleRange = startWorksheet.Range("A" + nrow + ":G" + nrow);
                     titleRange.Merge();
                     titleRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
@@ -177,10 +177,10 @@ namespace GalneRio.Service
                 {
                     ncol = 1;
                     entryNumber = 1;
-                    var p = startWorksheet.Cell(nrow, ncol);
-                    p.Value = ep.Label;
-                    p.Style.Font.Bold = true;
-                    p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    var titleCell = startWorksheet.Cell(nrow, ncol);
+                    titleCell.Value = ep.Label;
+                    titleCell.Style.Font.Bold = true;
+                    titleCell.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                     
                     var titleRange = startWorksheet.Range("A" + nrow + ":F" + nrow);
                     titleRange.Merge();
