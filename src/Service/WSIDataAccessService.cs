@@ -421,7 +421,7 @@ namespace GalneRio.Service
         /// error a message is shown and all local data is cleared, and the teams built so far are
         /// still returned.
         /// </summary>
-        public ObservableCollection<Team> GetTeam(int epreuveId, int currentEventId)
+        public ObservableCollection<Team> GetTeams(int epreuveId, int currentEventId)
         {
             ObservableCollection<Team> teams = new ObservableCollection<Team>();
             try

@@ -95,7 +95,7 @@ namespace GalneRio.Tests
                 {
                     data.AddCategory(c);
                 }
-                e.Teams = wsi.GetTeam(e.Id.Value, data.CurrentEvent.Id.Value);
+                e.Teams = wsi.GetTeams(e.Id.Value, data.CurrentEvent.Id.Value);
                 foreach (Team t in e.Teams.Where(t => !clubs.Contains(t.Club)))
                 {
                     clubs.Add(t.Club);
@@ -168,7 +168,7 @@ namespace GalneRio.Tests
             data.Clubs = wsi.GetClubs();
             data.CurrentEvent = wsi.GetAvailableEvents().Single(e => e.Id == 358);
             data.Epreuves = wsi.GetEpreuves();
-            wsi.GetTeam(4601, 358);
+            wsi.GetTeams(4601, 358);
             Assert.Single(data.Clubs, c => c.Name == "Club d'Ys");
         }
 

@@ -366,7 +366,7 @@ namespace GalneRio.View.NewGui
                             }
                             // Both Value reads require the epreuve and the event to carry an id. Teams
                             // are fetched once per epreuve.
-                            teams = WSIService.GetTeam(e.Id.Value, DataService.CurrentEvent.Id.Value);
+                            teams = WSIService.GetTeams(e.Id.Value, DataService.CurrentEvent.Id.Value);
                             e.Teams = teams;
                             foreach (Team t in teams)
                             {
