@@ -7,7 +7,6 @@ using GalneRio.Helpers;
 using System.IO;
 using System.Xml.Serialization;
 using GalneRio.Service;
-using GalneRio.View.Data;
 
 namespace GalneRio.Service
 {
