@@ -41,37 +41,37 @@ namespace GalneRio.Service
             startWorksheet.PageSetup.Margins.Header = 0.4;
 
             string[] TITLES = new string[] { "", "Nom", "Prénom", "Date naiss.", "Categ", "Club", "Temps" };
-            string[] TITLES_EAUPLATE = new string[] { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" };
+            string[] TITLES_COTIER = new string[] { "Numéro", "Nom", "Prénom", "Date naiss.", "Categ", "Club" };
 
             var nrow = 1;
             var ncol = 1;
-            var pes = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.EauPlate);
+            var eauPlates = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.EauPlate);
             var cotiers = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => ep.Type == SpecialityType.Cotier);
-            pes.Sort(Comparer.CompareEpreuveByName);
+            eauPlates.Sort(Comparer.CompareEpreuveByName);
             cotiers.Sort(Comparer.CompareEpreuveByName);
             var isFirstLicensed = false;
             Licensed licensed = null;
             var rowLocation = 1;
-            var numPerf = 0;
+            var entryNumber = 0;
 
 
-            var finaStrRange = "";
-            foreach (Epreuve ep in pes)
+            var tableAddress = "";
+            foreach (Epreuve ep in eauPlates)
             {
                 // Events with no teams produce nothing at all, not even a title.
                 if (ep.Teams.Count > 0)
                 {
                     ncol = 1;
-                    numPerf = 1;
+                    entryNumber = 1;
 
-                    var p =  startWorksheet.Cell(nrow, ncol);
-                    p.Value = ep.Label;
-                    p.Style.Font.Bold = true;
-                    p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
-                    var pavoRange = startWorksheet.Range("A" + nrow + ":G" + nrow);
-                    pavoRange.Merge();
-                    pavoRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-                    pavoRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    var titleCell =  startWorksheet.Cell(nrow, ncol);
+                    titleCell.Value = ep.Label;
+                    titleCell.Style.Font.Bold = true;
+                    titleCell.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    var titleRange = startWorksheet.Range("A" + nrow + ":G" + nrow);
+                    titleRange.Merge();
+                    titleRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    titleRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
 
                     foreach (var title in TITLES)
@@ -92,7 +92,7 @@ namespace GalneRio.Service
                     // The border range is built in two halves. The start row is known here, and
                     // the end row is added after the teams are written. For example, "A5:G"
                     // becomes "A5:G14" when the last written row is 14.
-                    finaStrRange = "A"+nrow+":G";
+                    tableAddress = "A"+nrow+":G";
                     foreach (Team team in teamsList)
                     {
                         if (!team.IsForfeit)
@@ -134,9 +134,9 @@ namespace GalneRio.Service
                                         if (ep.Type == SpecialityType.EauPlate)
                                         {
 
-                                            var numPerfCellRange = startWorksheet.Range("A" + nrow, "A" + rowLocation);
-                                            numPerfCellRange.Merge();
-                                            numPerfCellRange.Value = numPerf;
+                                            var entryNumberCellRange = startWorksheet.Range("A" + nrow, "A" + rowLocation);
+                                            entryNumberCellRange.Merge();
+                                            entryNumberCellRange.Value = entryNumber;
                                         }
 
                                         var clubCellRange = startWorksheet.Range("F" + nrow, "F" + rowLocation);
@@ -158,14 +158,14 @@ namespace GalneRio.Service
                         }
                         // The entry number increases for forfeit teams too, so numbers follow each
                         // team's position in the sorted list and can have gaps.
-                        numPerf++;
+                        entryNumber++;
                     }
                     // nrow already points past the last team row, so one is subtracted to close
                     // the range on the last written row.
-                    finaStrRange = finaStrRange + (nrow-1);
-                    var range1 = startWorksheet.Range(finaStrRange);
-                    range1.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-                    range1.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    tableAddress = tableAddress + (nrow-1);
+                    var tableRange = startWorksheet.Range(tableAddress);
+                    tableRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    tableRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     // Leaves one blank row between events.
                     nrow++;
                 }
@@ -176,18 +176,18 @@ namespace GalneRio.Service
                 if (ep.Teams.Count > 0)
                 {
                     ncol = 1;
-                    numPerf = 1;
-                    var p = startWorksheet.Cell(nrow, ncol);
-                    p.Value = ep.Label;
-                    p.Style.Font.Bold = true;
-                    p.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                    entryNumber = 1;
+                    var titleCell = startWorksheet.Cell(nrow, ncol);
+                    titleCell.Value = ep.Label;
+                    titleCell.Style.Font.Bold = true;
+                    titleCell.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
                     
-                    var teamsRange = startWorksheet.Range("A" + nrow + ":F" + nrow);
-                    teamsRange.Merge();
-                    teamsRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-                    teamsRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    var titleRange = startWorksheet.Range("A" + nrow + ":F" + nrow);
+                    titleRange.Merge();
+                    titleRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    titleRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
-                    foreach (var title in TITLES_EAUPLATE)
+                    foreach (var title in TITLES_COTIER)
                     {
                         startWorksheet.Cell(nrow, ncol).Value = title;
                         ncol++;
@@ -202,7 +202,7 @@ namespace GalneRio.Service
                     // Beach teams are ordered by club name and then by last name, rather than by
                     // time.
                     var teamsList = ep.Teams.ToList().Select(team => team).OrderBy(team => team.Club.Name).ThenBy(team => team.LastName);
-                    finaStrRange = "A" + nrow + ":F";
+                    tableAddress = "A" + nrow + ":F";
                     foreach (Team team in teamsList.ToList())
                     {
                         if (!team.IsForfeit)
@@ -246,12 +246,12 @@ namespace GalneRio.Service
                                 nrow++;
                             }
                         }
-                        numPerf++;
+                        entryNumber++;
                     }
-                    finaStrRange = finaStrRange + (nrow-1);
-                    var range1 = startWorksheet.Range(finaStrRange);
-                    range1.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-                    range1.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                    tableAddress = tableAddress + (nrow-1);
+                    var tableRange = startWorksheet.Range(tableAddress);
+                    tableRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                    tableRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
                     nrow++;
                 }
             }

@@ -7,7 +7,6 @@ using GalneRio.Helpers;
 using System.IO;
 using System.Xml.Serialization;
 using GalneRio.Service;
-using GalneRio.View.Data;
 
 namespace GalneRio.Service
 {
@@ -22,7 +21,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeResults(Round round)
         {
             List<Result> computedResults = new List<Result>();
-            Event currentEvent = DataAccessService.Instance.CurrentEvent;
             Epreuve epreuve = round.Epreuve;
             // Only pool events that are not SERC are ranked by time; beach events and SERC are
             // ranked by finishing position.
@@ -85,15 +83,15 @@ namespace GalneRio.Service
             }
             else
             {
-                Heat b = round.Heats.ToList().Find(h => h.IsFinalB);
-                Heat a = round.Heats.ToList().Find(h => h.IsFinalA);
+                Heat bmHeat = round.Heats.ToList().Find(h => h.IsFinalB);
+                Heat amHeat = round.Heats.ToList().Find(h => h.IsFinalA);
                 // Dereferenced before the null check below, so a finals round must always contain
                 // an A final.
-                int hbmCount = a.HeatResults.Count;
+                int amCount = amHeat.HeatResults.Count;
                 
-                if (b != null)
+                if (bmHeat != null)
                 {
-                    foreach (HeatResult hr in b.HeatResults)
+                    foreach (HeatResult hr in bmHeat.HeatResults)
                     {
                         Result r = new Result()
                         {
@@ -105,7 +103,7 @@ namespace GalneRio.Service
                         {
                             // B-final places are shifted past the A final, so with 8 swimmers in
                             // A, first in B becomes place 9.
-                            r.Position = hr.Position + hbmCount;
+                            r.Position = hr.Position + amCount;
                             if (r.Position <= 16)
                             {
                                 r.Point = DataAccessService.Instance.PointByPlace[r.Position - 1];
@@ -116,7 +114,7 @@ namespace GalneRio.Service
                         // point, overriding the place-based points above.
                         if (hr.IsDisqualified)
                         {
-                            r.Position = hr.Position + hbmCount;
+                            r.Position = hr.Position + amCount;
                             r.Point = 1;
                         }
                         // Checked last so a forfeit always scores zero even if it is also
@@ -128,9 +126,9 @@ namespace GalneRio.Service
                         listResult.Add(r);
                     }
                 }
-                if (a != null)
+                if (amHeat != null)
                 {
-                    foreach (HeatResult hr in a.HeatResults)
+                    foreach (HeatResult hr in amHeat.HeatResults)
                     {
                         Result r = new Result()
                         {
@@ -150,14 +148,14 @@ namespace GalneRio.Service
                         // if the final has at most 8 entries, 1 if at most 16, and 0 above that.
                         if (hr.IsDisqualified)
                         {
-                            if (hbmCount <= 8)
+                            if (amCount <= 8)
                             {
-                                r.Position = hbmCount;
+                                r.Position = amCount;
                                 r.Point = 10;
                             }
-                            else if (hbmCount <= 16)
+                            else if (amCount <= 16)
                             {
-                                r.Position = hbmCount;
+                                r.Position = amCount;
                                 r.Point = 1;
                             }
                             else
@@ -183,7 +181,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResults(Round round)
         {
             List<Result> listResults = new List<Result>();
-            Epreuve epreuveSerc = round.Epreuve;
             Event evt = DataAccessService.Instance.CurrentEvent;
             
             // Series and team finals are ranked purely by time across all heats; individual
@@ -203,16 +200,16 @@ namespace GalneRio.Service
                                         .Where(c => c.me.Epreuve.Id == round.Epreuve.Id && c.me.RoundType == RoundType.Series)
                                         .Select(c => c.me.Round).FirstOrDefault();
 
-                List<Result> ramainingHeats = new List<Result>();
+                List<Result> remainingResults = new List<Result>();
                 if (round.Epreuve.Number == 1)
                 {
-                    ramainingHeats = ComputeSwimResultByTime(seriesRound);
-                    ramainingHeats.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
+                    remainingResults = ComputeSwimResultByTime(seriesRound);
+                    remainingResults.Sort(new Comparison<Result>(Comparer.CompareResultByTime));
                     // The swimmers of the A and B finals are already ranked there, so they are
                     // removed from the series list by team; the others follow with their series
                     // places.
-                    ramainingHeats.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
-                    listResults.AddRange(ramainingHeats);
+                    remainingResults.RemoveAll(r => listResults.Exists(f => f.HeatResult.CurrentTeam == r.HeatResult.CurrentTeam));
+                    listResults.AddRange(remainingResults);
                 }
             }
             return listResults;
@@ -502,29 +499,28 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResultByTimeAndCategFinal(Round round)
         {
             List<Result> listResults = new List<Result>();
-            List<HeatResult> allHeats = new List<HeatResult>();
             // Each heat is filed under the category of its first result, so a heat is assumed to
             // contain a single category; empty heats are skipped.
-            Dictionary<Category, List<Heat>> dictResultByCateg = new Dictionary<Category, List<Heat>>();
+            Dictionary<Category, List<Heat>> dictHeatByCateg = new Dictionary<Category, List<Heat>>();
             foreach (Heat h in round.Heats)
             {
                 if (h.HeatResults.Count > 0)
                 {
                     HeatResult hr = h.HeatResults.FirstOrDefault();
-                    if (dictResultByCateg.ContainsKey(hr.CurrentTeam.Category))
+                    if (dictHeatByCateg.ContainsKey(hr.CurrentTeam.Category))
                     {
-                        dictResultByCateg[hr.CurrentTeam.Category].Add(h);
+                        dictHeatByCateg[hr.CurrentTeam.Category].Add(h);
                     }
                     else
                     {
                         List<Heat> l = new List<Heat>();
                         l.Add(h);
-                        dictResultByCateg.Add(hr.CurrentTeam.Category, l);
+                        dictHeatByCateg.Add(hr.CurrentTeam.Category, l);
                     }
                 }
             }
 
-            foreach (KeyValuePair<Category, List<Heat>> keyValue in dictResultByCateg)
+            foreach (KeyValuePair<Category, List<Heat>> keyValue in dictHeatByCateg)
             {
                 Heat bmHeat = keyValue.Value.Find(h => h.IsFinalB);
                 Heat amHeat = keyValue.Value.Find(h => h.IsFinalA);
@@ -588,15 +584,15 @@ namespace GalneRio.Service
                     // first series round of the same epreuve, kept only for the category of the
                     // first A-final result; amHeat must then be non-null and hold at least one
                     // result.
-                    List<Result> ramainingHeats = ComputeResults(
+                    List<Result> remainingResults = ComputeResults(
                         round.Epreuve.Rounds.ToList().FindAll(r => r.RoundType == RoundType.Series).First()
                         ).FindAll(rh => rh.HeatResult.CurrentTeam.Category.Id == amHeat.HeatResults.First().CurrentTeam.Category.Id);
                     // Removes as many leading series results as the A final holds, on the
                     // assumption that the series results of this category are ordered with the A
                     // finalists first; fewer series results than A finalists makes RemoveRange
                     // throw.
-                    ramainingHeats.RemoveRange(0, amHeat.HeatResults.Count); //Remove the first ones because of A final
-                    listResults.AddRange(ramainingHeats);
+                    remainingResults.RemoveRange(0, amHeat.HeatResults.Count); //Remove the first ones because of A final
+                    listResults.AddRange(remainingResults);
                 }
 
                 if (amHeat != null)
@@ -655,7 +651,6 @@ namespace GalneRio.Service
         public static List<Result> ComputeSwimResultByTimeAndCateg(Round round)
         {
             List<Result> listResults = new List<Result>();
-            List<HeatResult> allHeatsOrderedByTime = new List<HeatResult>();
 
             if (round.RoundType == RoundType.Series)
             {
@@ -678,15 +673,15 @@ namespace GalneRio.Service
         /// Totals club points over all epreuves; for each club only its first three results per
         /// round, in position order, are counted.
         /// </summary>
-        public static Dictionary<Club, int> ComputeClubResult2()
+        public static Dictionary<Club, int> ComputeClubResult()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             bool categRanked = DataAccessService.Instance.CurrentEvent.IsRankedByCategories;
             bool globalRanked = DataAccessService.Instance.CurrentEvent.IsRankedAllCategories;
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -776,13 +771,11 @@ namespace GalneRio.Service
         
         private static void computeClubResultAllCat(Round round, Dictionary<Club, int> dictClubPoint)
         {
-            Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
             // A pool round is ranked here across all categories, even in an event ranked by
             // category, where ComputeResults would rank it by category.
             List<Result> allResults = round.Epreuve.Type == SpecialityType.EauPlate ? ComputeSwimResults(round) : ComputeResults(round);
             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
             foreach (Result r in allResults)
             {
                 Club currentClub = r.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -824,17 +817,17 @@ namespace GalneRio.Service
             List<Result> allResults = ComputeResults(round);
             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
 
-            List<string> clstr = new List<string>();
+            List<string> detailLines = new List<string>();
             foreach (Result r in allResults)
             {
-                string strR = r.Position + ";" +
+                string line = r.Position + ";" +
                               r.Point + ";" +
                               r.HeatResult.CurrentTeam.LastName + ";" +
                               r.HeatResult.CurrentTeam.FirstName + ";" +
                               r.HeatResult.CurrentTeam.ClubName + ";" +
                               r.HeatResult.CurrentTeam.Category.Name + ";" +
                               r.HeatResult.Heat.ParentRound.Epreuve.Name;
-                clstr.Add(strR);
+                detailLines.Add(line);
             }
 
             string path = XMIDataAccessService.Instance.DataFolder;
@@ -850,13 +843,11 @@ namespace GalneRio.Service
             // to the same file.
             using (StreamWriter sw = File.AppendText( new FileInfo(path + "\\" + fileName).FullName))
             {
-                foreach (string s in clstr)
+                foreach (string s in detailLines)
                 {
                     sw.WriteLine(s);
                 }
             }
-
-            List<ClubResultCategory> results = new List<ClubResultCategory>();
 
             Dictionary<Club, Dictionary<Category, List<Result>>> clubResults =
                 new Dictionary<Club, Dictionary<Category, List<Result>>>();
@@ -894,7 +885,7 @@ namespace GalneRio.Service
 
             foreach (KeyValuePair<Club, Dictionary<Category, List<Result>>> keyValue in clubResults)
             {
-                int mapPoint = 0;
+                int clubPoints = 0;
                 foreach (KeyValuePair<Category, List<Result>> listByCat in keyValue.Value)
                 {
                     int count = 0;
@@ -902,7 +893,7 @@ namespace GalneRio.Service
                     {
                         if (count < 3)
                         {
-                            mapPoint = mapPoint + r.Point;
+                            clubPoints = clubPoints + r.Point;
                             count++;
                         }
                     }
@@ -910,11 +901,11 @@ namespace GalneRio.Service
 
                 if (!dictClubPoint.ContainsKey(keyValue.Key))
                 {
-                    dictClubPoint.Add(keyValue.Key, mapPoint);
+                    dictClubPoint.Add(keyValue.Key, clubPoints);
                 }
                 else
                 {
-                    dictClubPoint[keyValue.Key] += mapPoint;
+                    dictClubPoint[keyValue.Key] += clubPoints;
                 }
             }
 
@@ -927,10 +918,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultBeach()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -956,7 +947,6 @@ namespace GalneRio.Service
                             List<Result> allResults = ComputeResults(r);
                             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                             foreach (Result res in allResults)
                             {
                                 Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1015,10 +1005,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultPool()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -1043,7 +1033,6 @@ namespace GalneRio.Service
                             List<Result> allResults = ComputeResults(r);
                             allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                             Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                            Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                             foreach (Result res in allResults)
                             {
                                 Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1100,10 +1089,10 @@ namespace GalneRio.Service
         public static Dictionary<Club, int> ComputeClubResultMaster()
         {
             Dictionary<Club, int> result = new Dictionary<Club, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 if (!epreuveResults.ContainsKey(epreuve.Name))
                 {
@@ -1185,7 +1174,6 @@ namespace GalneRio.Service
                                 allResults = ComputeResults(r);
                                 allResults.Sort(new Comparison<Result>(Comparer.CompareResultByPosition));
                                 Dictionary<Club, List<Result>> clubResults = new Dictionary<Club, List<Result>>();
-                                Dictionary<Club, int> clubPoint = new Dictionary<Club, int>();
                                 foreach (Result res in allResults)
                                 {
                                     Club currentClub = res.HeatResult.CurrentTeam.Engagements.First().Licensed.Club;
@@ -1248,15 +1236,14 @@ namespace GalneRio.Service
         public static Dictionary<Licensed, int> ComputeLicensedResult()
         {
             Dictionary<Licensed, int> result = new Dictionary<Licensed, int>();
-            List<Epreuve> teamEpreuve = DataAccessService.Instance.Epreuves.ToList();
-            Dictionary<string, Dictionary<string, int>> epreuveResults = new Dictionary<string, Dictionary<string, int>>();
+            List<Epreuve> epreuves = DataAccessService.Instance.Epreuves.ToList();
             RoundType rType = RoundType.Series;
             if (DataAccessService.Instance.CurrentEvent.IsRoundByFinal)
             {
                 rType = RoundType.Finales;
             }
 
-            foreach (Epreuve epreuve in teamEpreuve)
+            foreach (Epreuve epreuve in epreuves)
             {
                 List<Round> rLst = epreuve.Rounds.ToList().FindAll(r => r.RoundType == rType && r.Epreuve.Number == 1);
 

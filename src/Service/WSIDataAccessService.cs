@@ -116,7 +116,7 @@ namespace GalneRio.Service
                 // signed-in session before any result is sent.
                 GetConnectedClubId();
 
-                Dictionary<Club, int> inviteCountOrderingDict = new Dictionary<Club, int>();
+                Dictionary<Club, int> relayCountByClub = new Dictionary<Club, int>();
 
 
                 foreach (Result result in results)
@@ -128,12 +128,12 @@ namespace GalneRio.Service
                     if (epreuve.Number == 1)
                     {
 						Licensed licensed = result.HeatResult.CurrentTeam.Engagements.First().Licensed;
-                        int teamnb = 1;
-                        // teamnb is 2 for results from a final round and 1 for every other round
-                        // type.
+                        int roundTypeCode = 1;
+                        // roundTypeCode is 2 for results from a final round and 1 for every other
+                        // round type.
                         if (result.HeatResult.Heat.ParentRound.RoundType == RoundType.Finales)
                         {
-                            teamnb = 2;
+                            roundTypeCode = 2;
                         }
 
                         // A result with position 0 is sent with this zero time instead of the
@@ -165,7 +165,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          licensed.Club.Name,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, finalResult);
+                                                         roundTypeCode, finalResult);
                     }
                     else
                     {
@@ -175,20 +175,20 @@ namespace GalneRio.Service
                         // list, so the first relay of a club is labelled "Name 1", the second
                         // "Name 2", and so on. Reordering results changes which team gets which
                         // label.
-                        if (!inviteCountOrderingDict.ContainsKey(licensed.Club))
+                        if (!relayCountByClub.ContainsKey(licensed.Club))
                         {
-                            inviteCountOrderingDict.Add(licensed.Club, 1);
+                            relayCountByClub.Add(licensed.Club, 1);
                         }
                         else
                         {
-                            inviteCountOrderingDict[licensed.Club] += 1;
+                            relayCountByClub[licensed.Club] += 1;
                         }
-                        int teamnb = 1;
+                        int roundTypeCode = 1;
                         if (result.HeatResult.Heat.ParentRound.RoundType == RoundType.Finales)
                         {
-                            teamnb = 2;
+                            roundTypeCode = 2;
                         }
-                        String relayCompositionLabel = licensed.Club.Name + " " + inviteCountOrderingDict[licensed.Club];
+                        String relayCompositionLabel = licensed.Club.Name + " " + relayCountByClub[licensed.Club];
                         String perfTime = "00'00\"00";
                         if (result.Position != 0)
                         {
@@ -205,7 +205,7 @@ namespace GalneRio.Service
                                                          epreuve.Gender.ToString(),
                                                          relayCompositionLabel,
                                                          result.HeatResult.Heat.Label,
-                                                         teamnb, finalResult);
+                                                         roundTypeCode, finalResult);
                     }
                 }
 
@@ -421,7 +421,7 @@ namespace GalneRio.Service
         /// error a message is shown and all local data is cleared, and the teams built so far are
         /// still returned.
         /// </summary>
-        public ObservableCollection<Team> GetTeam(int epreuveId, int currentEventId)
+        public ObservableCollection<Team> GetTeams(int epreuveId, int currentEventId)
         {
             ObservableCollection<Team> teams = new ObservableCollection<Team>();
             try
@@ -433,7 +433,7 @@ namespace GalneRio.Service
                 Epreuve epreuve = DataService.GetEpreuve(epreuveId);
                 // Engagement ids count on from the highest id already held, so they are unique
                 // in the event.
-                int countEngagement = DataService.NextEngagementId();
+                int engagementId = DataService.NextEngagementId();
                 foreach (SoapEquipe soapEquipe in soapEquipes)
                 {
                     team = new Team();
@@ -471,22 +471,22 @@ namespace GalneRio.Service
                             Gender gender = (Gender)Enum.Parse(typeof(Gender), sexe);
                             // Guests have no number, so an existing guest is matched on type,
                             // names, gender and birth date, all after HTML decoding.
-                            Licensed tmp = DataService.Licenseds.ToList().Find(lic => lic.Type == "invite" && lic.FirstName == WebUtility.HtmlDecode(engagementSoap.prenom) &&
+                            Licensed existingGuest = DataService.Licenseds.ToList().Find(lic => lic.Type == "invite" && lic.FirstName == WebUtility.HtmlDecode(engagementSoap.prenom) &&
                                                 lic.LastName == WebUtility.HtmlDecode(engagementSoap.nom) && lic.Gender == gender &&
                                                 lic.BirthDate == DateTime.ParseExact(WebUtility.HtmlDecode(engagementSoap.dateNaissance.TrimEnd()), "dd/MM/yyyy", CultureInfo.InvariantCulture));
-                            if (tmp == null)
+                            if (existingGuest == null)
                             {
                                 // Guest clubs are matched by their decoded name, the name a new
                                 // club is stored under.
                                 Club club = DataService.Clubs.ToList().Find(c => string.Compare(c.Name, WebUtility.HtmlDecode(engagementSoap.clubInviteName)) == 0);
                                 // Max throws on an empty club list, so clubs must be loaded before
                                 // guests are processed.
-                                int clubId = DataService.Clubs.ToList().Max(c => c.Id.Value);
+                                int maxClubId = DataService.Clubs.ToList().Max(c => c.Id.Value);
                                 if (club == null)
                                 {
                                     club = new Club() 
                                     {
-                                        Id = clubId + 1,
+                                        Id = maxClubId + 1,
                                         Name =  WebUtility.HtmlDecode(engagementSoap.clubInviteName),
                                         FullName =  WebUtility.HtmlDecode(engagementSoap.clubInviteName),
                                         Affiliation = 0
@@ -495,10 +495,10 @@ namespace GalneRio.Service
                                 }
                                 // A guest number is the count of existing guests plus one, for
                                 // example the fourth guest gets "4".
-                                int cound = (DataService.Licenseds.ToList().FindAll(lic => lic.Type == "invite")).Count;
+                                int guestCount = (DataService.Licenseds.ToList().FindAll(lic => lic.Type == "invite")).Count;
                                 licensed = new Licensed()
                                 {
-                                    Number =  (cound+1).ToString(),
+                                    Number =  (guestCount+1).ToString(),
                                     Club = club,
                                     FirstName =  WebUtility.HtmlDecode(engagementSoap.prenom),
                                     LastName = WebUtility.HtmlDecode(engagementSoap.nom),
@@ -510,7 +510,7 @@ namespace GalneRio.Service
                             }
                             else
                             {
-                                licensed = tmp;
+                                licensed = existingGuest;
                             }
                         }
                         if (licensed != null)
@@ -525,12 +525,12 @@ namespace GalneRio.Service
                         }
                         engagement = new Engagement()
                                      {
-                                         Id = countEngagement,
+                                         Id = engagementId,
                                          Licensed = licensed,
                                          Team = team
                                      };
                         System.Console.WriteLine("currentengagement " + engagement.Id);
-                        countEngagement++;
+                        engagementId++;
                         
                         // The engagement is attached to the licensed before the null check on
                         // licensed; an engagement type other than "licencie" or "invite" leaves
@@ -552,8 +552,7 @@ namespace GalneRio.Service
                         if (!string.IsNullOrEmpty(perf))
                         {
                             System.Console.WriteLine(perf);
-                            DateTime time = DateUtil.ParseStringToTimeWithSpecialCharacter(perf);
-                            engagement.Perf = time;
+                            engagement.Perf = DateUtil.ParseStringToTimeWithSpecialCharacter(perf);
                         }
                         team.AddEngagement(engagement);
                         System.Console.WriteLine("fin engagement");
