@@ -16,14 +16,14 @@ namespace GalneRio.Service
     {
         /// <summary>
         /// Places 1 to 8 of the series go to the A final, 9 to 16 to the B final: ResultService
-        /// ranks the series swimmers of no final behind the finals, and ExcelService.13 marks places
+        /// ranks the series swimmers of no final behind the finals, and ExcelService.HeatSwimResultByCateg marks places
         /// 1-8 "FA" and 9-16 "FB".
         /// </summary>
         public const int FinalSize = 8;
 
         /// <summary>
         /// A B final is swum only when the ranked field holds at least this many teams
-        /// (ExcelService.13, the "FB" mark).
+        /// (ExcelService.HeatSwimResultByCateg, the "FB" mark).
         /// </summary>
         public const int MinimumFieldForFinalB = 32;
 
@@ -294,7 +294,7 @@ namespace GalneRio.Service
             round.Category = meetingElement.Category;
             round.MeetingElement = meetingElement;
             // Round 1 is the series, round 2 the finals; the label is the word the exports put
-            // in their file names (ExcelService.12 and 19).
+            // in their file names (ExcelService.HeatBeachResult and DisplayBeachSheets).
             round.Number = meetingElement.RoundType == RoundType.Series ? 1 : 2;
             round.Label = meetingElement.RoundType == RoundType.Series ? "Séries" : "Finales";
             return round;

@@ -107,7 +107,7 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbook(Book book) : base(book) { }
 
         public static implicit operator _Workbook(Workbook workbook) => workbook?.Book.As_Workbook;
-        // Not in Excel's interface: ExcelService.18.cs:84-85 pass a _Workbook where a Workbook is expected.
+        // Not in Excel's interface: ExcelService.HeatBeachResultHeatFinalVideo.cs passes a _Workbook to addSuperHeader and addHeaderBordure, which expect a Workbook.
         public static implicit operator Workbook(_Workbook workbook) => workbook?.Book.AsWorkbook;
     }
 
@@ -236,7 +236,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal Worksheet(Book book, IXLWorksheet xl) : base(book, xl) { }
 
-        // Not in Excel's interface: ExcelService.25.cs indexes the worksheet itself, workSheet["A1", "J1"].
+        // Not in Excel's interface: ExcelService.MasterAndClubResults.cs indexes the worksheet itself, workSheet["A1", "J1"].
         public Range this[object Cell1, object Cell2] => Area(Cell1, Cell2);
     }
 }
