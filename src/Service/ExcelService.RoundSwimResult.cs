@@ -16,7 +16,7 @@ namespace GalneRio.Service
 {
     public static partial class ExcelService
     {
-        public static void GenerateHeatSwimResult2(Round selectedRound)
+        public static void GenerateRoundSwimResult(Round selectedRound)
         {
             Mouse.OverrideCursor = Cursors.Wait;
             List<Result> results = ResultService.ComputeResults(selectedRound);

@@ -85,7 +85,7 @@ namespace GalneRio.Tests
         [Fact]
         public void PoolRoundResults()
         {
-            ExcelService.GenerateHeatSwimResult2(sample.Series);
+            ExcelService.GenerateRoundSwimResult(sample.Series);
             List<string> cells = Cells("Result-");
             Assert.Contains("00:29,50", cells);
             int first = cells.IndexOf("Martin"), second = cells.IndexOf("Bernard");
@@ -286,7 +286,7 @@ namespace GalneRio.Tests
         [Fact]
         public void PoolFinalsResultsInRankOrder()
         {
-            ExcelService.GenerateHeatSwimResult2(sample.Finals);
+            ExcelService.GenerateRoundSwimResult(sample.Finals);
             List<string> cells = Cells("Result-");
             int first = cells.IndexOf("Martin"), second = cells.IndexOf("Bernard"), third = cells.IndexOf("Thomas");
             Assert.True(first >= 0 && first < second && second < third);
@@ -404,7 +404,7 @@ namespace GalneRio.Tests
                 (() => ExcelService.GenerateHeatBeachResult(beachRound, sample.Coast), at(Path.Combine(coast, "Resultat") + "\\" + beachLabel.Replace(":", "-") + "-Séries.xlsx")),
                 (() => ExcelService.GenerateHeatBeachResultVideo(beachRound), at(video + "\\Result-" + beachLabel + "-Series.xlsx")),
                 (() => ExcelService.GenerateHeatSwimResultByCateg(sample.Series), at(Path.Combine(meetingFolder, "Resultat") + @"\Résultat-" + label.Replace("/", "-") + ".xlsx")),
-                (() => ExcelService.GenerateHeatSwimResult2(sample.Series), at(Path.Combine(meetingFolder, "Resultat", "Result-" + label + ".xlsx"))),
+                (() => ExcelService.GenerateRoundSwimResult(sample.Series), at(Path.Combine(meetingFolder, "Resultat", "Result-" + label + ".xlsx"))),
                 (() => ExcelService.GenerateHeatSwimResult(sample.Series), at(Path.Combine(video, "Result-" + label + "-Series.xlsx"))),
                 (() => ExcelService.GenerateHeatSwimResultVideo(sample.Series), at(Path.Combine(video, "Result-" + label + "-Series.xlsx"))),
                 (() => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals), at(Path.Combine(video, "Result-" + label + "-A FINAL .xlsx"))),
@@ -454,7 +454,7 @@ namespace GalneRio.Tests
                 },
                 new Action[]
                 {
-                    () => ExcelService.GenerateHeatSwimResult2(sample.Series),
+                    () => ExcelService.GenerateRoundSwimResult(sample.Series),
                     () => ExcelService.GenerateHeatSwimResult(sample.Series),
                     () => ExcelService.GenerateHeatSwimResultVideo(sample.Series),
                     () => ExcelService.GenerateHeatSwimResultHeatFinalVideo(finalA, sample.Finals),

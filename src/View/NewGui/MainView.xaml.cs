@@ -1093,7 +1093,7 @@ namespace GalneRio.View.NewGui
                 case "SecretaryBeachSheets": ExcelService.GenerateSecretaryBeachSheets(round, meeting); break;
                 case "HeatBeachResult": ExcelService.GenerateHeatBeachResult(round, meeting); break;
                 case "HeatSwimResultByCateg": ExcelService.GenerateHeatSwimResultByCateg(round); break;
-                case "HeatSwimResult2": ExcelService.GenerateHeatSwimResult2(round); break;
+                case "HeatSwimResult2": ExcelService.GenerateRoundSwimResult(round); break;
                 case "HeatSwimResultVideo": ExcelService.GenerateHeatSwimResultVideo(round); break;
                 case "HeatBeachResultVideo": ExcelService.GenerateHeatBeachResultVideo(round); break;
                 case "DisplayBeachSheetsVideo": ExcelService.GenerateDisplayBeachSheetsVideo(round); break;
