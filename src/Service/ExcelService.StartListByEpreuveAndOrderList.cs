@@ -20,7 +20,7 @@ namespace GalneRio.Service
         /// that has teams: a merged title row, a blue-bordered column header, then one row per
         /// non-forfeit team. Shows the wait cursor until the finally block clears it.
         /// </summary>
-        public static void GenerateStartList2()
+        public static void GenerateStartListByEpreuve()
         {
             Mouse.OverrideCursor = Cursors.Wait;
 

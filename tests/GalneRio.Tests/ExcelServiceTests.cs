@@ -385,7 +385,7 @@ namespace GalneRio.Tests
             Func<string, string[]> at = file => new[] { file };
             var exports = new (Action export, string[] targets)[]
             {
-                (() => ExcelService.GenerateStartList2(), at(Path.Combine(documents, name, "StartList.xlsx"))),
+                (() => ExcelService.GenerateStartListByEpreuve(), at(Path.Combine(documents, name, "StartList.xlsx"))),
                 (() => ExcelService.GenerateGeneralProgram(sample.Pool), at(Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx"))),
                 (() => ExcelService.GenerateGeneralProgramFinal(sample.Pool), at(Path.Combine(meetingFolder, "ProgrammeGeneral-Reunion 1.xlsx"))),
                 (() => ExcelService.GenerateGeneralProgram(sample.RelayElement), at(Path.Combine(meetingFolder, "ProgrammeGenerale-Reunion 1-" + sample.Relay.Label + ".xlsx"))),
@@ -466,7 +466,7 @@ namespace GalneRio.Tests
                 {
                     () => ExcelService.GenerateDisplayBeachSheets(beachRound, sample.Coast),
                     () => ExcelService.GenerateFinalChronoSheet(finalA),
-                    () => ExcelService.GenerateStartList2(),
+                    () => ExcelService.GenerateStartListByEpreuve(),
                     () => ExcelService.GenerateOrderList(),
                     () => ExcelService.GenerateProgrammeVideo(sample.Pool),
                     () => ExcelService.GenerateRoundStartList(sample.Series, sample.Pool),

@@ -995,7 +995,7 @@ namespace GalneRio.View.NewGui
             switch (export)
             {
                 case "StartList": ExcelService.GenerateStartList(); break;
-                case "StartList2": ExcelService.GenerateStartList2(); break;
+                case "StartList2": ExcelService.GenerateStartListByEpreuve(); break;
                 case "KPIProgram": ExcelService.GenerateKPIProgram(); break;
                 case "OrderList": ExcelService.GenerateOrderList(); break;
                 case "ClubList": ExcelService.GenerateClubList(); break;
