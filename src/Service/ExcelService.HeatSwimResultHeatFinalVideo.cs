@@ -96,7 +96,7 @@ namespace GalneRio.Service
                     // Add super header style
                     addSuperHeader(workbookExcel);
 
-                    // Step 0.2 : Add Header Bordure style
+                    // Add header bordure style
                     addHeaderBordure(workbookExcel);
 
 
