@@ -48,7 +48,7 @@ namespace GalneRio.Service {
                     // name here.
                     Sheets excelSheets = null;
                     int startRow = 1;
-                    int row = 1;
+                    int col = 1;
                     int rowStartBordered = 0;
                     int rowEndBordered = 0;
                     int heatNumberParRound = 0;
@@ -80,19 +80,19 @@ namespace GalneRio.Service {
                         string[,] headerValues = {
                                 {"Position","Nom", "Prénom", "Pays", "Club","Temps", "CIO"}
                             };
-                        // Despite its name, row holds the column index; columns 1 to 7 map to A to G.
-                        row = 1;
-                        worksheet.Cells[startRow, row] = "Epreuve";
-                        row++;
-                        worksheet.Cells[startRow, row] = heat.ParentRound.Epreuve.Label;
+                        // Columns 1 to 7 map to A to G.
+                        col = 1;
+                        worksheet.Cells[startRow, col] = "Epreuve";
+                        col++;
+                        worksheet.Cells[startRow, col] = heat.ParentRound.Epreuve.Label;
 
                         startRow++;
                         // Two increments leave a blank row between the event line and the heat title.
                         startRow++;
 
-                        row = 1;
-                        worksheet.Cells[startRow, row] = "Course";
-                        row++;
+                        col = 1;
+                        worksheet.Cells[startRow, col] = "Course";
+                        col++;
                         string heatName = "RESULT - ";
                         // A heat marked both as final B and as final A is titled as final B.
                         if (heat.IsFinalB) {
@@ -103,7 +103,7 @@ namespace GalneRio.Service {
                             heatName += "HEAT " + heat.Number + " - " + heatNumberParRound;
                         }
 
-                        worksheet.Cells[startRow, row] = heatName;
+                        worksheet.Cells[startRow, col] = heatName;
 
                         startRow++;
                         rgStartBordure = "A" + startRow;
@@ -129,32 +129,32 @@ namespace GalneRio.Service {
                         hrResult.Sort(Comparer.CompareHeatResultByPosition);
 
                         foreach (var currentHeatResult in hrResult) {
-                            row = 1;
-                            worksheet.Cells[startRow, row] = currentHeatResult.Position;
-                            row++;
-                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.LastName;
-                            row++;
-                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.FirstName;
-                            row++;
+                            col = 1;
+                            worksheet.Cells[startRow, col] = currentHeatResult.Position;
+                            col++;
+                            worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.LastName;
+                            col++;
+                            worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.FirstName;
+                            col++;
 
                             // The CIO code is looked up by the trimmed club name, then its country; an
                             // unknown key in either dictionary throws, and the finally block still
                             // closes Excel.
                             string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                            worksheet.Cells[startRow, row] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
-                            row++;
+                            worksheet.Cells[startRow, col] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
+                            col++;
 
-                            worksheet.Cells[startRow, row] = currentHeatResult.CurrentTeam.ClubName;
-                            row++;
+                            worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.ClubName;
+                            col++;
 
-                            worksheet.Cells[startRow, row] = DateUtil.ParseTimeExcelToFormatString(currentHeatResult.EngPerf);
+                            worksheet.Cells[startRow, col] = DateUtil.ParseTimeExcelToFormatString(currentHeatResult.EngPerf);
                             // The cell holds the text returned by ParseTimeExcelToFormatString; this
                             // format applies if Excel stores it as a number.
-                            worksheet.Cells[startRow, row].NumberFormat = "mm:ss,00";
-                            row++;
+                            worksheet.Cells[startRow, col].NumberFormat = "mm:ss,00";
+                            col++;
 
-                            worksheet.Cells[startRow, row] = countrysimple;
-                            row++;
+                            worksheet.Cells[startRow, col] = countrysimple;
+                            col++;
                             startRow++;
                         }
 
