@@ -56,7 +56,7 @@ namespace GalneRio.Service
                     xlWorkSheet.Name = "Startlist General";
             
                     // Fill Header
-                    Excel.Range xlheaderRow = (Excel.Range)xlWorkSheet.Range
+                    Excel.Range xlheaderRow = xlWorkSheet.Range
                             [xlWorkSheet
                             .Cells[1, 1], xlWorkSheet.Cells[1, 7]];
                     xlheaderRow.Merge(Type.Missing);

@@ -71,7 +71,7 @@ namespace GalneRio.Service
                 addSuperHeader(xlWB);
                 addHeaderBordure(xlWB);
 
-                xlSheets = xlWB.Sheets as Excel.Sheets;
+                xlSheets = xlWB.Sheets;
                 // The result sheet is inserted after the first sheet of the new workbook.
                 xlSht = xlWB.Worksheets.Add(
                     Type.Missing, xlSheets[1],

@@ -105,7 +105,7 @@ namespace GalneRio.Service
                     counterColumn = 1;
                     //ligne 2vide
                     off++;
-                    rangeHeader = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + off, "E" + off);
+                    rangeHeader = workSheetAffichage.get_Range("A" + off, "E" + off);
 
                     // The heat title is merged across the five columns A to E so it spans the whole
                     // table.
@@ -127,7 +127,7 @@ namespace GalneRio.Service
                     endRange = "E" + off;
 
 
-                    range = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range(startRange, endRange);
+                    range = workSheetAffichage.get_Range(startRange, endRange);
                     range.Style.Font.Bold = true;
                     // Excel colours are BGR integers, so 16711680 (0xFF0000) is blue text, not red.
                     range.Font.Color = 16711680;
@@ -183,7 +183,7 @@ namespace GalneRio.Service
                     // off already points one past the last competitor row, so this outlined block
                     // includes one empty row under the heat, giving room for an extra entry.
                     rangeAffichageLast = off;
-                    Microsoft.Office.Interop.Excel.Range rangeAffichage = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A" + rangeAffichageFirst, "E" + rangeAffichageLast);
+                    Microsoft.Office.Interop.Excel.Range rangeAffichage = workSheetAffichage.get_Range("A" + rangeAffichageFirst, "E" + rangeAffichageLast);
 
                     rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
                     rangeAffichage.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(Color.Black);
@@ -201,7 +201,7 @@ namespace GalneRio.Service
 
                 // The full range starts at A1 and ends at the row after the last block, so centring
                 // and AutoFit cover every heat.
-                Microsoft.Office.Interop.Excel.Range fullRange = (Microsoft.Office.Interop.Excel.Range)workSheetAffichage.get_Range("A1", "E" + nbRows);
+                Microsoft.Office.Interop.Excel.Range fullRange = workSheetAffichage.get_Range("A1", "E" + nbRows);
 
                 //taille adaptée au contenu
                 fullRange.Cells.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
