@@ -447,17 +447,17 @@ namespace GalneRio.Service
                     {
                         // Results are not filtered here, so forfeited teams are also counted in
                         // their lane.
-                        foreach (HeatResult hrTmp2 in heat.HeatResults)
+                        foreach (HeatResult heatResult in heat.HeatResults)
                         {
                             // The first result seen for a lane creates that lane's list; later
                             // ones are appended in visit order.
-                            if (heatResultsByLine.Keys.Contains(hrTmp2.Lane))
-                                heatResultsByLine[hrTmp2.Lane].Add(hrTmp2);
+                            if (heatResultsByLine.Keys.Contains(heatResult.Lane))
+                                heatResultsByLine[heatResult.Lane].Add(heatResult);
                             else
                             {
                                 List<HeatResult> l = new List<HeatResult>();
-                                l.Add(hrTmp2);
-                                heatResultsByLine.Add(hrTmp2.Lane, l);
+                                l.Add(heatResult);
+                                heatResultsByLine.Add(heatResult.Lane, l);
                             }
                         }
                     }
