@@ -27,7 +27,7 @@ namespace GalneRio.Service
             try
             {
                 Excel.Worksheet oWSheet = null;
-                // The "HeaderBordure" style must exist in the workbook before line 54 assigns it by
+                // The "HeaderBordure" style must exist in the workbook before the title row uses it by
                 // name. Styles.Add fails on a duplicate name, so these calls run once per new workbook
                 // and never per sheet.
                 addHeaderBordure(excelworkBook);
@@ -209,7 +209,7 @@ namespace GalneRio.Service
             try
             {
                 Excel.Worksheet oWSheet = null;
-                // Both styles must be created before line 191 refers to "HeaderBordure" by name.
+                // Both styles must be created before the title row uses "HeaderBordure" by name.
                 addHeaderBordure(excelworkBook);
                 addSuperHeader(excelworkBook);
                 string[,] titleRow = { { "Epreuve-Série", "Nom", "Prénom", "Club", "Temps 1", "Temps 2", "Temps 3", "Temps Total"} };
