@@ -40,13 +40,13 @@ namespace GalneRio.Service
                 // Each key becomes a sheet name and header, and the value is the list of heat results
                 // for that lane. Worksheets.Add inserts each new sheet before the active one, so the
                 // lane sheets end up in reverse order of enumeration.
-                foreach (var l in computeHeatResultsByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsByLine(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
-                    oWSheet.Name = "Couloir "  + l.Key;
+                    oWSheet.Name = "Couloir "  + lane.Key;
                     // In Excel header codes, &16 sets the font size and each &B toggles bold, so the
                     // second &B closes the bold run.
-                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + l.Key + "&B";
+                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + lane.Key + "&B";
                     // The date and time are taken when the file is generated, not when it is printed.
                     oWSheet.PageSetup.LeftFooter = DateTime.Now.ToShortDateString() + "\n" + DateTime.Now.ToShortTimeString();
                     // &P and &N print as "page / total pages".
@@ -87,7 +87,7 @@ namespace GalneRio.Service
                     RowCounter++;
                     var rowStart = RowCounter;
                     var heatResultCounter = 0;
-                    foreach (var heatResult in l.Value)
+                    foreach (var heatResult in lane.Value)
                     {
                         ColumnCounter = 1;
                         var first = true;
@@ -219,11 +219,11 @@ namespace GalneRio.Service
                 string range2 = "";
                 // Each key gives one sheet named "Couloir <key>". Sheets are inserted before the
                 // active one, so they appear in reverse order.
-                foreach (var l in computeHeatResultsFinalByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsFinalByLine(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
-                    oWSheet.Name = "Couloir " + l.Key;
-                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + l.Key + "&B";
+                    oWSheet.Name = "Couloir " + lane.Key;
+                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + lane.Key + "&B";
                     oWSheet.PageSetup.LeftFooter = DateTime.Now.ToShortDateString() + "\n" + DateTime.Now.ToShortTimeString();
                     oWSheet.PageSetup.CenterFooter = "&P / &N";
                     oWSheet.PageSetup.LeftMargin = 0.64;
@@ -258,7 +258,7 @@ namespace GalneRio.Service
                     RowCounter++;
                     var rowStart = RowCounter;
                     var heatResultCounter = 0;
-                    foreach (var heatResult in l.Value)
+                    foreach (var heatResult in lane.Value)
                     {
                         ColumnCounter = 1;
                         var first = true;
