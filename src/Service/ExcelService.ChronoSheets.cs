@@ -353,12 +353,12 @@ namespace GalneRio.Service
         /// </summary>
         private static void addHeaderBordure(Excel.Workbook workbook)
         {
-            Excel.Style cusomStyle = workbook.Styles.Add("HeaderBordure", Type.Missing);
-            cusomStyle.Font.Name = "Calibri";
-            cusomStyle.Font.Size = 11;
-            cusomStyle.Font.Bold = true;
-            cusomStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-            cusomStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            Excel.Style customStyle = workbook.Styles.Add("HeaderBordure", Type.Missing);
+            customStyle.Font.Name = "Calibri";
+            customStyle.Font.Size = 11;
+            customStyle.Font.Bold = true;
+            customStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+            customStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
         }
 
         /// <summary>
@@ -366,12 +366,12 @@ namespace GalneRio.Service
         /// </summary>
         private static void addSuperHeader(Excel.Workbook workbook)
         {
-            Excel.Style cusomStyle = workbook.Styles.Add("SuperHeader", Type.Missing);
-            cusomStyle.Font.Name = "Calibri";
-            cusomStyle.Font.Size = 18;
-            cusomStyle.Font.Bold = true;
-            cusomStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-            cusomStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            Excel.Style customStyle = workbook.Styles.Add("SuperHeader", Type.Missing);
+            customStyle.Font.Name = "Calibri";
+            customStyle.Font.Size = 18;
+            customStyle.Font.Bold = true;
+            customStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+            customStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
         }
     }
 }
