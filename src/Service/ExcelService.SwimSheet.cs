@@ -52,7 +52,7 @@ namespace GalneRio.Service
                 WS.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
                 // Each array is one column of nine labels, one for each row of the label column.
                 // Only the first set is followed by values; the other two sets write labels only.
-                string[,] DAJoGV = {{"Epreuve:"}, {"Nom:"}, {"Prénom:"}, {"Licence:"},
+                string[,] individuel = {{"Epreuve:"}, {"Nom:"}, {"Prénom:"}, {"Licence:"},
                {"Catégorie:"}, {"Club:"}, {"Temps:"}, {"Série:"},{"Ligne:"}};
                 string[,] tous = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
                 string[,] relais = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "" }, { "" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
@@ -131,7 +131,7 @@ namespace GalneRio.Service
                             // only for event number 1.
                             if (mElement.Epreuve.Number == 1)
                             {
-                                cellContactRef1.Value2 = DAJoGV;
+                                cellContactRef1.Value2 = individuel;
 
                                 // Every value below is merged across three columns and written one row
                                 // apart, in the same order as the nine labels.
