@@ -225,7 +225,7 @@ namespace GalneRio.Service
 
                                 // This keeps the row where the first timekeeper box starts, so the
                                 // final-time box can line up with it.
-                                int colonne2 = ligne;
+                                int ligneChrono = ligne;
                                 colonne--;
                                 // Each timekeeper box is three rows tall. The label sits in the sheet's
                                 // label column and the blank writing space is merged across the next
@@ -274,14 +274,14 @@ namespace GalneRio.Service
                                 // the first timekeeper box. Its blank box spans the seven rows below
                                 // it, down to the bottom of the third timekeeper box.
                                 colonne = colonne + 3;
-                                CR = (Excel.Range)WS.Cells[colonne2, colonne];
-                                CR1 = WS.Cells[colonne2 + 1, colonne];
+                                CR = (Excel.Range)WS.Cells[ligneChrono, colonne];
+                                CR1 = WS.Cells[ligneChrono + 1, colonne];
                                 Merge_cells = WS.Range[CR, CR1];
                                 Merge_cells.Merge(System.Reflection.Missing.Value);
                                 Merge_cells.Value2 = "Temps \n définitif :";
-                                colonne2 = colonne2 + 2;
-                                CR = (Excel.Range)WS.Cells[colonne2, colonne];
-                                CR1 = WS.Cells[colonne2 + 6, colonne];
+                                ligneChrono = ligneChrono + 2;
+                                CR = (Excel.Range)WS.Cells[ligneChrono, colonne];
+                                CR1 = WS.Cells[ligneChrono + 6, colonne];
                                 MCR = WS.Range[CR, CR1];
                                 MCR.Merge(System.Reflection.Missing.Value);
                                 MCR.Value2 = "";
