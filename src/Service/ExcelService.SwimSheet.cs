@@ -125,13 +125,13 @@ namespace GalneRio.Service
                             colonne--;
                             CR = (Excel.Range)WS.Cells[ligne, colonne];
                             CR1 = WS.Cells[ligne + 8, colonne];
-                            Excel.Range cellContactRef1 = WS.Range[CR, CR1];
+                            Excel.Range labelRange = WS.Range[CR, CR1];
                             colonne++;
                             // Full details, the timekeeper boxes and the final-time box are written
                             // only for event number 1.
                             if (mElement.Epreuve.Number == 1)
                             {
-                                cellContactRef1.Value2 = individuel;
+                                labelRange.Value2 = individuel;
 
                                 // Every value below is merged across three columns and written one row
                                 // apart, in the same order as the nine labels.
@@ -288,12 +288,12 @@ namespace GalneRio.Service
                             }
                             else if (mElement.Epreuve.Number == 2)
                             {
-                                cellContactRef1.Value2 = relais;
+                                labelRange.Value2 = relais;
                             
                             }
                             else
                             {
-                                cellContactRef1.Value2 = tous;
+                                labelRange.Value2 = tous;
                             }
 
                             index++;
