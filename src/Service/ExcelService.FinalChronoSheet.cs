@@ -59,7 +59,7 @@ namespace GalneRio.Service
                 dicRes = dicRes.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
                 // This is one row of eight headers, written in a single Value2 call over A to H. It
                 // must match the eight columns filled for each entry below.
-                string[,] data = new string[1, 8] { { "Série", "Nom", "Prénom", "Club", "Temps 1 ", "Temps 2 ", "Temps 3", "Temps Total" } };
+                string[,] titleRow = new string[1, 8] { { "Série", "Nom", "Prénom", "Club", "Temps 1 ", "Temps 2 ", "Temps 3", "Temps Total" } };
                 Range xlRange = null;
 
                 int rowNumber = 1;
@@ -91,7 +91,7 @@ namespace GalneRio.Service
                     // Excel reads Color as blue-green-red, so 0xFF0000 gives blue text, not red.
                     xlRange.Font.Color = 0xFF0000;
                     xlRange.Interior.Color = 0xF5F5DC;
-                    xlRange.Value2 = data;
+                    xlRange.Value2 = titleRow;
                     xlRange.Columns.AutoFit();
 
                     rowNumber++;
