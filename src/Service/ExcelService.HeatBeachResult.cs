@@ -34,13 +34,13 @@ namespace GalneRio.Service
             // Slashes and colons would be read as path separators or rejected in a file name, so
             // they become dashes. Example: label "4x50m/Relais" with category "U17" and a Series
             // round gives "U17-4x50m-Relais-Séries.xlsx".
-            string category = selectedRound.Epreuve.Label.Replace("/", "-").Replace(":", "-");
+            string epreuveLabel = selectedRound.Epreuve.Label.Replace("/", "-").Replace(":", "-");
             string categoryOnly = "";
             if (selectedRound.Category != null)
                 categoryOnly = selectedRound.Category.Name + "-";
 
 
-            string excelFileName = categoryOnly + category + "-";
+            string excelFileName = categoryOnly + epreuveLabel + "-";
 
             // Any other round type leaves the name ending in "-", as in "U17-4x50m-Relais-.xlsx".
             if (selectedRound.RoundType == RoundType.Series)
@@ -255,10 +255,10 @@ namespace GalneRio.Service
             {
                 // Unlike the results export, colons are not replaced here, so a label containing
                 // ":" yields an invalid file name and the save fails.
-                string category = selectedRound.Epreuve.Label.Replace("/", "-");
+                string epreuveLabel = selectedRound.Epreuve.Label.Replace("/", "-");
                 // The round type's enum name is used as is, so the file reads
                 // "Result-<event>-Series" in English rather than "Séries".
-                string roundLabel = "Result-" + category + "-" + selectedRound.RoundType.ToString();
+                string roundLabel = "Result-" + epreuveLabel + "-" + selectedRound.RoundType.ToString();
 
                 if (selectedRound.Category != null)
                     roundLabel += "-" + selectedRound.Category.Name;
