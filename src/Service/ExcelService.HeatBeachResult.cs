@@ -324,7 +324,7 @@ namespace GalneRio.Service
 
                     // The heat count is shown as "HEAT n - total". Example: heat 2 of 4 gives "RESULT
                     // - HEAT 2 - 4".
-                    int cpt = selectedRound.Heats.Count;
+                    int nbHeats = selectedRound.Heats.Count;
 
                     foreach (Heat h in selectedRound.Heats)
                     {
@@ -362,7 +362,7 @@ namespace GalneRio.Service
                         else if (h.IsFinalA)
                             heatLabel += "A FINAL ";
                         else
-                            heatLabel += "HEAT " + h.Number + " - " + cpt;
+                            heatLabel += "HEAT " + h.Number + " - " + nbHeats;
 
 
                         oSheet.Cells[line, col] = heatLabel;
