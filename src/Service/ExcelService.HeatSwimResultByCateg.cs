@@ -240,13 +240,13 @@ namespace GalneRio.Service
                             // counted category has 32 or more teams, positions 9 to 16 get "FB".
                             if (DataAccessService.Instance.CurrentEvent.IsRoundByFinal)
                             {
-                                if (r.Position != 0 && r.Position <= 8)
+                                if (r.Position != 0 && r.Position <= RoundFactory.FinalSize)
                                 {
                                     Excel.Range rangeCategMerge = excelWorksheet.Range["H" + ligneFin, "H" + ligneFinProv];
                                     rangeCategMerge.Merge();
                                     rangeCategMerge.Value2 = "FA";
                                 }
-                                else if (numberParticpantCategory >= 32 && r.Position != 0 && r.Position <= 16)
+                                else if (numberParticpantCategory >= RoundFactory.MinimumFieldForFinalB && r.Position != 0 && r.Position <= 2 * RoundFactory.FinalSize)
                                 {
                                     Excel.Range rangeCategMerge = excelWorksheet.Range["H" + ligneFin, "H" + ligneFinProv];
                                     rangeCategMerge.Merge();
