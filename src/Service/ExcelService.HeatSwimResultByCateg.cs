@@ -51,14 +51,14 @@ namespace GalneRio.Service
             string fileName = "Résultat-" + epreuveLabel;
 
             fileName = fileName.Replace("/", "-");
-            string title = fileName + ".xlsx";
+            string fullFileName = fileName + ".xlsx";
 
             DirectoryInfo dir = new DirectoryInfo(meetingDataDir);
             if (!dir.Exists)
             {
                 dir.Create();
             }
-            FileInfo file = new FileInfo(meetingDataDir + @"\" + title);
+            FileInfo file = new FileInfo(meetingDataDir + @"\" + fullFileName);
             Excel.Application xlApp;
             Excel.Workbook xlWorkBook = null;
             Excel.Worksheet excelWorksheet;
