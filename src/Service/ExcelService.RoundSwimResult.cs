@@ -41,8 +41,8 @@ namespace GalneRio.Service
 
             // A slash would act as a path separator in the file name, so it is replaced with a
             // dash.
-            String eName = selectedRound.Epreuve.Label.Replace("/", "-");
-            String fileName = "Result-" + eName;
+            String epreuveLabel = selectedRound.Epreuve.Label.Replace("/", "-");
+            String fileName = "Result-" + epreuveLabel;
             fileName = fileName.Replace("/", "-");
             String fullFileName = fileName + ".xlsx";
             DirectoryInfo di = new DirectoryInfo(path);
@@ -66,7 +66,7 @@ namespace GalneRio.Service
                 Excel.Sheets xlSheets = null;
                 int line = 1;
                 int col = 1;
-                int ec = 0;
+                int lastLine = 0;
                 // These named styles must exist before the assignments to "HeaderBordure" below.
                 addSuperHeader(xlWB);
                 addHeaderBordure(xlWB);
@@ -110,7 +110,7 @@ namespace GalneRio.Service
 
                 col = 1;
 
-                int ecEngage = 1;
+                int teamLastLine = 1;
                 bool isFirst = true;
 
                 //Header Annexe
@@ -164,17 +164,17 @@ namespace GalneRio.Service
                             // Last row of this team's block, so columns A, E and F merge across all
                             // members. For example, a team starting on row 3 with 4 members gives 3 +
                             // 4 - 1 = 6, so rows 3 to 6 are merged.
-                            ecEngage = line + r.HeatResult.CurrentTeam.Engagements.Count -1;
-                            Excel.Range posCell = xlSht.get_Range("A" + line, "A" + ecEngage);
+                            teamLastLine = line + r.HeatResult.CurrentTeam.Engagements.Count -1;
+                            Excel.Range posCell = xlSht.get_Range("A" + line, "A" + teamLastLine);
                             posCell.Merge(Type.Missing);
                             posCell.Value2 = r.Position;
 
-                            Excel.Range clubCell = xlSht.get_Range("E" + line, "E" + ecEngage);
+                            Excel.Range clubCell = xlSht.get_Range("E" + line, "E" + teamLastLine);
                             clubCell.Merge(Type.Missing);
                             // The club comes from the first member only and stands for the whole team.
                             clubCell.Value2 = e.Licensed.Club.Name;
 
-                            Excel.Range perfCell = xlSht.get_Range("F" + line, "F" + ecEngage);
+                            Excel.Range perfCell = xlSht.get_Range("F" + line, "F" + teamLastLine);
                             perfCell.Merge(Type.Missing);
 
                             if (r.IsDisqualified)
@@ -211,10 +211,10 @@ namespace GalneRio.Service
 
                 // Last data row written. With no results this is firstLine - 1, so the frame range
                 // runs from the title row.
-                ec = line - 1;
+                lastLine = line - 1;
 
                 // cadre nom
-                cellRange = xlSht.get_Range("A" + firstLine, "F" + ec);
+                cellRange = xlSht.get_Range("A" + firstLine, "F" + lastLine);
                 cellRange.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
                 cellRange.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
                 cellRange.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
