@@ -125,7 +125,7 @@ namespace GalneRio.Service
                     categoryLabel = selectedRound.Category.Name;
                 }
 
-                cellRange.Value2 = categoryLabel; ;
+                cellRange.Value2 = categoryLabel;
                 cellRange.Style = "HeaderBordure";
 
                 line += 1;
