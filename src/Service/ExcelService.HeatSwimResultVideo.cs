@@ -44,7 +44,7 @@ namespace GalneRio.Service
                     dirOut.Create();
                 }
 
-                FileInfo pdfDestFile = new FileInfo(diretoryPath + "\\" + excelFileName);
+                FileInfo excelFile = new FileInfo(diretoryPath + "\\" + excelFileName);
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 excelApp.DisplayAlerts = false;
                 Microsoft.Office.Interop.Excel.Workbook oWB;
@@ -209,7 +209,7 @@ namespace GalneRio.Service
                     allTableRange.Cells.Columns.AutoFit();
                     // Any save error, such as a locked file, reaches the caller. The finally block
                     // still closes Excel.
-                    oWB.SaveAs(pdfDestFile.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    oWB.SaveAs(excelFile.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 }
                 catch (System.Exception)
                 {
