@@ -59,7 +59,7 @@ namespace GalneRio.Service
 
                     int row = 1;
                     int col = 1;
-                    int nbResultHeat = 0;
+                    int lastDataRow = 0;
 
                     int startTableDataRowIndex = 0;
 
@@ -192,8 +192,8 @@ namespace GalneRio.Service
                             row++;
                         }
                         // Last row of data, used to close the bordered range of this heat.
-                        nbResultHeat = row - 1;
-                        Microsoft.Office.Interop.Excel.Range resultRange = oSheet.Range["A" + startTableDataRowIndex, "G" + nbResultHeat];
+                        lastDataRow = row - 1;
+                        Microsoft.Office.Interop.Excel.Range resultRange = oSheet.Range["A" + startTableDataRowIndex, "G" + lastDataRow];
                         resultRange.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                         resultRange.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                         resultRange.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
