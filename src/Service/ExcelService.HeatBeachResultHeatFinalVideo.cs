@@ -162,9 +162,7 @@ namespace GalneRio.Service
                         currentColumnIndex = 1;
                         // The place is written as typed in every heat: a B-final place is counted
                         // from the B final's own first place, as ResultService reads it.
-                        int position = hr.Position;
-
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = position;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.Position;
 
                         currentColumnIndex++;
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;

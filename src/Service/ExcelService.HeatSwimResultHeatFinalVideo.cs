@@ -188,10 +188,7 @@ namespace GalneRio.Service
 
                         // The place is written as typed in every heat: a B-final place is counted
                         // from the B final's own first place, as ResultService reads it.
-                        int position = hr.Position;
-
-
-                        worksheetResultat.Cells[currentLine, colonne] = position;
+                        worksheetResultat.Cells[currentLine, colonne] = hr.Position;
                         colonne++;
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.LastName;
                         colonne++;
