@@ -122,8 +122,8 @@ namespace GalneRio.Service
                     currentLine++;
                     List<HeatResult> heatResults = new List<HeatResult>();
                     Microsoft.Office.Interop.Excel.Range range;
-                    string firstLetter = "";
-                    string lastLetter = "";
+                    string firstCell = "";
+                    string lastCell = "";
                     string[,] colonneValue;
                     heatResults = heatFinal.HeatResults.ToList();
                     heatResults.Sort(Comparer.CompareHeatResultByPosition);
@@ -156,9 +156,9 @@ namespace GalneRio.Service
                     currentLine++;
                     // The range covers columns A to G, one cell for each of the seven titles in
                     // colonneValue.
-                    firstLetter = "A" + currentLine;
-                    lastLetter = "G" + currentLine;
-                    range = worksheetResultat.get_Range(firstLetter, lastLetter);
+                    firstCell = "A" + currentLine;
+                    lastCell = "G" + currentLine;
+                    range = worksheetResultat.get_Range(firstCell, lastCell);
                     range.Style.Font.Bold = true;
                     range.Font.Color = ColorTranslator.ToOle(System.Drawing.Color.Blue);
                     range.Interior.Color = ColorTranslator.ToOle(System.Drawing.Color.FromArgb(220, 245, 245));
