@@ -177,17 +177,17 @@ namespace GalneRio.Service
                         // The club name is trimmed and looked up to get its CIO code, and that code is
                         // looked up to get its country; either lookup throws if its key is absent,
                         // which ends the export before the save, and the finally block still cleans up.
-                        string countryName = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
+                        string cioCode = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
                         // The fifth column ("Pays") gets the country, while the CIO code goes in the
                         // seventh column ("CIO") below.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[countryName].ToString();
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[cioCode].ToString();
 
 
                         currentColumnIndex++;
                         validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = countryName;
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = cioCode;
 
                         currentRowIndex++;
                     }
