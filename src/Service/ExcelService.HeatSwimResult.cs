@@ -140,8 +140,8 @@ namespace GalneRio.Service {
                             // The CIO code is looked up by the trimmed club name, then its country; an
                             // unknown key in either dictionary throws, and the finally block still
                             // closes Excel.
-                            string countrysimple = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                            worksheet.Cells[startRow, col] = DataAccessService.Instance.DictCountryCIO[countrysimple].ToString();
+                            string cioCode = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
+                            worksheet.Cells[startRow, col] = DataAccessService.Instance.DictCountryCIO[cioCode].ToString();
                             col++;
 
                             worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.ClubName;
@@ -153,7 +153,7 @@ namespace GalneRio.Service {
                             worksheet.Cells[startRow, col].NumberFormat = "mm:ss,00";
                             col++;
 
-                            worksheet.Cells[startRow, col] = countrysimple;
+                            worksheet.Cells[startRow, col] = cioCode;
                             col++;
                             startRow++;
                         }
