@@ -88,7 +88,7 @@ namespace GalneRio.Service
                 string a1 = "";
                 string a2 = "";
                 string nom = "";
-                string pr = "";
+                string prenom = "";
                 string club = "";
                 int count = 0;
 
@@ -133,7 +133,7 @@ namespace GalneRio.Service
                     {
                         col = 1;
                         nom = "";
-                        pr = "";
+                        prenom = "";
                         club = "";
                         count = 0;
 
@@ -145,11 +145,11 @@ namespace GalneRio.Service
                             if (count != 0)
                             {
                                 nom += "\n";
-                                pr += "\n";
+                                prenom += "\n";
                                 club += "\n";
                             }
                             nom += l.LastName;
-                            pr += l.FirstName;
+                            prenom += l.FirstName;
                             club += l.Club.Name;
                             count++;
                         }
@@ -160,7 +160,7 @@ namespace GalneRio.Service
                         ws.Cells[row, col] = nom;
                         ws.Cells[row, col].Style.Font.Size = 16;
                         col++;
-                        ws.Cells[row, col] = pr;
+                        ws.Cells[row, col] = prenom;
                         ws.Cells[row, col].Style.Font.Size = 16;
                         col++;
                         ws.Cells[row, col] = club;
