@@ -110,9 +110,9 @@ namespace GalneRio.Service
 
 
                     row = 1;
-                    var r = ws.Range["A1", "H1"];
-                    r.Merge();
-                    r.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
+                    var titleRange = ws.Range["A1", "H1"];
+                    titleRange.Merge();
+                    titleRange.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
 
 
                     row++;
