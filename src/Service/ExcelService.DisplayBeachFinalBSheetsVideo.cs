@@ -63,10 +63,10 @@ namespace GalneRio.Service
 
                     //Remplissage du document excel
                     Excel.Sheets sheets = null;
-                    int x = 1;
-                    int y = 1;
-                    int xStart = 0;
-                    int xEnd = 0;
+                    int row = 1;
+                    int col = 1;
+                    int firstRow = 0;
+                    int lastRow = 0;
                     addSuperHeader(xlWorkBook);
                     addHeaderBordure(xlWorkBook);
 
@@ -84,7 +84,7 @@ namespace GalneRio.Service
                     xlWorkSheet.PageSetup.Zoom = false;
                     xlWorkSheet.PageSetup.PaperSize = Excel.XlPaperSize.xlPaperA4;
 
-                    x++;
+                    row++;
 
                     List<HeatResult> heatResults = new List<HeatResult>();
                     Excel.Range range = null;
@@ -108,27 +108,27 @@ namespace GalneRio.Service
                                 "CIO"
                             }
                         };
-                        y = 1;
-                        xlWorkSheet.Cells[x, y] = "Epreuve";
-                        y++;
-                        xlWorkSheet.Cells[x, y] = heat.ParentRound.Epreuve.Label;
-                        x++;
-                        x++;
-                        y = 1;
-                        xlWorkSheet.Cells[x, y] = "Course";
-                        y++;
+                        col = 1;
+                        xlWorkSheet.Cells[row, col] = "Epreuve";
+                        col++;
+                        xlWorkSheet.Cells[row, col] = heat.ParentRound.Epreuve.Label;
+                        row++;
+                        row++;
+                        col = 1;
+                        xlWorkSheet.Cells[row, col] = "Course";
+                        col++;
                         string title = "STARTLIST - ";
                         // Always true here because the heat was found by IsFinalB.
                         if (heat.IsFinalB)
                         {
                             title += "B FINAL ";
                         }
-                        xlWorkSheet.Cells[x, y] = title;
-                        x++;
+                        xlWorkSheet.Cells[row, col] = title;
+                        row++;
 
 
-                        range1 = "A" + x;
-                        range2 = "G" + x;
+                        range1 = "A" + row;
+                        range2 = "G" + row;
                         range = xlWorkSheet.Range[range1, range2];
                         range.Style.Font.Bold = true;
                         range.Font.Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
@@ -144,10 +144,10 @@ namespace GalneRio.Service
                         range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
                         range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
                         range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue));
-                        x++;
+                        row++;
                         // First data row; with the Epreuve row at 2 and Course at 4, the header lands
                         // on row 5 and the data starts at row 6.
-                        xStart = x;
+                        firstRow = row;
                         heatResults.Clear();
                         // The list sorted by Position above is discarded; rows are written in lane
                         // order instead.
@@ -155,15 +155,15 @@ namespace GalneRio.Service
                         heatResults.Sort(Comparer.CompareHeatResultByLane);
                         foreach (HeatResult heatResult in heatResults)
                         {
-                            y = 1;
-                            xlWorkSheet.Cells[x, y] = heatResult.Lane;
-                            y++;
-                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.OrderNumber;
-                            y++;
-                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.LastName;
-                            y++;
-                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.FirstName;
-                            y++;
+                            col = 1;
+                            xlWorkSheet.Cells[row, col] = heatResult.Lane;
+                            col++;
+                            xlWorkSheet.Cells[row, col] = heatResult.CurrentTeam.OrderNumber;
+                            col++;
+                            xlWorkSheet.Cells[row, col] = heatResult.CurrentTeam.LastName;
+                            col++;
+                            xlWorkSheet.Cells[row, col] = heatResult.CurrentTeam.FirstName;
+                            col++;
                             // The CIO code is looked up by the trimmed club name, so every club
                             // must be a key of DictCountry and every resulting code a key of
                             // DictCountryCIO; a missing key throws before the save, and the finally
@@ -171,18 +171,18 @@ namespace GalneRio.Service
                             string countryCode = DataAccessService.Instance.DictCountry[heatResult.CurrentTeam.ClubName.Trim()];
                             // Column E (Pays) gets the DictCountryCIO value while column G (CIO) gets
                             // the looked-up code itself, matching the header order in value2.
-                            xlWorkSheet.Cells[x, y] = DataAccessService.Instance.DictCountryCIO[countryCode].ToString();
-                            y++;
-                            xlWorkSheet.Cells[x, y] = heatResult.CurrentTeam.ClubName;
-                            y++;
-                            xlWorkSheet.Cells[x, y] = countryCode;
-                            x++;
+                            xlWorkSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryCode].ToString();
+                            col++;
+                            xlWorkSheet.Cells[row, col] = heatResult.CurrentTeam.ClubName;
+                            col++;
+                            xlWorkSheet.Cells[row, col] = countryCode;
+                            row++;
                         }
-                        // x already points past the last written row. With no results xEnd is one less
-                        // than xStart and the black border range covers the header row.
-                        xEnd = x - 1;
-                        range1 = "A" + xStart;
-                        range2 = "G" + xEnd;
+                        // row already points past the last written row. With no results lastRow is one less
+                        // than firstRow and the black border range covers the header row.
+                        lastRow = row - 1;
+                        range1 = "A" + firstRow;
+                        range2 = "G" + lastRow;
                         range = xlWorkSheet.Range[range1, range2];
                         range.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
                         range.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
@@ -190,11 +190,11 @@ namespace GalneRio.Service
                         range.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
                         range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
                         range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = (System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black));
-                        x++;
+                        row++;
                     }
 
                     //Style de la page
-                    Excel.Range formatRange = xlWorkSheet.Range["A1", "E" + x];
+                    Excel.Range formatRange = xlWorkSheet.Range["A1", "E" + row];
                     formatRange.Cells.Columns.AutoFit();
                     formatRange.Cells.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
                     formatRange.Cells.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
