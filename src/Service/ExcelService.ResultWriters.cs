@@ -248,11 +248,11 @@ namespace GalneRio.Service
                 range.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
                 range.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
 
-                // Data rows start just under the header, and startRow2 keeps that first data row
+                // Data rows start just under the header, and firstDataRow keeps that first data row
                 // for the border range.
                 startRow ++ ;
 
-                int startRow2 = startRow;
+                int firstDataRow = startRow;
 
                 int col = 1;
                 int rank = 1;
@@ -274,7 +274,7 @@ namespace GalneRio.Service
 
                 // After the loop, startRow points one past the last club, so this range reaches
                 // that row too. With an empty result it borders only the row under the header.
-                Excel.Range resulRange = sheet.Range["A"+startRow2, "C" +startRow];
+                Excel.Range resulRange = sheet.Range["A"+firstDataRow, "C" +startRow];
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
@@ -312,7 +312,7 @@ namespace GalneRio.Service
 
                 startRow ++ ;
 
-                int startRow2 = startRow;
+                int firstDataRow = startRow;
 
                 int col = 1;
                 int rank = 1;
@@ -331,7 +331,7 @@ namespace GalneRio.Service
                     rank ++;
                 }
 
-                Excel.Range resulRange = sheet.Range["A"+startRow2, "C" +startRow];
+                Excel.Range resulRange = sheet.Range["A"+firstDataRow, "C" +startRow];
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 resulRange.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
