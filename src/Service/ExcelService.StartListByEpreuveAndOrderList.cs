@@ -340,7 +340,7 @@ namespace GalneRio.Service
                 cellRange2.Value2 = excelHeader;
 
                 // Keeps the header row so one black border pass covers the header and all data rows.
-                int tempI = i;
+                int headerRow = i;
 
                 foreach (Licensed lic in licensedList)
                 {
@@ -367,7 +367,7 @@ namespace GalneRio.Service
 
                 // When no competitor is written, this range is only A1:E1 and the black borders
                 // overwrite the blue header borders.
-                Microsoft.Office.Interop.Excel.Range aRange = excelWorksheet.Range["A" + tempI, "E" + i];
+                Microsoft.Office.Interop.Excel.Range aRange = excelWorksheet.Range["A" + headerRow, "E" + i];
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
