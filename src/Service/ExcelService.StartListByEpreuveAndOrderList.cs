@@ -80,7 +80,7 @@ namespace GalneRio.Service
                 string engagOrder = "";
                 string engagPerf = "";
                 Licensed licEngage = null;
-                int countOfficialInEngage = 0;
+                int memberCount = 0;
                 string rangeKey1 = "";
                 string rangeKey2 = "";
                 // Events with no teams produce no rows at all, not even a title.
@@ -152,7 +152,7 @@ namespace GalneRio.Service
                                 engagCat = "";
                                 engagOrder = "";
                                 engagPerf = "";
-                                countOfficialInEngage = 0;
+                                memberCount = 0;
 
                                 // Members' fields are gathered into newline-separated strings, one
                                 // line per non-forfeit member, but only the order numbers are written
@@ -165,7 +165,7 @@ namespace GalneRio.Service
                                         // The first non-forfeit member gets no leading newline; only
                                         // its Perf becomes the team's entry time, later members' times
                                         // are ignored.
-                                        if (countOfficialInEngage != 0)
+                                        if (memberCount != 0)
                                         {
                                             engageLastName += "\n";
                                             engageFirstName += "\n";
@@ -193,7 +193,7 @@ namespace GalneRio.Service
                                         }
                                         engagOrder += eng.Licensed.OrderNumber;
 
-                                        countOfficialInEngage++;
+                                        memberCount++;
                                     }
                                 }
 
