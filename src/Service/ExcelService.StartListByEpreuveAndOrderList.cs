@@ -281,7 +281,6 @@ namespace GalneRio.Service
         public static void GenerateOrderList()
         {
             Mouse.OverrideCursor = Cursors.Wait;
-            Mouse.OverrideCursor = Cursors.Wait;
 
             string fullDirectory = XMIDataAccessService.Instance.DataFolder;
             string fileName = "OrderList -"+DataAccessService.Instance.CurrentEvent.Name+ ".xlsx";
