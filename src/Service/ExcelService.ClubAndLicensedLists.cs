@@ -75,7 +75,7 @@ namespace GalneRio.Service
 
 			// A one-cell range is merged and given a 1×1 array as its value. This is the same
 			// pattern the wider headers use.
-			Range cell = ((_Worksheet)ws).get_Range("A" + rowIndex, "A" + rowIndex);
+			Range cell = ws.get_Range("A" + rowIndex, "A" + rowIndex);
 			cell.Merge(Type.Missing);
 			cell.Style = "HeaderBordure";
 			cell.Value2 = header;
@@ -94,7 +94,7 @@ namespace GalneRio.Service
 
 			// With no clubs, rowIndex - 1 equals the header row, so the frame covers only the
 			// header cell.
-			cell = ((_Worksheet)ws).get_Range("A" + headerRowIndex, "A" + (rowIndex - 1));
+			cell = ws.get_Range("A" + headerRowIndex, "A" + (rowIndex - 1));
 			cell.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 			cell.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 			cell.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
@@ -210,7 +210,7 @@ namespace GalneRio.Service
 				{
 					// On ajoute le nom du club
 					indexDebutEcritureClub = rowIndex;
-					Range cell = ((_Worksheet)ws).get_Range("A" + rowIndex, "E" + rowIndex);
+					Range cell = ws.get_Range("A" + rowIndex, "E" + rowIndex);
 					cell.Merge(Type.Missing);
 					cell.Style = "HeaderBordure";
 					cell.Value2 = pair.Key.Name;
@@ -221,7 +221,7 @@ namespace GalneRio.Service
 
 					// On ajoute ensuite le header du tableau
 					// On l'entoure de bleu
-					Range cellHeader = ((_Worksheet)ws).get_Range(rangeDebut, rangeFin);
+					Range cellHeader = ws.get_Range(rangeDebut, rangeFin);
 					cellHeader.Style = "HeaderBordure";
 
 					cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
@@ -258,7 +258,7 @@ namespace GalneRio.Service
 					}
 
 					// Tout un tableau est entouré de noir
-					cell = ((_Worksheet)ws).get_Range("A" + indexDebutEcritureClub, "E" + (rowIndex - 1));
+					cell = ws.get_Range("A" + indexDebutEcritureClub, "E" + (rowIndex - 1));
 					cell.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 					cell.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
 					cell.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
@@ -360,7 +360,7 @@ namespace GalneRio.Service
 					}
 				}
 
-				Range cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
+				Range cellHeader = ws.get_Range("A" + rowIndex, "G" + rowIndex);
 				cellHeader.Style = "HeaderBordure";
 				cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
 				cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
@@ -405,7 +405,7 @@ namespace GalneRio.Service
 				rowIndex = rowIndex + 1;
 				rowIndex = rowIndex + 1;
 
-				cellHeader = ((_Worksheet)ws).get_Range("A" + rowIndex, "G" + rowIndex);
+				cellHeader = ws.get_Range("A" + rowIndex, "G" + rowIndex);
 				cellHeader.Style = "HeaderBordure";
 				cellHeader.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
 				cellHeader.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
