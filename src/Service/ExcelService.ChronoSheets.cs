@@ -40,7 +40,7 @@ namespace GalneRio.Service
                 // Each key becomes a sheet name and header, and the value is the list of heat results
                 // for that lane. Worksheets.Add inserts each new sheet before the active one, so the
                 // lane sheets end up in reverse order of enumeration.
-                foreach (var lane in computeHeatResultsByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsByLane(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
                     oWSheet.Name = "Couloir "  + lane.Key;

@@ -429,7 +429,7 @@ namespace GalneRio.Service
         /// results follow element order, then round order, then heat number. The list passed in is
         /// sorted in place, so the caller sees its order changed.
         /// </summary>
-        private static Dictionary<int, List<HeatResult>> computeHeatResultsByLine(List<MeetingElement> mElements)
+        private static Dictionary<int, List<HeatResult>> computeHeatResultsByLane(List<MeetingElement> mElements)
         {
             Dictionary<int, List<HeatResult>> heatResultsByLine = new Dictionary<int, List<HeatResult>>();
             mElements.Sort(GalneRio.Helpers.Comparer.CompareMeetingElementByOrder);
