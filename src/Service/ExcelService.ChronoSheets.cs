@@ -194,7 +194,7 @@ namespace GalneRio.Service
 
         /// <summary>
         /// Same layout as GenerateChronoSheet, but the lanes and heats come from
-        /// computeHeatResultsFinalByLine for the final round.
+        /// computeHeatResultsFinalByLane for the final round.
         /// </summary>
         public static void GenerateChronoSheetFinal(Meeting meeting)
         {
@@ -219,7 +219,7 @@ namespace GalneRio.Service
                 string range2 = "";
                 // Each key gives one sheet named "Couloir <key>". Sheets are inserted before the
                 // active one, so they appear in reverse order.
-                foreach (var lane in computeHeatResultsFinalByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsFinalByLane(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
                     oWSheet.Name = "Couloir " + lane.Key;

@@ -19,7 +19,7 @@ namespace GalneRio.Service
         /// Builds, for final rounds only, the list of heat results for each lane across all events,
         /// with lanes in ascending order. The caller's list is sorted in place by program order.
         /// </summary>
-        private static Dictionary<int, List<HeatResult>> computeHeatResultsFinalByLine(List<MeetingElement> mElements) {
+        private static Dictionary<int, List<HeatResult>> computeHeatResultsFinalByLane(List<MeetingElement> mElements) {
             // dictionnaire des résultats par ligne d'eau
             Dictionary<int, List<HeatResult>> dresults = new Dictionary<int,List<HeatResult>>();
             // tri des éléments par ordre de pgm
