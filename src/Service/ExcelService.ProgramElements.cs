@@ -431,7 +431,7 @@ namespace GalneRio.Service
         /// </summary>
         private static Dictionary<int, List<HeatResult>> computeHeatResultsByLane(List<MeetingElement> mElements)
         {
-            Dictionary<int, List<HeatResult>> heatResultsByLine = new Dictionary<int, List<HeatResult>>();
+            Dictionary<int, List<HeatResult>> heatResultsByLane = new Dictionary<int, List<HeatResult>>();
             mElements.Sort(GalneRio.Helpers.Comparer.CompareMeetingElementByOrder);
             List<Heat> sortedHeats = new List<Heat>();
             foreach (MeetingElement me in mElements)
@@ -451,13 +451,13 @@ namespace GalneRio.Service
                         {
                             // The first result seen for a lane creates that lane's list; later
                             // ones are appended in visit order.
-                            if (heatResultsByLine.Keys.Contains(heatResult.Lane))
-                                heatResultsByLine[heatResult.Lane].Add(heatResult);
+                            if (heatResultsByLane.Keys.Contains(heatResult.Lane))
+                                heatResultsByLane[heatResult.Lane].Add(heatResult);
                             else
                             {
                                 List<HeatResult> l = new List<HeatResult>();
                                 l.Add(heatResult);
-                                heatResultsByLine.Add(heatResult.Lane, l);
+                                heatResultsByLane.Add(heatResult.Lane, l);
                             }
                         }
                     }
@@ -465,8 +465,8 @@ namespace GalneRio.Service
             }
             // The dictionary is rebuilt in ascending lane order so that enumerating it yields
             // lanes from lowest to highest. Example: lanes met as 4, 1, 3 come out as 1, 3, 4.
-            heatResultsByLine = heatResultsByLine.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-            return heatResultsByLine;
+            heatResultsByLane = heatResultsByLane.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+            return heatResultsByLane;
         }
     }
 }
