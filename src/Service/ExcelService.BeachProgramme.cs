@@ -65,7 +65,7 @@ namespace GalneRio.Service
                 string range2Start = "";
                 string range2End = "";
 
-                int serie = 0;
+                int nbSeries = 0;
 
                 var meetingElements = selectedMeeting.MeetingElements.ToList();
                 // Sorting a copy keeps the meeting's own collection order untouched; events appear in
@@ -78,7 +78,7 @@ namespace GalneRio.Service
                     var round = meetingElement.Rounds.First();
                     // Total number of heats in the round, shown as the denominator, e.g. "Série 2 /
                     // 3".
-                    serie = round.Heats.Count;
+                    nbSeries = round.Heats.Count;
                     // Skips one row, leaving a blank line between events and below the title.
                     line++;
                     column = 1;
@@ -99,7 +99,7 @@ namespace GalneRio.Service
                         range = excelWorkSheet.get_Range("A" + line, "G" + line);
                         range.Merge(System.Type.Missing);
                         range.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-                        range.Value2 = "Série " + heat.Number + " / " + serie;
+                        range.Value2 = "Série " + heat.Number + " / " + nbSeries;
                         line++;
                         // Header
                         range2Start = "A" + line;
