@@ -171,7 +171,7 @@ namespace GalneRio.Service
                             string countryCode = DataAccessService.Instance.DictCountry[heatResult.CurrentTeam.ClubName.Trim()];
                             // Column E (Pays) gets the DictCountryCIO value while column G (CIO) gets
                             // the looked-up code itself, matching the header order in value2.
-                            xlWorkSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryCode].ToString();
+                            xlWorkSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryCode];
                             col++;
                             xlWorkSheet.Cells[row, col] = heatResult.CurrentTeam.ClubName;
                             col++;

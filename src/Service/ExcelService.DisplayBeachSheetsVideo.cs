@@ -169,7 +169,7 @@ namespace GalneRio.Service
                         String Cio = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
                         // The "Pays" column holds the value looked up from the code, while the "CIO"
                         // column, two cells further on, holds the code itself.
-                        currentSheet.Cells[ligne, colonne] = DataAccessService.Instance.DictCountryCIO[Cio].ToString();
+                        currentSheet.Cells[ligne, colonne] = DataAccessService.Instance.DictCountryCIO[Cio];
                         colonne++; currentSheet.Cells[ligne, colonne] = hr.CurrentTeam.ClubName;
                         colonne++; currentSheet.Cells[ligne, colonne] = Cio;
                         ligne++;
@@ -352,7 +352,7 @@ namespace GalneRio.Service
                         // As in the all-heats export, a missing club or country key throws here and no
                         // file is written.
                         String Cio = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        currentSheet.Cells[ligne, colonne] = DataAccessService.Instance.DictCountryCIO[Cio].ToString();
+                        currentSheet.Cells[ligne, colonne] = DataAccessService.Instance.DictCountryCIO[Cio];
                         colonne++; currentSheet.Cells[ligne, colonne] = hr.CurrentTeam.ClubName;
                         colonne++; currentSheet.Cells[ligne, colonne] = Cio;
                         ligne++;

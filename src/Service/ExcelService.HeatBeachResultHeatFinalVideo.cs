@@ -180,7 +180,7 @@ namespace GalneRio.Service
                         string cioCode = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
                         // The fifth column ("Pays") gets the country, while the CIO code goes in the
                         // seventh column ("CIO") below.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[cioCode].ToString();
+                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[cioCode];
 
 
                         currentColumnIndex++;

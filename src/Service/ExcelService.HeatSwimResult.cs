@@ -141,7 +141,7 @@ namespace GalneRio.Service {
                             // unknown key in either dictionary throws, and the finally block still
                             // closes Excel.
                             string cioCode = DataAccessService.Instance.DictCountry[currentHeatResult.CurrentTeam.ClubName.Trim()];
-                            worksheet.Cells[startRow, col] = DataAccessService.Instance.DictCountryCIO[cioCode].ToString();
+                            worksheet.Cells[startRow, col] = DataAccessService.Instance.DictCountryCIO[cioCode];
                             col++;
 
                             worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.ClubName;

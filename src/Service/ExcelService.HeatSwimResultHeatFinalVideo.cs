@@ -199,7 +199,7 @@ namespace GalneRio.Service
                         // country is not in either dictionary, the lookup throws KeyNotFoundException
                         // before anything is saved.
                         string abrCountry = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
+                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry];
                         colonne++;
 
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.ClubName;

@@ -178,7 +178,7 @@ namespace GalneRio.Service
                             // abbreviation that has no entry. That stops the export before the save;
                             // the finally block below still cleans up.
                             String countryAbbreviation = DataAccessService.Instance.DictCountry[clubTrim];
-                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation].ToString();
+                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation];
                             col++;
                             oSheet.Cells[row, col] = hr.CurrentTeam.ClubName;
                             col++;

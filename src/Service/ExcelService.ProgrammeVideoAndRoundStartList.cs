@@ -164,7 +164,7 @@ namespace GalneRio.Service
                                 }
                                 if (DataAccessService.Instance.DictCountryCIO.ContainsKey(sCountry))
                                 {
-                                    xlWorkSheet.Cells[curRow, curCol] = DataAccessService.Instance.DictCountryCIO[sCountry].ToString();
+                                    xlWorkSheet.Cells[curRow, curCol] = DataAccessService.Instance.DictCountryCIO[sCountry];
                                 }
                                 else
                                 {
