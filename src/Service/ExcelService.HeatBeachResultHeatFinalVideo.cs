@@ -72,12 +72,12 @@ namespace GalneRio.Service
                 excel.DisplayAlerts = false;
 
                 //on créé un fichier excel
-                Microsoft.Office.Interop.Excel._Workbook validationWorkBook = excel.Workbooks.Add(System.Type.Missing);
+                Microsoft.Office.Interop.Excel._Workbook resultWorkBook = excel.Workbooks.Add(System.Type.Missing);
                 try
                 {
 
                     //on défini la feuille de calcul (l'onglet actuel).
-                    Microsoft.Office.Interop.Excel._Worksheet validationWorkSheet = validationWorkBook.Worksheets[1];
+                    Microsoft.Office.Interop.Excel._Worksheet resultWorkSheet = resultWorkBook.Worksheets[1];
 
                     Sheets excelSheets = null;
 
@@ -85,22 +85,22 @@ namespace GalneRio.Service
                     int currentColumnIndex = 1;
 
                     //Add super header and Bordure
-                    addSuperHeader(validationWorkBook);
-                    addHeaderBordure(validationWorkBook);
+                    addSuperHeader(resultWorkBook);
+                    addHeaderBordure(resultWorkBook);
 
-                    excelSheets = validationWorkBook.Sheets;
+                    excelSheets = resultWorkBook.Sheets;
                     // The results sheet is inserted after the first sheet of the new workbook and
                     // becomes the sheet that is filled.
-                    validationWorkSheet = (_Worksheet)validationWorkBook.Worksheets.Add(Type.Missing, excelSheets[1], Type.Missing, XlSheetType.xlWorksheet);
-                    validationWorkSheet.Name = "Resultat";
+                    resultWorkSheet = (_Worksheet)resultWorkBook.Worksheets.Add(Type.Missing, excelSheets[1], Type.Missing, XlSheetType.xlWorksheet);
+                    resultWorkSheet.Name = "Resultat";
                     // "&18" is the Excel header code that sets the header text to 18 point.
-                    validationWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
-                    validationWorkSheet.PageSetup.FitToPagesWide = 1;
+                    resultWorkSheet.PageSetup.CenterHeader = "&18" + fileName;
+                    resultWorkSheet.PageSetup.FitToPagesWide = 1;
                     // Zoom must be false for the FitToPages settings to apply; width fits one page and
                     // the height is left free to run onto several pages.
-                    validationWorkSheet.PageSetup.FitToPagesTall = false;
-                    validationWorkSheet.PageSetup.Zoom = false;
-                    validationWorkSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
+                    resultWorkSheet.PageSetup.FitToPagesTall = false;
+                    resultWorkSheet.PageSetup.Zoom = false;
+                    resultWorkSheet.PageSetup.PaperSize = XlPaperSize.xlPaperA4;
                     currentRowIndex++;
 
                     List<HeatResult> heatResults = new List<HeatResult>();
@@ -117,24 +117,24 @@ namespace GalneRio.Service
                                         };
 
                     currentColumnIndex = 1;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Epreuve";
+                    resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Epreuve";
                     currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = selectedRound.Epreuve.Label;
+                    resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = selectedRound.Epreuve.Label;
                     currentRowIndex++;
 
                     currentRowIndex++;
                     currentColumnIndex = 1;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Course";
+                    resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = "Course";
 
                     currentColumnIndex++;
-                    validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = courseName;
+                    resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = courseName;
                     currentRowIndex++;
 
                     // A to G covers the seven titles in entete, one cell each.
                     rowRef1 = "A" + currentRowIndex;
                     rowRef2 = "G" + currentRowIndex;
 
-                    headerRange = validationWorkSheet.get_Range(rowRef1, rowRef2);
+                    headerRange = resultWorkSheet.get_Range(rowRef1, rowRef2);
                     headerRange.Style.Font.Bold = true;
                     headerRange.Font.Color = ColorTranslator.ToOle(Color.Blue);
                     headerRange.Interior.Color = ColorTranslator.ToOle(Color.FromArgb(220, 245, 245));
@@ -162,16 +162,16 @@ namespace GalneRio.Service
                         currentColumnIndex = 1;
                         // The place is written as typed in every heat: a B-final place is counted
                         // from the B final's own first place, as ResultService reads it.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.Position;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.Position;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.OrderNumber;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.LastName;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.LastName;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.FirstName;
 
                         currentColumnIndex++;
                         // The club name is trimmed and looked up to get its CIO code, and that code is
@@ -180,14 +180,14 @@ namespace GalneRio.Service
                         string cioCode = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
                         // The fifth column ("Pays") gets the country, while the CIO code goes in the
                         // seventh column ("CIO") below.
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[cioCode];
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = DataAccessService.Instance.DictCountryCIO[cioCode];
 
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = hr.CurrentTeam.ClubName;
 
                         currentColumnIndex++;
-                        validationWorkSheet.Cells[currentRowIndex, currentColumnIndex] = cioCode;
+                        resultWorkSheet.Cells[currentRowIndex, currentColumnIndex] = cioCode;
 
                         currentRowIndex++;
                     }
@@ -195,7 +195,7 @@ namespace GalneRio.Service
                     // range covers only that row.
                     int lastRowData = currentRowIndex - 1;
 
-                    Microsoft.Office.Interop.Excel.Range dataBorderRange = validationWorkSheet.get_Range("A" + firstRowData, "G" + lastRowData);
+                    Microsoft.Office.Interop.Excel.Range dataBorderRange = resultWorkSheet.get_Range("A" + firstRowData, "G" + lastRowData);
                     dataBorderRange.Borders[XlBordersIndex.xlEdgeBottom].Color = ColorTranslator.ToOle(Color.Black);
                     dataBorderRange.Borders[XlBordersIndex.xlEdgeLeft].Color = ColorTranslator.ToOle(Color.Black);
                     dataBorderRange.Borders[XlBordersIndex.xlEdgeRight].Color = ColorTranslator.ToOle(Color.Black);
@@ -209,14 +209,14 @@ namespace GalneRio.Service
 
                     // The alignment and autofit range runs from A1 down to one blank row past the
                     // data.
-                    Microsoft.Office.Interop.Excel.Range dataRange = validationWorkSheet.get_Range("A1", "G" + currentRowIndex);
+                    Microsoft.Office.Interop.Excel.Range dataRange = resultWorkSheet.get_Range("A1", "G" + currentRowIndex);
                     dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
                     dataRange.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
                     dataRange.Cells.Columns.AutoFit();
 
 
                     //Save and close current excel document
-                    validationWorkBook.SaveAs(fileInfo.FullName,
+                    resultWorkBook.SaveAs(fileInfo.FullName,
                                         Missing.Value,
                                         Missing.Value,
                                         Missing.Value,
@@ -237,11 +237,11 @@ namespace GalneRio.Service
                 {
                     // The workbook is closed before Quit so Excel does not stop to prompt about an
                     // open, unsaved document.
-                    validationWorkBook.Close(Missing.Value, Missing.Value, Missing.Value);
+                    resultWorkBook.Close(Missing.Value, Missing.Value, Missing.Value);
                     excel.Quit();
 
                     //On relache les instances pour fermer excel (il reste en cours dans le gestionnaire des tâches sinon)
-                    ReleaseComObject(validationWorkBook);
+                    ReleaseComObject(resultWorkBook);
                     ReleaseComObject(excel);
 
                     // Reset inside finally so the cursor returns even when the save fails.
