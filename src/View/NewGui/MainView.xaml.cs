@@ -995,7 +995,7 @@ namespace GalneRio.View.NewGui
             switch (export)
             {
                 case "StartList": ExcelService.GenerateStartList(); break;
-                case "StartList2": ExcelService.GenerateStartList2(); break;
+                case "StartList2": ExcelService.GenerateStartListByEpreuve(); break;
                 case "KPIProgram": ExcelService.GenerateKPIProgram(); break;
                 case "OrderList": ExcelService.GenerateOrderList(); break;
                 case "ClubList": ExcelService.GenerateClubList(); break;
@@ -1093,7 +1093,7 @@ namespace GalneRio.View.NewGui
                 case "SecretaryBeachSheets": ExcelService.GenerateSecretaryBeachSheets(round, meeting); break;
                 case "HeatBeachResult": ExcelService.GenerateHeatBeachResult(round, meeting); break;
                 case "HeatSwimResultByCateg": ExcelService.GenerateHeatSwimResultByCateg(round); break;
-                case "HeatSwimResult2": ExcelService.GenerateHeatSwimResult2(round); break;
+                case "HeatSwimResult2": ExcelService.GenerateRoundSwimResult(round); break;
                 case "HeatSwimResultVideo": ExcelService.GenerateHeatSwimResultVideo(round); break;
                 case "HeatBeachResultVideo": ExcelService.GenerateHeatBeachResultVideo(round); break;
                 case "DisplayBeachSheetsVideo": ExcelService.GenerateDisplayBeachSheetsVideo(round); break;

@@ -96,7 +96,7 @@ namespace GalneRio.Service
                     // Add super header style
                     addSuperHeader(workbookExcel);
 
-                    // Step 0.2 : Add Header Bordure style
+                    // Add header bordure style
                     addHeaderBordure(workbookExcel);
 
 
@@ -122,8 +122,8 @@ namespace GalneRio.Service
                     currentLine++;
                     List<HeatResult> heatResults = new List<HeatResult>();
                     Microsoft.Office.Interop.Excel.Range range;
-                    string firstLetter = "";
-                    string lastLetter = "";
+                    string firstCell = "";
+                    string lastCell = "";
                     string[,] colonneValue;
                     heatResults = heatFinal.HeatResults.ToList();
                     heatResults.Sort(Comparer.CompareHeatResultByPosition);
@@ -156,9 +156,9 @@ namespace GalneRio.Service
                     currentLine++;
                     // The range covers columns A to G, one cell for each of the seven titles in
                     // colonneValue.
-                    firstLetter = "A" + currentLine;
-                    lastLetter = "G" + currentLine;
-                    range = worksheetResultat.get_Range(firstLetter, lastLetter);
+                    firstCell = "A" + currentLine;
+                    lastCell = "G" + currentLine;
+                    range = worksheetResultat.get_Range(firstCell, lastCell);
                     range.Style.Font.Bold = true;
                     range.Font.Color = ColorTranslator.ToOle(System.Drawing.Color.Blue);
                     range.Interior.Color = ColorTranslator.ToOle(System.Drawing.Color.FromArgb(220, 245, 245));
@@ -188,10 +188,7 @@ namespace GalneRio.Service
 
                         // The place is written as typed in every heat: a B-final place is counted
                         // from the B final's own first place, as ResultService reads it.
-                        int position = hr.Position;
-
-
-                        worksheetResultat.Cells[currentLine, colonne] = position;
+                        worksheetResultat.Cells[currentLine, colonne] = hr.Position;
                         colonne++;
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.LastName;
                         colonne++;
@@ -202,7 +199,7 @@ namespace GalneRio.Service
                         // country is not in either dictionary, the lookup throws KeyNotFoundException
                         // before anything is saved.
                         string abrCountry = DataAccessService.Instance.DictCountry[hr.CurrentTeam.ClubName.Trim()];
-                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry].ToString();
+                        worksheetResultat.Cells[currentLine, colonne] = DataAccessService.Instance.DictCountryCIO[abrCountry];
                         colonne++;
 
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.ClubName;

@@ -88,7 +88,7 @@ namespace GalneRio.Service
                 string a1 = "";
                 string a2 = "";
                 string nom = "";
-                string pr = "";
+                string prenom = "";
                 string club = "";
                 int count = 0;
 
@@ -110,9 +110,9 @@ namespace GalneRio.Service
 
 
                     row = 1;
-                    var r = ws.Range["A1", "H1"];
-                    r.Merge();
-                    r.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
+                    var titleRange = ws.Range["A1", "H1"];
+                    titleRange.Merge();
+                    titleRange.Value2 = round.Epreuve.Label + " - Ligne " + lane.Key;
 
 
                     row++;
@@ -133,7 +133,7 @@ namespace GalneRio.Service
                     {
                         col = 1;
                         nom = "";
-                        pr = "";
+                        prenom = "";
                         club = "";
                         count = 0;
 
@@ -145,11 +145,11 @@ namespace GalneRio.Service
                             if (count != 0)
                             {
                                 nom += "\n";
-                                pr += "\n";
+                                prenom += "\n";
                                 club += "\n";
                             }
                             nom += l.LastName;
-                            pr += l.FirstName;
+                            prenom += l.FirstName;
                             club += l.Club.Name;
                             count++;
                         }
@@ -160,7 +160,7 @@ namespace GalneRio.Service
                         ws.Cells[row, col] = nom;
                         ws.Cells[row, col].Style.Font.Size = 16;
                         col++;
-                        ws.Cells[row, col] = pr;
+                        ws.Cells[row, col] = prenom;
                         ws.Cells[row, col].Style.Font.Size = 16;
                         col++;
                         ws.Cells[row, col] = club;

@@ -429,9 +429,9 @@ namespace GalneRio.Service
         /// results follow element order, then round order, then heat number. The list passed in is
         /// sorted in place, so the caller sees its order changed.
         /// </summary>
-        private static Dictionary<int, List<HeatResult>> computeHeatResultsByLine(List<MeetingElement> mElements)
+        private static Dictionary<int, List<HeatResult>> computeHeatResultsByLane(List<MeetingElement> mElements)
         {
-            Dictionary<int, List<HeatResult>> heatResultsByLine = new Dictionary<int, List<HeatResult>>();
+            Dictionary<int, List<HeatResult>> heatResultsByLane = new Dictionary<int, List<HeatResult>>();
             mElements.Sort(GalneRio.Helpers.Comparer.CompareMeetingElementByOrder);
             List<Heat> sortedHeats = new List<Heat>();
             foreach (MeetingElement me in mElements)
@@ -447,17 +447,17 @@ namespace GalneRio.Service
                     {
                         // Results are not filtered here, so forfeited teams are also counted in
                         // their lane.
-                        foreach (HeatResult hrTmp2 in heat.HeatResults)
+                        foreach (HeatResult heatResult in heat.HeatResults)
                         {
                             // The first result seen for a lane creates that lane's list; later
                             // ones are appended in visit order.
-                            if (heatResultsByLine.Keys.Contains(hrTmp2.Lane))
-                                heatResultsByLine[hrTmp2.Lane].Add(hrTmp2);
+                            if (heatResultsByLane.Keys.Contains(heatResult.Lane))
+                                heatResultsByLane[heatResult.Lane].Add(heatResult);
                             else
                             {
                                 List<HeatResult> l = new List<HeatResult>();
-                                l.Add(hrTmp2);
-                                heatResultsByLine.Add(hrTmp2.Lane, l);
+                                l.Add(heatResult);
+                                heatResultsByLane.Add(heatResult.Lane, l);
                             }
                         }
                     }
@@ -465,8 +465,8 @@ namespace GalneRio.Service
             }
             // The dictionary is rebuilt in ascending lane order so that enumerating it yields
             // lanes from lowest to highest. Example: lanes met as 4, 1, 3 come out as 1, 3, 4.
-            heatResultsByLine = heatResultsByLine.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-            return heatResultsByLine;
+            heatResultsByLane = heatResultsByLane.OrderBy(kvp => kvp.Key).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+            return heatResultsByLane;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace GalneRio.Service
         /// that has teams: a merged title row, a blue-bordered column header, then one row per
         /// non-forfeit team. Shows the wait cursor until the finally block clears it.
         /// </summary>
-        public static void GenerateStartList2()
+        public static void GenerateStartListByEpreuve()
         {
             Mouse.OverrideCursor = Cursors.Wait;
 
@@ -80,7 +80,7 @@ namespace GalneRio.Service
                 string engagOrder = "";
                 string engagPerf = "";
                 Licensed licEngage = null;
-                int countOfficialInEngage = 0;
+                int memberCount = 0;
                 string rangeKey1 = "";
                 string rangeKey2 = "";
                 // Events with no teams produce no rows at all, not even a title.
@@ -152,7 +152,7 @@ namespace GalneRio.Service
                                 engagCat = "";
                                 engagOrder = "";
                                 engagPerf = "";
-                                countOfficialInEngage = 0;
+                                memberCount = 0;
 
                                 // Members' fields are gathered into newline-separated strings, one
                                 // line per non-forfeit member, but only the order numbers are written
@@ -165,7 +165,7 @@ namespace GalneRio.Service
                                         // The first non-forfeit member gets no leading newline; only
                                         // its Perf becomes the team's entry time, later members' times
                                         // are ignored.
-                                        if (countOfficialInEngage != 0)
+                                        if (memberCount != 0)
                                         {
                                             engageLastName += "\n";
                                             engageFirstName += "\n";
@@ -193,7 +193,7 @@ namespace GalneRio.Service
                                         }
                                         engagOrder += eng.Licensed.OrderNumber;
 
-                                        countOfficialInEngage++;
+                                        memberCount++;
                                     }
                                 }
 
@@ -281,7 +281,6 @@ namespace GalneRio.Service
         public static void GenerateOrderList()
         {
             Mouse.OverrideCursor = Cursors.Wait;
-            Mouse.OverrideCursor = Cursors.Wait;
 
             string fullDirectory = XMIDataAccessService.Instance.DataFolder;
             string fileName = "OrderList -"+DataAccessService.Instance.CurrentEvent.Name+ ".xlsx";
@@ -340,7 +339,7 @@ namespace GalneRio.Service
                 cellRange2.Value2 = excelHeader;
 
                 // Keeps the header row so one black border pass covers the header and all data rows.
-                int tempI = i;
+                int headerRow = i;
 
                 foreach (Licensed lic in licensedList)
                 {
@@ -367,7 +366,7 @@ namespace GalneRio.Service
 
                 // When no competitor is written, this range is only A1:E1 and the black borders
                 // overwrite the blue header borders.
-                Microsoft.Office.Interop.Excel.Range aRange = excelWorksheet.Range["A" + tempI, "E" + i];
+                Microsoft.Office.Interop.Excel.Range aRange = excelWorksheet.Range["A" + headerRow, "E" + i];
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                 aRange.Borders[Microsoft.Office.Interop.Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);

@@ -52,7 +52,7 @@ namespace GalneRio.Service
                 WS.PageSetup.Orientation = Excel.XlPageOrientation.xlLandscape;
                 // Each array is one column of nine labels, one for each row of the label column.
                 // Only the first set is followed by values; the other two sets write labels only.
-                string[,] DAJoGV = {{"Epreuve:"}, {"Nom:"}, {"Prénom:"}, {"Licence:"},
+                string[,] individuel = {{"Epreuve:"}, {"Nom:"}, {"Prénom:"}, {"Licence:"},
                {"Catégorie:"}, {"Club:"}, {"Temps:"}, {"Série:"},{"Ligne:"}};
                 string[,] tous = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Nom:" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
                 string[,] relais = { { "Epreuve:" }, { "Nom:" }, { "Nom:" }, { "" }, { "" }, { "Club:" }, { "Temps:" }, { "Série:" }, { "Ligne:" } };
@@ -125,13 +125,13 @@ namespace GalneRio.Service
                             colonne--;
                             CR = (Excel.Range)WS.Cells[ligne, colonne];
                             CR1 = WS.Cells[ligne + 8, colonne];
-                            Excel.Range cellContactRef1 = WS.Range[CR, CR1];
+                            Excel.Range labelRange = WS.Range[CR, CR1];
                             colonne++;
                             // Full details, the timekeeper boxes and the final-time box are written
                             // only for event number 1.
                             if (mElement.Epreuve.Number == 1)
                             {
-                                cellContactRef1.Value2 = DAJoGV;
+                                labelRange.Value2 = individuel;
 
                                 // Every value below is merged across three columns and written one row
                                 // apart, in the same order as the nine labels.
@@ -225,7 +225,7 @@ namespace GalneRio.Service
 
                                 // This keeps the row where the first timekeeper box starts, so the
                                 // final-time box can line up with it.
-                                int colonne2 = ligne;
+                                int ligneChrono = ligne;
                                 colonne--;
                                 // Each timekeeper box is three rows tall. The label sits in the sheet's
                                 // label column and the blank writing space is merged across the next
@@ -274,26 +274,26 @@ namespace GalneRio.Service
                                 // the first timekeeper box. Its blank box spans the seven rows below
                                 // it, down to the bottom of the third timekeeper box.
                                 colonne = colonne + 3;
-                                CR = (Excel.Range)WS.Cells[colonne2, colonne];
-                                CR1 = WS.Cells[colonne2 + 1, colonne];
+                                CR = (Excel.Range)WS.Cells[ligneChrono, colonne];
+                                CR1 = WS.Cells[ligneChrono + 1, colonne];
                                 Merge_cells = WS.Range[CR, CR1];
                                 Merge_cells.Merge(System.Reflection.Missing.Value);
                                 Merge_cells.Value2 = "Temps \n définitif :";
-                                colonne2 = colonne2 + 2;
-                                CR = (Excel.Range)WS.Cells[colonne2, colonne];
-                                CR1 = WS.Cells[colonne2 + 6, colonne];
+                                ligneChrono = ligneChrono + 2;
+                                CR = (Excel.Range)WS.Cells[ligneChrono, colonne];
+                                CR1 = WS.Cells[ligneChrono + 6, colonne];
                                 MCR = WS.Range[CR, CR1];
                                 MCR.Merge(System.Reflection.Missing.Value);
                                 MCR.Value2 = "";
                             }
                             else if (mElement.Epreuve.Number == 2)
                             {
-                                cellContactRef1.Value2 = relais;
+                                labelRange.Value2 = relais;
                             
                             }
                             else
                             {
-                                cellContactRef1.Value2 = tous;
+                                labelRange.Value2 = tous;
                             }
 
                             index++;

@@ -27,7 +27,7 @@ namespace GalneRio.Service
             try
             {
                 Excel.Worksheet oWSheet = null;
-                // The "HeaderBordure" style must exist in the workbook before line 54 assigns it by
+                // The "HeaderBordure" style must exist in the workbook before the title row uses it by
                 // name. Styles.Add fails on a duplicate name, so these calls run once per new workbook
                 // and never per sheet.
                 addHeaderBordure(excelworkBook);
@@ -40,13 +40,13 @@ namespace GalneRio.Service
                 // Each key becomes a sheet name and header, and the value is the list of heat results
                 // for that lane. Worksheets.Add inserts each new sheet before the active one, so the
                 // lane sheets end up in reverse order of enumeration.
-                foreach (var l in computeHeatResultsByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsByLane(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
-                    oWSheet.Name = "Couloir "  + l.Key;
+                    oWSheet.Name = "Couloir "  + lane.Key;
                     // In Excel header codes, &16 sets the font size and each &B toggles bold, so the
                     // second &B closes the bold run.
-                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + l.Key + "&B";
+                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + lane.Key + "&B";
                     // The date and time are taken when the file is generated, not when it is printed.
                     oWSheet.PageSetup.LeftFooter = DateTime.Now.ToShortDateString() + "\n" + DateTime.Now.ToShortTimeString();
                     // &P and &N print as "page / total pages".
@@ -87,7 +87,7 @@ namespace GalneRio.Service
                     RowCounter++;
                     var rowStart = RowCounter;
                     var heatResultCounter = 0;
-                    foreach (var heatResult in l.Value)
+                    foreach (var heatResult in lane.Value)
                     {
                         ColumnCounter = 1;
                         var first = true;
@@ -158,13 +158,13 @@ namespace GalneRio.Service
 
                     // Borders cover from the first data row to the last written row. When a lane has
                     // no written rows, the range runs from row 3 back to row 2.
-                    Excel.Range ExPageBoarder1 = oWSheet.Range["A" + rowStart, "H" + (RowCounter - 1)];
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    Excel.Range borderRange = oWSheet.Range["A" + rowStart, "H" + (RowCounter - 1)];
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                     // AutoFit sizes the name and club columns. The fixed widths that follow must come
                     // after it, or AutoFit would shrink the empty time columns. They also replace the
                     // width of 30 set during the merge.
@@ -194,7 +194,7 @@ namespace GalneRio.Service
 
         /// <summary>
         /// Same layout as GenerateChronoSheet, but the lanes and heats come from
-        /// computeHeatResultsFinalByLine for the final round.
+        /// computeHeatResultsFinalByLane for the final round.
         /// </summary>
         public static void GenerateChronoSheetFinal(Meeting meeting)
         {
@@ -209,7 +209,7 @@ namespace GalneRio.Service
             try
             {
                 Excel.Worksheet oWSheet = null;
-                // Both styles must be created before line 191 refers to "HeaderBordure" by name.
+                // Both styles must be created before the title row uses "HeaderBordure" by name.
                 addHeaderBordure(excelworkBook);
                 addSuperHeader(excelworkBook);
                 string[,] titleRow = { { "Epreuve-Série", "Nom", "Prénom", "Club", "Temps 1", "Temps 2", "Temps 3", "Temps Total"} };
@@ -219,11 +219,11 @@ namespace GalneRio.Service
                 string range2 = "";
                 // Each key gives one sheet named "Couloir <key>". Sheets are inserted before the
                 // active one, so they appear in reverse order.
-                foreach (var l in computeHeatResultsFinalByLine(meeting.MeetingElements.ToList()))
+                foreach (var lane in computeHeatResultsFinalByLane(meeting.MeetingElements.ToList()))
                 {
                     oWSheet = excelworkBook.Worksheets.Add();
-                    oWSheet.Name = "Couloir " + l.Key;
-                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + l.Key + "&B";
+                    oWSheet.Name = "Couloir " + lane.Key;
+                    oWSheet.PageSetup.CenterHeader = "&16 &B Chrono - Couloir " + lane.Key + "&B";
                     oWSheet.PageSetup.LeftFooter = DateTime.Now.ToShortDateString() + "\n" + DateTime.Now.ToShortTimeString();
                     oWSheet.PageSetup.CenterFooter = "&P / &N";
                     oWSheet.PageSetup.LeftMargin = 0.64;
@@ -258,7 +258,7 @@ namespace GalneRio.Service
                     RowCounter++;
                     var rowStart = RowCounter;
                     var heatResultCounter = 0;
-                    foreach (var heatResult in l.Value)
+                    foreach (var heatResult in lane.Value)
                     {
                         ColumnCounter = 1;
                         var first = true;
@@ -317,13 +317,13 @@ namespace GalneRio.Service
                         }
                     }
 
-                    Excel.Range ExPageBoarder1 = oWSheet.Range["A" + rowStart, "H" + (RowCounter - 1)];
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                    ExPageBoarder1.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    Excel.Range borderRange = oWSheet.Range["A" + rowStart, "H" + (RowCounter - 1)];
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                    borderRange.Borders[Excel.XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                     // AutoFit has to come before the fixed widths of 28, which override it for the
                     // time columns E to H.
                     oWSheet.Columns.AutoFit();
@@ -353,12 +353,12 @@ namespace GalneRio.Service
         /// </summary>
         private static void addHeaderBordure(Excel.Workbook workbook)
         {
-            Excel.Style cusomStyle = workbook.Styles.Add("HeaderBordure", Type.Missing);
-            cusomStyle.Font.Name = "Calibri";
-            cusomStyle.Font.Size = 11;
-            cusomStyle.Font.Bold = true;
-            cusomStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-            cusomStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            Excel.Style customStyle = workbook.Styles.Add("HeaderBordure", Type.Missing);
+            customStyle.Font.Name = "Calibri";
+            customStyle.Font.Size = 11;
+            customStyle.Font.Bold = true;
+            customStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+            customStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
         }
 
         /// <summary>
@@ -366,12 +366,12 @@ namespace GalneRio.Service
         /// </summary>
         private static void addSuperHeader(Excel.Workbook workbook)
         {
-            Excel.Style cusomStyle = workbook.Styles.Add("SuperHeader", Type.Missing);
-            cusomStyle.Font.Name = "Calibri";
-            cusomStyle.Font.Size = 18;
-            cusomStyle.Font.Bold = true;
-            cusomStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
-            cusomStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            Excel.Style customStyle = workbook.Styles.Add("SuperHeader", Type.Missing);
+            customStyle.Font.Name = "Calibri";
+            customStyle.Font.Size = 18;
+            customStyle.Font.Bold = true;
+            customStyle.HorizontalAlignment = Excel.XlHAlign.xlHAlignCenter;
+            customStyle.VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
         }
     }
 }

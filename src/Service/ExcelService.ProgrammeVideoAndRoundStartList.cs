@@ -56,7 +56,7 @@ namespace GalneRio.Service
                     xlWorkSheet.Name = "Startlist General";
             
                     // Fill Header
-                    Excel.Range xlheaderRow = (Excel.Range)xlWorkSheet.Range
+                    Excel.Range xlheaderRow = xlWorkSheet.Range
                             [xlWorkSheet
                             .Cells[1, 1], xlWorkSheet.Cells[1, 7]];
                     xlheaderRow.Merge(Type.Missing);
@@ -164,7 +164,7 @@ namespace GalneRio.Service
                                 }
                                 if (DataAccessService.Instance.DictCountryCIO.ContainsKey(sCountry))
                                 {
-                                    xlWorkSheet.Cells[curRow, curCol] = DataAccessService.Instance.DictCountryCIO[sCountry].ToString();
+                                    xlWorkSheet.Cells[curRow, curCol] = DataAccessService.Instance.DictCountryCIO[sCountry];
                                 }
                                 else
                                 {

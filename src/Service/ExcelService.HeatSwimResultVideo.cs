@@ -44,7 +44,7 @@ namespace GalneRio.Service
                     dirOut.Create();
                 }
 
-                FileInfo pdfDestFile = new FileInfo(diretoryPath + "\\" + excelFileName);
+                FileInfo excelFile = new FileInfo(diretoryPath + "\\" + excelFileName);
                 Microsoft.Office.Interop.Excel.Application excelApp = new Microsoft.Office.Interop.Excel.Application();
                 excelApp.DisplayAlerts = false;
                 Microsoft.Office.Interop.Excel.Workbook oWB;
@@ -59,7 +59,7 @@ namespace GalneRio.Service
 
                     int row = 1;
                     int col = 1;
-                    int nbResultHeat = 0;
+                    int lastDataRow = 0;
 
                     int startTableDataRowIndex = 0;
 
@@ -148,12 +148,12 @@ namespace GalneRio.Service
                         // The named style is applied after the direct font and fill settings. The blue
                         // borders below are set after it.
                         headerRange.Style = "HeaderBordure";
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
-                        headerRange.Borders[(XlBordersIndex)XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
+                        headerRange.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue);
                         row = row + 1;
                         startTableDataRowIndex = row;
 
@@ -178,7 +178,7 @@ namespace GalneRio.Service
                             // abbreviation that has no entry. That stops the export before the save;
                             // the finally block below still cleans up.
                             String countryAbbreviation = DataAccessService.Instance.DictCountry[clubTrim];
-                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation].ToString();
+                            oSheet.Cells[row, col] = DataAccessService.Instance.DictCountryCIO[countryAbbreviation];
                             col++;
                             oSheet.Cells[row, col] = hr.CurrentTeam.ClubName;
                             col++;
@@ -192,14 +192,14 @@ namespace GalneRio.Service
                             row++;
                         }
                         // Last row of data, used to close the bordered range of this heat.
-                        nbResultHeat = row - 1;
-                        Microsoft.Office.Interop.Excel.Range resultRange = oSheet.Range["A" + startTableDataRowIndex, "G" + nbResultHeat];
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
-                        resultRange.Borders[(XlBordersIndex)XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        lastDataRow = row - 1;
+                        Microsoft.Office.Interop.Excel.Range resultRange = oSheet.Range["A" + startTableDataRowIndex, "G" + lastDataRow];
+                        resultRange.Borders[XlBordersIndex.xlEdgeBottom].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        resultRange.Borders[XlBordersIndex.xlEdgeLeft].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        resultRange.Borders[XlBordersIndex.xlEdgeRight].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        resultRange.Borders[XlBordersIndex.xlEdgeTop].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        resultRange.Borders[XlBordersIndex.xlInsideHorizontal].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
+                        resultRange.Borders[XlBordersIndex.xlInsideVertical].Color = System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Black);
                         row++;
                     }
                     // "row" now points one past the last blank row, so every written row is covered.
@@ -209,7 +209,7 @@ namespace GalneRio.Service
                     allTableRange.Cells.Columns.AutoFit();
                     // Any save error, such as a locked file, reaches the caller. The finally block
                     // still closes Excel.
-                    oWB.SaveAs(pdfDestFile.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                    oWB.SaveAs(excelFile.FullName, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                 }
                 catch (System.Exception)
                 {
