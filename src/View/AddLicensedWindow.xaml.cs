@@ -138,14 +138,14 @@ namespace GalneRio.View
         /// Backing field for Club; it starts null and nothing in this dialog requires a club before
         /// validating.
         /// </summary>
-        private Club _propertyName;
+        private Club _club;
         public Club Club
         {
-            get { return _propertyName; }
+            get { return _club; }
             set
             {
-                if (_propertyName == value) return;
-                _propertyName = value;
+                if (_club == value) return;
+                _club = value;
                 OnPropertyChanged(ClubPropertyName);
             }
         }
