@@ -147,17 +147,17 @@ namespace GalneRio.View
             // "12;15" for a pair.
             var teamOrderNumberInput = OrderNumberInput.Split(';');
             // The event's Number gives the team size; reading .Value throws when it is unset.
-            int numberOfSlauersPerTeam = Round.Epreuve.Number.Value;
+            int numberOfMembersPerTeam = Round.Epreuve.Number.Value;
             List<Team> selectedTeams = new List<Team>();
 
             // The count must be a multiple of the team size, so with a team of 2, "12;15;20" is
             // ignored; yet only the first team-size numbers are used, so "12;15;20;21" adds just
             // the team of 12 and 15.
-            if (teamOrderNumberInput.Count() % numberOfSlauersPerTeam == 0)
+            if (teamOrderNumberInput.Count() % numberOfMembersPerTeam == 0)
             {
                 List<int> selectedTeamOrderNumber = new List<int>();
                 int orderNumber;
-                for (int i = 0; i < numberOfSlauersPerTeam; i++)
+                for (int i = 0; i < numberOfMembersPerTeam; i++)
                 {
                     // An entry that is not a whole number, including an empty piece left by a
                     // trailing ';', adds no team.
@@ -176,12 +176,12 @@ namespace GalneRio.View
                 {
                     // The row copies the window's current flags, so changing them later does not
                     // alter rows already added.
-                    var swimerTeam = new AddRoundBeachData { Team = selectedTeam, IsHeat = this.IsHeat, IsFinalA = this.IsFinalA, IsFinalB = this.IsFinalB };
+                    var roundBeachData = new AddRoundBeachData { Team = selectedTeam, IsHeat = this.IsHeat, IsFinalA = this.IsFinalA, IsFinalB = this.IsFinalB };
                     // Contains uses the class's equality; AddRoundBeachData defines no Equals, so
                     // a freshly made row is never found and the same team can be added twice.
-                    if (!RoundBeachDatas.Contains(swimerTeam))
+                    if (!RoundBeachDatas.Contains(roundBeachData))
                     {
-                        RoundBeachDatas.Add(swimerTeam);
+                        RoundBeachDatas.Add(roundBeachData);
                     }
                 }
             }
