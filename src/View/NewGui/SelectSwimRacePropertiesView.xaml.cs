@@ -17,22 +17,22 @@ namespace GalneRio.View.NewGui
     public partial class SelectSwimRacePropertiesView : System.Windows.Window, System.ComponentModel.INotifyPropertyChanged
     {
         public const string SwimRacePropertiesDatasPropertyName = "SwimRacePropertiesDatas";
-        private ObservableCollection<SwimRacePropertiesData> _swimRaceProperiesDatas = new ObservableCollection<SwimRacePropertiesData>();
+        private ObservableCollection<SwimRacePropertiesData> _swimRacePropertiesDatas = new ObservableCollection<SwimRacePropertiesData>();
         public ObservableCollection<SwimRacePropertiesData> SwimRacePropertiesDatas
         {
             get
             {
-                return _swimRaceProperiesDatas;
+                return _swimRacePropertiesDatas;
             }
 
             set
             {
-                if (_swimRaceProperiesDatas == value)
+                if (_swimRacePropertiesDatas == value)
                 {
                     return;
                 }
 
-                _swimRaceProperiesDatas = value;
+                _swimRacePropertiesDatas = value;
                 OnPropertyChanged(SwimRacePropertiesDatasPropertyName);
             }
         }
@@ -92,7 +92,7 @@ namespace GalneRio.View.NewGui
         public void ValueChanged()
         {
             // on sélectionne le groupe de couloirs que l'on désire
-            computeHeatsDetails(SelectedSwimRacePropertiesData);
+            ComputeHeatsDetails(SelectedSwimRacePropertiesData);
         }
 
         /// <summary>
@@ -160,9 +160,9 @@ namespace GalneRio.View.NewGui
 
             // Heats are computed before InitializeComponent so that the bound lists are already
             // filled when the window first binds.
-            foreach (SwimRacePropertiesData racePropertiesData2 in SwimRacePropertiesDatas)
+            foreach (SwimRacePropertiesData swimRacePropertiesData in SwimRacePropertiesDatas)
             {
-                computeHeatsDetails(racePropertiesData2);
+                ComputeHeatsDetails(swimRacePropertiesData);
             }
 
 			InitializeComponent ();
@@ -183,7 +183,7 @@ namespace GalneRio.View.NewGui
         }
         #endregion
 
-        private void computeHeatsDetails(SwimRacePropertiesData racePropertiesData)
+        private void ComputeHeatsDetails(SwimRacePropertiesData racePropertiesData)
         {
             // on calcule comment répartir les nageurs dans les découpages en séries qui nous sont proposés
             int currentLaneCount = racePropertiesData.EndLane - racePropertiesData.StartLane + 1;
@@ -193,7 +193,7 @@ namespace GalneRio.View.NewGui
             int teamsInNonCompletedHeat = racePropertiesData.NumberOfTeams % currentLaneCount;
             // Integer division gives the number of full heats: 10 teams on 4 lanes makes 2 full
             // heats, so 3 heats in all.
-            int teamsInCompletedHeat = racePropertiesData.NumberOfTeams / currentLaneCount;
+            int nbCompletedHeats = racePropertiesData.NumberOfTeams / currentLaneCount;
 
             int nbTeamsInHeat = 0;
             // il faut 1 chrono hors série pour la série non complète
@@ -209,7 +209,7 @@ namespace GalneRio.View.NewGui
 
             // il faut autant de chronos que de séries complètes
             // nombre de chronos = nombre de séries complètes (calculées comme le nombre d'équipes divisé par le nombre de couloirs)
-            racePropertiesData.NumberOfHeats += teamsInCompletedHeat;
+            racePropertiesData.NumberOfHeats += nbCompletedHeats;
 
             // Old details are cleared before rebuilding so that a change of lanes never leaves
             // stale heats behind. That would break the sum checked in CanValidate.
