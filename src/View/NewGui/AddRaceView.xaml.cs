@@ -159,11 +159,11 @@ namespace GalneRio.View.NewGui
         public void Validate()
         {
             // Copy of RaceDatas, so RemoveAll leaves the bound collection untouched.
-            List<RaceData> l = RaceDatas.ToList<RaceData>();
-            l.RemoveAll(data => data.IsSelected == false);
+            List<RaceData> selectedRaces = RaceDatas.ToList<RaceData>();
+            selectedRaces.RemoveAll(data => data.IsSelected == false);
             // The meeting's elements are replaced, not merged: unselected races drop out of it.
             SelectedMeeting.MeetingElements.Clear();
-            foreach (RaceData r in l)
+            foreach (RaceData r in selectedRaces)
             {
                 // Added in RaceDatas order, not sorted by Order.
                 SelectedMeeting.MeetingElements.Add(r.MeetingElement);
@@ -178,13 +178,13 @@ namespace GalneRio.View.NewGui
         /// </summary>
         public bool CanValidate()
         {
-            List<RaceData> l = RaceDatas.ToList<RaceData>();
-            l = l.FindAll(data => data.IsSelected == true);
-            bool b1 = (l.Find(data => data.MeetingElement.Order == 0) == null);
+            List<RaceData> selectedRaces = RaceDatas.ToList<RaceData>();
+            selectedRaces = selectedRaces.FindAll(data => data.IsSelected == true);
+            bool noneUnordered = (selectedRaces.Find(data => data.MeetingElement.Order == 0) == null);
             // Example: selected orders 1, 2, 2 give 2 distinct values for 3 races, so validation
             // is refused.
-            bool b2 = (l.Select(data => data.MeetingElement.Order).Distinct().Count() == l.Count());
-            return b1 && b2;
+            bool ordersDistinct = (selectedRaces.Select(data => data.MeetingElement.Order).Distinct().Count() == selectedRaces.Count());
+            return noneUnordered && ordersDistinct;
         }
         #endregion
 
@@ -290,7 +290,7 @@ namespace GalneRio.View.NewGui
             // Keeps races of the meeting's speciality, leaving out the two ids in the settings.
             List<Epreuve> races = DataAccessService.Instance.Epreuves.ToList().FindAll(ep => (ep.Type == SelectedMeeting.SpecialityType)
                 && (ep.Id != Settings.Default.EpreuveOfficialId && ep.Id != Settings.Default.EpreuveOfficialBeachId));
-            bool b = true;
+            bool isInMeeting = true;
 
             foreach (Epreuve race in races)
             {
@@ -307,14 +307,14 @@ namespace GalneRio.View.NewGui
                     me.Meeting = SelectedMeeting;
                     me.RoundType = RoundType.Series;
                     me.Category = null;
-                    b = false;
+                    isInMeeting = false;
                 }
                 else
                 {
-                    // Reset on each pass because b outlives the loop.
-                    b = true;
+                    // Reset on each pass because isInMeeting outlives the loop.
+                    isInMeeting = true;
                 }
-                RaceData data = new RaceData() { IsSelected = b, MeetingElement = me };
+                RaceData data = new RaceData() { IsSelected = isInMeeting, MeetingElement = me };
                 RaceDatas.Add(data);
             }
 
