@@ -149,8 +149,8 @@ namespace GalneRio.View
             {
                 // The button is enabled only if at least one result still has Position 0; an empty
                 // heat, or a null CurrentHeat, leaves it disabled.
-                var query = this.CurrentHeat.HeatResults.ToList().Find(hr => hr.Position == 0);
-                if (query == default(HeatResult))
+                var unrankedResult = this.CurrentHeat.HeatResults.ToList().Find(hr => hr.Position == 0);
+                if (unrankedResult == default(HeatResult))
                 {
                     this.Enabled = false;
                 }
