@@ -115,7 +115,7 @@ namespace GalneRio.View
             #region detail display
             List<Engagement> engagements = HeatResult.CurrentTeam.Engagements.ToList();
 
-            string name = string.Empty;
+            string club = string.Empty;
             string firstName = string.Empty;
             string lastName = string.Empty;
             string year = string.Empty;
@@ -127,7 +127,7 @@ namespace GalneRio.View
             if (engagements.Count == 1)
             {
                 engagement = engagements.First();
-                name = engagement.Licensed.Club.Name;
+                club = engagement.Licensed.Club.Name;
                 firstName = engagement.Licensed.FirstName;
                 lastName = engagement.Licensed.LastName;
                 year = engagement.Licensed.BirthDate.Year.ToString();
@@ -154,7 +154,7 @@ namespace GalneRio.View
                     lane = HeatResult.Lane.ToString();
                     // Club and lane are overwritten on each pass, so the last member's club is the
                     // one displayed.
-                    name = engagement.Licensed.Club.Name;
+                    club = engagement.Licensed.Club.Name;
                     firstName = firstName + engagement.Licensed.FirstName + sep;
                     lastName = lastName + engagement.Licensed.LastName + sep;
                     year = year + engagement.Licensed.BirthDate.Year.ToString() + sep;
@@ -164,7 +164,7 @@ namespace GalneRio.View
                 }
             }
             LaneTextBlock.Text = lane;
-            ClubTextBlock.Text = name;
+            ClubTextBlock.Text = club;
             FirstNameTextBlock.Text = firstName;
             LastNameTextBlock.Text = lastName;
             YearTextBlock.Text = year;
