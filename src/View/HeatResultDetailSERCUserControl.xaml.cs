@@ -120,18 +120,18 @@ namespace GalneRio.View
             }
             else
             {
-                string s = string.Empty;
+                string sep = string.Empty;
                 for (int i = 0; i < engagementList.Count; i++)
                 {
                     Engagement eng = engagementList.ElementAt(i);
                     // The separator is skipped after the last entry so the joined text has no
                     // trailing "/".
-                    s = (i != engagementList.Count - 1) ? "/" : string.Empty;
+                    sep = (i != engagementList.Count - 1) ? "/" : string.Empty;
                     lane = this.HeatResult.Lane.ToString();
                     club = eng.Licensed.Club.Name;
-                    firstname = firstname + eng.Licensed.FirstName + s;
-                    lastname = lastname + eng.Licensed.LastName + s;
-                    year = year + eng.Licensed.BirthDate.Year.ToString() + s;
+                    firstname = firstname + eng.Licensed.FirstName + sep;
+                    lastname = lastname + eng.Licensed.LastName + sep;
+                    year = year + eng.Licensed.BirthDate.Year.ToString() + sep;
                 }
 
             }
