@@ -312,7 +312,7 @@ namespace GalneRio.View
                 int nbLine = data.NbEndLine - data.NbStartLine + 1;
                 int mod = data.NbParticipant % nbLine;
                 int div = data.NbParticipant / nbLine;
-                int value = 0;
+                int heatSize = 0;
                 // A remainder adds one partial heat. E.g. 19 teams in 8 lanes give mod 3 and div
                 // 2, so 3 heats sized {1:3, 2:8, 3:8}; 16 teams give {1:8, 2:8}, and 0 teams give
                 // no heats.
@@ -332,15 +332,15 @@ namespace GalneRio.View
                     // The short heat is always heat 1, and every other heat is full.
                     if (i == 1 && mod != 0)
                     {
-                        value = mod;
+                        heatSize = mod;
                     }
                     else
                     {
-                        value = nbLine;
+                        heatSize = nbLine;
                     }
                     // Keys run from 1 to NbHeat and are the heat numbers that
                     // DisplayHeatParticipantControl and phUC_PropertyChanged look up.
-                    data.DictHeatParticipant.Add(i, value);
+                    data.DictHeatParticipant.Add(i, heatSize);
                 }
             }
         }
@@ -354,16 +354,16 @@ namespace GalneRio.View
             DetailSelectHeatData data = DictDetail[SelectedEpreuve];
             if (data.ParticipantHeatUserControls.Count == 0)
             {
-                int value = 0;
+                int maxHeatSize = 0;
                 // For EauPlate a heat can take at most the lane count; for other types the limit
                 // is the whole field of teams.
                 if (SelectedEpreuve.Type == SpecialityType.EauPlate)
                 {
-                    value = data.NbEndLine - data.NbStartLine + 1;
+                    maxHeatSize = data.NbEndLine - data.NbStartLine + 1;
                 }
                 else
                 {
-                    value = data.NbParticipant;
+                    maxHeatSize = data.NbParticipant;
                 }
 
                 data.ParticipantHeatUserControls.Clear();
@@ -374,7 +374,7 @@ namespace GalneRio.View
                     // Requires a DictHeatParticipant entry for every heat from 1 to NbHeat, which
                     // ComputeHeat provides.
                     pHUC = new ParticipantHeatUserControl(i,
-                        value,
+                        maxHeatSize,
                         data.DictHeatParticipant[i]);
 
                     pHUC.PropertyChanged += phUC_PropertyChanged;
@@ -413,17 +413,17 @@ namespace GalneRio.View
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            List<MeetingElement> tmp = Meeting.MeetingElements.ToList();
-            tmp.Sort(Helpers.Comparer.CompareMeetingElementByOrder);
+            List<MeetingElement> sortedElements = Meeting.MeetingElements.ToList();
+            sortedElements.Sort(Helpers.Comparer.CompareMeetingElementByOrder);
 
-            Epreuve tmpEpreuve = null;
+            Epreuve epreuve = null;
             DetailSelectHeatData data = null;
-            foreach (MeetingElement item in tmp)
+            foreach (MeetingElement item in sortedElements)
             {
-                tmpEpreuve = item.Epreuve;
-                if (DictDetail.ContainsKey(tmpEpreuve))
+                epreuve = item.Epreuve;
+                if (DictDetail.ContainsKey(epreuve))
                 {
-                    data = DictDetail[tmpEpreuve];
+                    data = DictDetail[epreuve];
                 }
                 else
                 {
@@ -431,9 +431,9 @@ namespace GalneRio.View
                     data.NbStartLine = 1;
                     // Every event starts with lanes 1 to the current event's NbLines.
                     data.NbEndLine = DataAccessService.Instance.CurrentEvent.NbLines;
-                    data.NbParticipant = tmpEpreuve.GetAvailableTeamsByEngagements().Count;
+                    data.NbParticipant = epreuve.GetAvailableTeamsByEngagements().Count;
 
-                    DictDetail.Add(tmpEpreuve, data);
+                    DictDetail.Add(epreuve, data);
                 }
 
                 // An event that appears in several meeting elements is added once per element,
