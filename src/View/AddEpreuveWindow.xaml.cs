@@ -130,22 +130,22 @@ namespace GalneRio.View
         }
 
         public const string SelectedCategoryPropertyName = "SelectedCategory";
-        private Category _category;
+        private Category _selectedCategory;
         public Category SelectedCategory
         {
             get
             {
-                return _category;
+                return _selectedCategory;
             }
 
             set
             {
-                if (_category == value)
+                if (_selectedCategory == value)
                 {
                     return;
                 }
 
-                _category = value;
+                _selectedCategory = value;
                 OnPropertyChanged(SelectedCategoryPropertyName);
             }
         }
