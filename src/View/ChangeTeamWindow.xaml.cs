@@ -62,12 +62,12 @@ namespace GalneRio.View
             
             this.LicensedToBeReplaced = licensed;
             this.TextBlockLicensed.Text = string.Format("Remplacer {0} par :", licensed.FullName);
-            var list = DataAccessService.Instance.Licenseds;
+            var allLicenseds = DataAccessService.Instance.Licenseds;
             var alreadyInEpreuveLicenseds = epreuve.Teams.SelectMany(team => team.Engagements).Select(eng => eng.Licensed).ToList();
             // Candidates are clubmates of the athlete being replaced not yet entered in the event,
             // so neither that athlete nor anyone already in a team; both clubs must be non-null or
             // this throws.
-            var licenseds = list.Where(lic => lic.Number != this.LicensedToBeReplaced.Number && lic.Club.Id == this.LicensedToBeReplaced.Club.Id && !alreadyInEpreuveLicenseds.Contains(lic)).ToList();
+            var licenseds = allLicenseds.Where(lic => lic.Number != this.LicensedToBeReplaced.Number && lic.Club.Id == this.LicensedToBeReplaced.Club.Id && !alreadyInEpreuveLicenseds.Contains(lic)).ToList();
             this.Licenseds = new SortableObservableCollection<Licensed>(licenseds);
             // Sorted by full name so the default pick below is the first alphabetically.
             this.Licenseds.Sort(lic => lic.FullName, ListSortDirection.Ascending);
