@@ -14,7 +14,7 @@ namespace GalneRio.View
     /// </summary>
     public partial class CreateMeetingWindow : INotifyPropertyChanged
     {
-        public const string NbMeetingName = "NbMeeting";
+        public const string NbMeetingPropertyName = "NbMeeting";
         private string _nbMeeting = "0";
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace GalneRio.View
                 }
 
                 _nbMeeting = value;
-                OnPropertyChanged(NbMeetingName);
+                OnPropertyChanged(NbMeetingPropertyName);
             }
         }
 
@@ -72,9 +72,9 @@ namespace GalneRio.View
 
             // This reads CurrentEvent directly, so an event must already be chosen before this
             // window is built.
-            TimeSpan time = DataAccessService.Instance.CurrentEvent.EndDate - DataAccessService.Instance.CurrentEvent.BeginDate;
-            int nb = time.Days + 1;
-            NbMeeting = nb.ToString();
+            TimeSpan duration = DataAccessService.Instance.CurrentEvent.EndDate - DataAccessService.Instance.CurrentEvent.BeginDate;
+            int nbDays = duration.Days + 1;
+            NbMeeting = nbDays.ToString();
 
             Specialities.Add(SpecialityType.Cotier);
             Specialities.Add(SpecialityType.EauPlate);
@@ -104,12 +104,12 @@ namespace GalneRio.View
         public void Ok()
         {
             Meetings.Clear();
-            int nb = 0;
-            // Text that does not parse leaves nb at 0, and a zero or negative count creates no
+            int nbMeetings = 0;
+            // Text that does not parse leaves nbMeetings at 0, and a zero or negative count creates no
             // meetings, which keeps Valider disabled.
-            int.TryParse(NbMeeting, out nb);
+            int.TryParse(NbMeeting, out nbMeetings);
             Meeting meeting = null;
-            for (int i = 1; i <= nb;i++)
+            for (int i = 1; i <= nbMeetings;i++)
             {
                 // Meetings are numbered from 1 and all start as EauPlate; the name repeats that
                 // number.
