@@ -124,10 +124,7 @@ namespace GalneRio.View
         /// </summary>
         public bool CanOk()
         {
-            bool result = true;
-            result = !string.IsNullOrEmpty(NbMeeting);
-                
-            return result;
+            return !string.IsNullOrEmpty(NbMeeting);
         }
 
         #endregion
