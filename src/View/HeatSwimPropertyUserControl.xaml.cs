@@ -188,7 +188,7 @@ namespace GalneRio.View
         #region PRIVATE methods
 
         /// <summary>
-        /// Splits NbParticipant entrants into heats of laneNumber each, with any remainder placed
+        /// Splits NbParticipant entrants into heats of nbLanes each, with any remainder placed
         /// in heat 1 as a partial heat. Example: 17 entrants over 8 lanes gives 17 % 8 = 1 and 17 /
         /// 8 = 2, so 3 heats sized {1: 1, 2: 8, 3: 8}.
         /// </summary>
@@ -199,10 +199,10 @@ namespace GalneRio.View
             NbParticipantHeatsDict.Clear();
             // The lane range is inclusive, so lanes 1 to 8 give 8. ValidateCommand refuses a start
             // line above the end line, which would give zero or less and break the division.
-            int laneNumber = (NbEndLine - NbStartLine) + 1;
-            int firstHeatParticipant = NbParticipant % laneNumber;
+            int nbLanes = (NbEndLine - NbStartLine) + 1;
+            int firstHeatParticipant = NbParticipant % nbLanes;
 
-            int nbHeat =  NbParticipant / laneNumber;
+            int nbFullHeats =  NbParticipant / nbLanes;
             int nbParticipantHeat = 0;
             // A non-zero remainder adds one extra heat for the partial group; with zero entrants
             // there are no heats.
@@ -215,7 +215,7 @@ namespace GalneRio.View
                 NbHeat = 0;
             }
 
-            NbHeat += nbHeat;
+            NbHeat += nbFullHeats;
 
             for (int i = 1; i <= NbHeat; i++)
             {                
@@ -225,7 +225,7 @@ namespace GalneRio.View
                 }
                 else
                 {
-                    nbParticipantHeat = laneNumber;
+                    nbParticipantHeat = nbLanes;
                 }
                 NbParticipantHeatsDict.Add(i, nbParticipantHeat);
             }                    
@@ -237,7 +237,7 @@ namespace GalneRio.View
         /// </summary>
         private void DisplayHeatParticipantControl()
         {
-            int laneNumber = (NbEndLine - NbStartLine) + 1;
+            int nbLanes = (NbEndLine - NbStartLine) + 1;
             // ParticipantHeatUserControls must already be assigned, as this class clears it but
             // never creates it.
             this.ParticipantHeatUserControls.Clear();
@@ -246,7 +246,7 @@ namespace GalneRio.View
             PanelContent.Children.Clear();
             for (int i = 1; i <= NbHeat; i++)
             {
-                participantHeatUserControl = new ParticipantHeatUserControl(i, laneNumber, NbParticipantHeatsDict[i]);
+                participantHeatUserControl = new ParticipantHeatUserControl(i, nbLanes, NbParticipantHeatsDict[i]);
                 ParticipantHeatUserControls.Add(participantHeatUserControl);
                 PanelContent.Children.Add(participantHeatUserControl);
             }
