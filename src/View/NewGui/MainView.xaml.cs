@@ -624,9 +624,9 @@ namespace GalneRio.View.NewGui
         public void AddRace()
         {
             AddRaceView view = new AddRaceView(SelectedMeeting);
-            bool? showDialog = view.ShowDialog();
+            bool? dialogResult = view.ShowDialog();
             // ShowDialog returns null or false on cancel. Only an explicit true saves.
-            if (showDialog != null && (bool)showDialog)
+            if (dialogResult != null && (bool)dialogResult)
             {
                 XMIService.WriteXmi();
                 // The meeting reference is unchanged. Raising its name forces bindings and
@@ -747,8 +747,8 @@ namespace GalneRio.View.NewGui
                 meetingElements.Add(SelectedMeetingElement);
             }
             SelectSwimRacePropertiesView selectSwimRacePropView = new SelectSwimRacePropertiesView(meetingElements);
-            bool? showDialog = selectSwimRacePropView.ShowDialog();
-            if (showDialog != null && (bool)showDialog)
+            bool? dialogResult = selectSwimRacePropView.ShowDialog();
+            if (dialogResult != null && (bool)dialogResult)
             {
                 // SERC races, left out of the dialog above, get the round composed in
                 // AddRoundBeachWindow; Cancel leaves them without one.
