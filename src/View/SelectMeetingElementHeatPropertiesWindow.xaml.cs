@@ -339,7 +339,7 @@ namespace GalneRio.View
                         heatSize = nbLine;
                     }
                     // Keys run from 1 to NbHeat and are the heat numbers that
-                    // DisplayHeatParticipantControl and phUC_PropertyChanged look up.
+                    // DisplayHeatParticipantControl and ParticipantHeatUserControl_PropertyChanged look up.
                     data.DictHeatParticipant.Add(i, heatSize);
                 }
             }
@@ -367,19 +367,19 @@ namespace GalneRio.View
                 }
 
                 data.ParticipantHeatUserControls.Clear();
-                ParticipantHeatUserControl pHUC = null;
+                ParticipantHeatUserControl participantHeatUserControl = null;
                 for (int i = 1; i <= data.NbHeat; i++)
                 {
 
                     // Requires a DictHeatParticipant entry for every heat from 1 to NbHeat, which
                     // ComputeHeat provides.
-                    pHUC = new ParticipantHeatUserControl(i,
+                    participantHeatUserControl = new ParticipantHeatUserControl(i,
                         maxHeatSize,
                         data.DictHeatParticipant[i]);
 
-                    pHUC.PropertyChanged += phUC_PropertyChanged;
+                    participantHeatUserControl.PropertyChanged += ParticipantHeatUserControl_PropertyChanged;
 
-                    data.ParticipantHeatUserControls.Add(pHUC);
+                    data.ParticipantHeatUserControls.Add(participantHeatUserControl);
                 }
             }
 
@@ -394,13 +394,13 @@ namespace GalneRio.View
         /// Writes a control's chosen size back to its heat. It uses the currently selected event,
         /// which is correct because only that event's controls are in the list box.
         /// </summary>
-        private void phUC_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ParticipantHeatUserControl_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var pHUC = sender as ParticipantHeatUserControl;
+            var participantHeatUserControl = sender as ParticipantHeatUserControl;
 
             // Any property change on the control copies SelectedValue, whichever property raised
             // it.
-            DictDetail[SelectedEpreuve].DictHeatParticipant[pHUC.NbHeat] = pHUC.SelectedValue;
+            DictDetail[SelectedEpreuve].DictHeatParticipant[participantHeatUserControl.NbHeat] = participantHeatUserControl.SelectedValue;
 
         }
         #endregion
