@@ -53,7 +53,7 @@ namespace GalneRio.View
                 OnPropertyChanged(CurrentHeatPropertyName);
             }
         }
-        #endregion Heat
+        #endregion CurrentHeat
 
         #region SortedByLaneHRList
         /// <summary>
@@ -87,20 +87,20 @@ namespace GalneRio.View
         }
         #endregion SortedByLaneHRList
 
-        private RelayCommand _arescommand;
+        private RelayCommand _aresCommand;
 
         public ICommand AresCommand
         {
             get
             {
-                if (_arescommand == null)
+                if (_aresCommand == null)
                 {
-                    _arescommand = new RelayCommand(
+                    _aresCommand = new RelayCommand(
                         param => this.ReadAres(),
                         param => this.CanReadAres()
                         );
                 }
-                return _arescommand;
+                return _aresCommand;
             }
         }
 
