@@ -268,20 +268,20 @@ namespace GalneRio.View.NewGui
         #region IsBusy Property
 
         public const string IsBusyPropertyName = "IsBusy";
-        private bool _isbusy;
+        private bool _isBusy;
         public bool IsBusy
         {
             get
             {
-                return _isbusy;
+                return _isBusy;
             }
             set
             {
-                if (_isbusy == value)
+                if (_isBusy == value)
                 {
                     return;
                 }
-                _isbusy = value;
+                _isBusy = value;
                 OnPropertyChanged(IsBusyPropertyName);
             }
         }
