@@ -342,13 +342,13 @@ namespace GalneRio.View.NewGui
                 {
                     DataService.CurrentEvent = chooseEvent.EventSelected;
                     ObservableCollection<Epreuve> epreuves = WSIService.GetEpreuves();
-                    CreateMeetingWindow creaMeet = new CreateMeetingWindow();
+                    CreateMeetingWindow createMeeting = new CreateMeetingWindow();
                     // The event is committed only when the meeting dialog is confirmed and the
                     // service returned at least one epreuve. Otherwise DataService.CurrentEvent
                     // still points at the chosen event.
-                    if (creaMeet.ShowDialog() == true && epreuves.Count > 0)
+                    if (createMeeting.ShowDialog() == true && epreuves.Count > 0)
                     {
-                        DataService.CurrentEvent.Meetings = creaMeet.Meetings;
+                        DataService.CurrentEvent.Meetings = createMeeting.Meetings;
                         DataService.Epreuves = epreuves;
                         // Get Teams for athletes
                         XMIService.DataFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"GalneRio\" + DataService.CurrentEvent.Name, DataService.CurrentEvent.Name + ".weldaren");
@@ -1142,21 +1142,21 @@ namespace GalneRio.View.NewGui
 
         private void TreeViewMeeting_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            Meeting m = e.NewValue as Meeting;
-            MeetingElement mEle = e.NewValue as MeetingElement;
+            Meeting meeting = e.NewValue as Meeting;
+            MeetingElement meetingElement = e.NewValue as MeetingElement;
             // Both selections are cleared first so that at most one is ever set. An item that is
             // neither type leaves both null.
             SelectedMeeting = null;
             SelectedMeetingElement = null;
-            if (m != null)
+            if (meeting != null)
             {
-                SelectedMeeting = m;
+                SelectedMeeting = meeting;
             }
             // Si je suis un élément de reunion
-            if (mEle != null)
+            if (meetingElement != null)
             {
-                SelectedMeetingElement = mEle;
-                MeetingElementDetail.CurrentMeetingElement = mEle;
+                SelectedMeetingElement = meetingElement;
+                MeetingElementDetail.CurrentMeetingElement = meetingElement;
             }
         }
 
