@@ -268,20 +268,20 @@ namespace GalneRio.View.NewGui
         #region IsBusy Property
 
         public const string IsBusyPropertyName = "IsBusy";
-        private bool _isbusy;
+        private bool _isBusy;
         public bool IsBusy
         {
             get
             {
-                return _isbusy;
+                return _isBusy;
             }
             set
             {
-                if (_isbusy == value)
+                if (_isBusy == value)
                 {
                     return;
                 }
-                _isbusy = value;
+                _isBusy = value;
                 OnPropertyChanged(IsBusyPropertyName);
             }
         }
@@ -342,13 +342,13 @@ namespace GalneRio.View.NewGui
                 {
                     DataService.CurrentEvent = chooseEvent.EventSelected;
                     ObservableCollection<Epreuve> epreuves = WSIService.GetEpreuves();
-                    CreateMeetingWindow creaMeet = new CreateMeetingWindow();
+                    CreateMeetingWindow createMeeting = new CreateMeetingWindow();
                     // The event is committed only when the meeting dialog is confirmed and the
                     // service returned at least one epreuve. Otherwise DataService.CurrentEvent
                     // still points at the chosen event.
-                    if (creaMeet.ShowDialog() == true && epreuves.Count > 0)
+                    if (createMeeting.ShowDialog() == true && epreuves.Count > 0)
                     {
-                        DataService.CurrentEvent.Meetings = creaMeet.Meetings;
+                        DataService.CurrentEvent.Meetings = createMeeting.Meetings;
                         DataService.Epreuves = epreuves;
                         // Get Teams for athletes
                         XMIService.DataFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"GalneRio\" + DataService.CurrentEvent.Name, DataService.CurrentEvent.Name + ".weldaren");
@@ -624,9 +624,9 @@ namespace GalneRio.View.NewGui
         public void AddRace()
         {
             AddRaceView view = new AddRaceView(SelectedMeeting);
-            bool? showDialog = view.ShowDialog();
+            bool? dialogResult = view.ShowDialog();
             // ShowDialog returns null or false on cancel. Only an explicit true saves.
-            if (showDialog != null && (bool)showDialog)
+            if (dialogResult != null && (bool)dialogResult)
             {
                 XMIService.WriteXmi();
                 // The meeting reference is unchanged. Raising its name forces bindings and
@@ -747,8 +747,8 @@ namespace GalneRio.View.NewGui
                 meetingElements.Add(SelectedMeetingElement);
             }
             SelectSwimRacePropertiesView selectSwimRacePropView = new SelectSwimRacePropertiesView(meetingElements);
-            bool? showDialog = selectSwimRacePropView.ShowDialog();
-            if (showDialog != null && (bool)showDialog)
+            bool? dialogResult = selectSwimRacePropView.ShowDialog();
+            if (dialogResult != null && (bool)dialogResult)
             {
                 // SERC races, left out of the dialog above, get the round composed in
                 // AddRoundBeachWindow; Cancel leaves them without one.
@@ -1142,21 +1142,21 @@ namespace GalneRio.View.NewGui
 
         private void TreeViewMeeting_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            Meeting m = e.NewValue as Meeting;
-            MeetingElement mEle = e.NewValue as MeetingElement;
+            Meeting meeting = e.NewValue as Meeting;
+            MeetingElement meetingElement = e.NewValue as MeetingElement;
             // Both selections are cleared first so that at most one is ever set. An item that is
             // neither type leaves both null.
             SelectedMeeting = null;
             SelectedMeetingElement = null;
-            if (m != null)
+            if (meeting != null)
             {
-                SelectedMeeting = m;
+                SelectedMeeting = meeting;
             }
             // Si je suis un élément de reunion
-            if (mEle != null)
+            if (meetingElement != null)
             {
-                SelectedMeetingElement = mEle;
-                MeetingElementDetail.CurrentMeetingElement = mEle;
+                SelectedMeetingElement = meetingElement;
+                MeetingElementDetail.CurrentMeetingElement = meetingElement;
             }
         }
 
