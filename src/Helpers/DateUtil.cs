@@ -13,7 +13,7 @@ namespace GalneRio.Helpers
         /// <summary>
         /// "mm:ss.ff", as saved in the event file and shown in the time box.
         /// </summary>
-        public static string ParseTimeToFormatString(DateTime time)
+        public static string FormatTime(DateTime time)
         {
             return time.ToString("mm:ss.ff", CultureInfo.InvariantCulture);
         }

@@ -66,7 +66,7 @@ namespace GalneRio.Model
         {
             return new System.Xml.Linq.XElement("Engagement",
                                             new System.Xml.Linq.XAttribute("Id", Id),
-                                            new System.Xml.Linq.XAttribute("Perf", DateUtil.ParseTimeToFormatString(Perf)),
+                                            new System.Xml.Linq.XAttribute("Perf", DateUtil.FormatTime(Perf)),
                                             new System.Xml.Linq.XAttribute("Licensed", Licensed.Number));
         }
     }

@@ -139,8 +139,8 @@ namespace GalneRio.Model
 			curTeam.Add(this.CurrentTeam.ToXmi());
 
 			return new XElement("HeatResult",
-					new XAttribute(PerfPropertyName, DateUtil.ParseTimeToFormatString(this.Perf)),
-					new XAttribute("EngPerf", DateUtil.ParseTimeToFormatString(this.EngPerf)),
+					new XAttribute(PerfPropertyName, DateUtil.FormatTime(this.Perf)),
+					new XAttribute("EngPerf", DateUtil.FormatTime(this.EngPerf)),
 					new XAttribute("CurrentTeam", this.CurrentTeam.Id),
 					new XAttribute("IsDisqualified", this.IsDisqualified),
 					new XAttribute("IsQualified", this.IsQualified),

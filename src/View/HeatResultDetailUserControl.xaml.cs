@@ -101,7 +101,7 @@ namespace GalneRio.View
             HeatResult = heatResult;
             // Runs after HeatResult is set because the setter writes back into HeatResult and
             // saves; assigning before it would dereference null.
-            PerfValue = Helpers.DateUtil.ParseTimeToFormatString(HeatResult.Perf);           
+            PerfValue = Helpers.DateUtil.FormatTime(HeatResult.Perf);           
             DisqDescription = HeatResult.DisqDescription;
             this.DataContext = this;
         }
@@ -132,7 +132,7 @@ namespace GalneRio.View
                 lastName = engagement.Licensed.LastName;
                 year = engagement.Licensed.BirthDate.Year.ToString();
 
-                perfEng = Helpers.DateUtil.ParseTimeToFormatString(HeatResult.EngPerf);
+                perfEng = Helpers.DateUtil.FormatTime(HeatResult.EngPerf);
                 lane = HeatResult.Lane.ToString();
             }
             else
@@ -160,7 +160,7 @@ namespace GalneRio.View
                     year = year + engagement.Licensed.BirthDate.Year.ToString() + sep;
                     // Assigned rather than appended, so only the last pass counts, and that pass
                     // has an empty separator.
-                    perfEng = Helpers.DateUtil.ParseTimeToFormatString(HeatResult.EngPerf) + sep;
+                    perfEng = Helpers.DateUtil.FormatTime(HeatResult.EngPerf) + sep;
                 }
             }
             LaneTextBlock.Text = lane;

@@ -14,7 +14,7 @@ namespace GalneRio.View
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return DateUtil.ParseTimeToFormatString((DateTime)value);
+            return DateUtil.FormatTime((DateTime)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
