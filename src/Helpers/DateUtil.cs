@@ -21,7 +21,7 @@ namespace GalneRio.Helpers
         /// <summary>
         /// "mm:ss,ff", as written in the sheets.
         /// </summary>
-        public static string ParseTimeExcelToFormatString(DateTime time)
+        public static string FormatTimeForExcel(DateTime time)
         {
             return time.ToString("mm:ss','ff", CultureInfo.InvariantCulture);
         }

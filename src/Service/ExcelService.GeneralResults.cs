@@ -179,7 +179,7 @@ namespace GalneRio.Service
 
                                                 Range mergedCellCol8 = sheetProgramme.Range[string.Format("H{0}", numRow), string.Format("H{0}", lastRow)];
                                                 mergedCellCol8.Merge();
-                                                string resultText = DateUtil.ParseTimeExcelToFormatString(hr.Perf);
+                                                string resultText = DateUtil.FormatTimeForExcel(hr.Perf);
                                                 // For events whose name contains "SERC", the result
                                                 // column shows the placing instead of a time.
                                                 if (ep.Name.Contains("SERC"))
@@ -266,7 +266,7 @@ namespace GalneRio.Service
 
                                                 Range mergedCellCol8 = sheetProgramme.Range[string.Format("H{0}", numRow), string.Format("H{0}", lastRow)];
                                                 mergedCellCol8.Merge();
-                                                string resultText = DateUtil.ParseTimeExcelToFormatString(hr.Perf);
+                                                string resultText = DateUtil.FormatTimeForExcel(hr.Perf);
                                                 // As for series, "SERC" events show the placing
                                                 // instead of the time.
                                                 if (ep.Name.Contains("SERC"))

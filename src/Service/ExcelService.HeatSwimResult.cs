@@ -147,8 +147,8 @@ namespace GalneRio.Service {
                             worksheet.Cells[startRow, col] = currentHeatResult.CurrentTeam.ClubName;
                             col++;
 
-                            worksheet.Cells[startRow, col] = DateUtil.ParseTimeExcelToFormatString(currentHeatResult.EngPerf);
-                            // The cell holds the text returned by ParseTimeExcelToFormatString; this
+                            worksheet.Cells[startRow, col] = DateUtil.FormatTimeForExcel(currentHeatResult.EngPerf);
+                            // The cell holds the text returned by FormatTimeForExcel; this
                             // format applies if Excel stores it as a number.
                             worksheet.Cells[startRow, col].NumberFormat = "mm:ss,00";
                             col++;

@@ -232,7 +232,7 @@ namespace GalneRio.Service
                             }
                             else
                             {
-                                rangePerfMerge.Value2 = DateUtil.ParseTimeExcelToFormatString(r.HeatResult.Perf);
+                                rangePerfMerge.Value2 = DateUtil.FormatTimeForExcel(r.HeatResult.Perf);
                             }
 
                             // Column H lies outside the A:G header, border and autofit ranges.

@@ -204,7 +204,7 @@ namespace GalneRio.Service
 
                         worksheetResultat.Cells[currentLine, colonne] = hr.CurrentTeam.ClubName;
                         colonne++;
-                        worksheetResultat.Cells[currentLine, colonne] = DateUtil.ParseTimeExcelToFormatString(hr.Perf);
+                        worksheetResultat.Cells[currentLine, colonne] = DateUtil.FormatTimeForExcel(hr.Perf);
                         // This format shows minutes, seconds and hundredths with a comma separator.
                         // For example, 1 min 2.35 s is shown as 01:02,35.
                         worksheetResultat.Cells[currentLine, colonne].NumberFormat = "mm:ss,00";

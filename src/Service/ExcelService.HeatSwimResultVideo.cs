@@ -182,7 +182,7 @@ namespace GalneRio.Service
                             col++;
                             oSheet.Cells[row, col] = hr.CurrentTeam.ClubName;
                             col++;
-                            oSheet.Cells[row, col] = DateUtil.ParseTimeExcelToFormatString(hr.Perf);
+                            oSheet.Cells[row, col] = DateUtil.FormatTimeForExcel(hr.Perf);
                             // The time cell gets minutes, seconds and hundredths with a comma
                             // separator.
                             oSheet.Cells[row, col].NumberFormat = "mm:ss,00";

@@ -332,7 +332,7 @@ namespace GalneRio.Service
                                             range2.Value2 = licensed.Club.Name;
                                             Microsoft.Office.Interop.Excel.Range range3 = workSheet.Range["G" + row, "G" + start];
                                             range3.Merge();
-                                            txt = DateUtil.ParseTimeExcelToFormatString(eng.Perf);
+                                            txt = DateUtil.FormatTimeForExcel(eng.Perf);
                                             range3.Value2 = txt;
                                             firstLicensed = false;
                                         }

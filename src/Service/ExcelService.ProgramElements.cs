@@ -140,7 +140,7 @@ namespace GalneRio.Service
                                         formatRange5.Merge(Type.Missing);
                                         // The entry time is converted from the stored Excel time
                                         // to display text before writing.
-                                        formatRange5.Value2 = DateUtil.ParseTimeExcelToFormatString(hr.EngPerf);
+                                        formatRange5.Value2 = DateUtil.FormatTimeForExcel(hr.EngPerf);
 
                                         firstLine = false;
                                     }
@@ -272,7 +272,7 @@ namespace GalneRio.Service
                                         Excel.Range formatRange5;
                                         formatRange5 = excelWorksheet.get_Range("G" + row, "G" + endRowFormated);
                                         formatRange5.Merge(Type.Missing);
-                                        formatRange5.Value2 = DateUtil.ParseTimeExcelToFormatString(hr.EngPerf);
+                                        formatRange5.Value2 = DateUtil.FormatTimeForExcel(hr.EngPerf);
 
                                         firstLine = false;
                                     }
@@ -399,7 +399,7 @@ namespace GalneRio.Service
                                         Excel.Range formatRange5;
                                         formatRange5 = excelWorksheet.get_Range("G" + row, "G" + endRowFormated);
                                         formatRange5.Merge(Type.Missing);
-                                        formatRange5.Value2 = DateUtil.ParseTimeExcelToFormatString(hr.EngPerf);
+                                        formatRange5.Value2 = DateUtil.FormatTimeForExcel(hr.EngPerf);
 
                                         firstLine = false;
                                     }

@@ -179,7 +179,7 @@ namespace GalneRio.Service
                                     = hr.CurrentTeam.CategoryName;
                                 curCol++;
                                 xlWorkSheet.Cells[curRow, curCol]
-                                    = DateUtil.ParseTimeExcelToFormatString(hr.EngPerf);
+                                    = DateUtil.FormatTimeForExcel(hr.EngPerf);
                                  xlWorkSheet.Cells[curRow, curCol].NumberFormat = "mm:ss,00";
                                  curCol++;
                                 // CIO
@@ -422,7 +422,7 @@ namespace GalneRio.Service
                                                .Cells[nMergeFirstCol, "G"]
                                                ];
                                         rTime.Merge(Type.Missing);
-                                        string sEngTime = DateUtil.ParseTimeExcelToFormatString(curEng.Perf);
+                                        string sEngTime = DateUtil.FormatTimeForExcel(curEng.Perf);
                                         rTime.Value2 = sEngTime;
                                         bFirstMet = false;                                        
                                     }

@@ -169,7 +169,7 @@ namespace GalneRio.Service
                     range.Merge(Type.Missing);
                     // Perf goes through DateUtil so the cell shows formatted time text rather than
                     // the raw value.
-                    range.Value2 = DateUtil.ParseTimeExcelToFormatString(result.HeatResult.Perf);
+                    range.Value2 = DateUtil.FormatTimeForExcel(result.HeatResult.Perf);
 
                     col++;
                     top = sheet.Cells[currentRow, col];

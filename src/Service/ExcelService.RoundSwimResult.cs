@@ -189,7 +189,7 @@ namespace GalneRio.Service
                             }
                             else
                             {
-                                perfCell.Value2 = DateUtil.ParseTimeExcelToFormatString(r.HeatResult.Perf);
+                                perfCell.Value2 = DateUtil.FormatTimeForExcel(r.HeatResult.Perf);
                             }
                             isFirst = false;
                         }

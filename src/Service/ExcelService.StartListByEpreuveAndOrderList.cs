@@ -175,7 +175,7 @@ namespace GalneRio.Service
                                             engagOrder += "\n";
                                         }
                                         else
-                                            engagPerf = DateUtil.ParseTimeExcelToFormatString(eng.Perf);
+                                            engagPerf = DateUtil.FormatTimeForExcel(eng.Perf);
 
                                         engageLastName += eng.Licensed.LastName;
                                         engageFirstName += eng.Licensed.FirstName;

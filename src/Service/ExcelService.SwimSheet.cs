@@ -196,7 +196,7 @@ namespace GalneRio.Service
                                 Merge_cells = WS.Range[CR, CR1];
                                 Merge_cells.Merge(System.Reflection.Missing.Value);
 
-                                Merge_cells.Value2 = DateUtil.ParseTimeExcelToFormatString(hr.EngPerf);
+                                Merge_cells.Value2 = DateUtil.FormatTimeForExcel(hr.EngPerf);
 
                                 ligne++;
 

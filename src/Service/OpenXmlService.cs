@@ -145,7 +145,7 @@ namespace GalneRio.Service
 
                                         var perfCellRange = startWorksheet.Range("G" + nrow, "G" + rowLocation);
                                         perfCellRange.Merge();
-                                        perfCellRange.Value = DateUtil.ParseTimeExcelToFormatString(engagement.Perf);
+                                        perfCellRange.Value = DateUtil.FormatTimeForExcel(engagement.Perf);
 
                                         isFirstLicensed = false;
                                     }
@@ -470,7 +470,7 @@ namespace GalneRio.Service
                                         // Performance
                                         var perfCell = worksheet.Range("G" + nrow, "G" + rowLocation);
                                         perfCell.Merge();
-                                        perfCell.Value = DateUtil.ParseTimeExcelToFormatString(heatResult.EngPerf);
+                                        perfCell.Value = DateUtil.FormatTimeForExcel(heatResult.EngPerf);
 
                                         isFirstLicensed = false;
                                     }
