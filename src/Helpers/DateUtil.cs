@@ -29,7 +29,7 @@ namespace GalneRio.Helpers
         /// <summary>
         /// mm'ss"ff, the federation web service's form.
         /// </summary>
-        public static string ParseTimeToWSIServiceString(DateTime time)
+        public static string FormatTimeForWSIService(DateTime time)
         {
             return time.ToString("mm\\'ss\\\"ff", CultureInfo.InvariantCulture);
         }

@@ -141,7 +141,7 @@ namespace GalneRio.Service
                         String perfTime = "00'00\"00";
                         if (result.Position != 0)
                         {
-                            perfTime = DateUtil.ParseTimeToWSIServiceString(result.HeatResult.Perf);
+                            perfTime = DateUtil.FormatTimeForWSIService(result.HeatResult.Perf);
                         }
 
                         // A coastal result with no position that is neither disqualified nor
@@ -192,7 +192,7 @@ namespace GalneRio.Service
                         String perfTime = "00'00\"00";
                         if (result.Position != 0)
                         {
-                            perfTime = DateUtil.ParseTimeToWSIServiceString(result.HeatResult.Perf);
+                            perfTime = DateUtil.FormatTimeForWSIService(result.HeatResult.Perf);
                         }
                         isAdded &= WService.addResult(DataAccessService.Instance.CurrentEvent.Id.Value,
                                                          epreuve.Id.Value,

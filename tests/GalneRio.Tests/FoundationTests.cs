@@ -23,7 +23,7 @@ namespace GalneRio.Tests
             DateTime t = Time(1, 5, 32);
             Assert.Equal("01:05.32", DateUtil.FormatTime(t));
             Assert.Equal("01:05,32", DateUtil.FormatTimeForExcel(t));
-            Assert.Equal("01'05\"32", DateUtil.ParseTimeToWSIServiceString(t));
+            Assert.Equal("01'05\"32", DateUtil.FormatTimeForWSIService(t));
             Assert.Equal(t, DateUtil.ParseMaskedStringToTime(DateUtil.FormatTime(t)));
             Assert.Equal(t, DateUtil.ParseStringToTimeWithSpecialCharacter("01'05\"32"));
         }
